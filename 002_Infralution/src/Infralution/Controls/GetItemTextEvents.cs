@@ -1,0 +1,9 @@
+using System;
+
+namespace Infralution.Controls 
+{
+    /// <summary>
+    /// Delegate for handling GetItemText events
+    /// </summary>
+    public delegate void GetItemTextHandler(object sender, GetItemTextEventArgs e);
+}

@@ -1,0 +1,9 @@
+using System;
+using Infralution.Controls;
+namespace Infralution.Controls 
+{
+    /// <summary>
+    /// Delegate for handling MruMenuItemClicked events
+    /// </summary>
+    public delegate void MruMenuItemClickedHandler(object sender, MruMenuItemClickedEventArgs e);
+}

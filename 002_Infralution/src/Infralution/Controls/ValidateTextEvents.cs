@@ -1,0 +1,10 @@
+using System;
+
+namespace Infralution.Controls 
+{
+    /// <summary>
+    /// Delegate for handling ValidateTextError events - these occur when 
+    /// a Text Validation rule is violated.
+    /// </summary>
+    public delegate void ValidateTextErrorHandler(object sender, ValidateTextErrorEventArgs e);
+}
