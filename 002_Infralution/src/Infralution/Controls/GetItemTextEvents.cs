@@ -6,4 +6,11 @@ namespace Infralution.Controls
     /// Delegate for handling GetItemText events
     /// </summary>
     public delegate void GetItemTextHandler(object sender, GetItemTextEventArgs e);
+
+    /// <summary>
+    /// Arguments for GetItemText events
+    /// </summary>
+    public class GetItemTextEventArgs : EventArgs
+    {
+    }
 }

@@ -6,4 +6,11 @@ namespace Infralution.Controls
     /// Delegate for handling MruMenuItemClicked events
     /// </summary>
     public delegate void MruMenuItemClickedHandler(object sender, MruMenuItemClickedEventArgs e);
+
+    /// <summary>
+    /// Arguments for MruMenuItemClicked events
+    /// </summary>
+    public class MruMenuItemClickedEventArgs : EventArgs
+    {
+    }
 }

@@ -7,4 +7,11 @@ namespace Infralution.Controls
     /// a Text Validation rule is violated.
     /// </summary>
     public delegate void ValidateTextErrorHandler(object sender, ValidateTextErrorEventArgs e);
+
+    /// <summary>
+    /// Arguments for ValidateTextError events
+    /// </summary>
+    public class ValidateTextErrorEventArgs : EventArgs
+    {
+    }
 }
