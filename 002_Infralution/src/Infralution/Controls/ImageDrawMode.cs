@@ -16,6 +16,10 @@ namespace Infralution.Controls
         /// <summary>
         /// The base image is stretched symmetrically to fill the area
         /// </summary>
-        StretchSymmetric = 2
+        StretchSymmetric = 2,
+        /// <summary>
+        /// The image is drawn once, centered in the area
+        /// </summary>
+        Centered = 3
     }
 }
