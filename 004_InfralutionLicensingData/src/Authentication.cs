@@ -68,11 +68,12 @@ namespace Infralution.Licensing.Data
         /// </summary>
         public Authentication(Database database, DbDataReader reader) : this(database)
         {
-            // As for license keys, the ID is read by position unless the row comes from a join
-            // where the first column is another table's.
+            // The ID is the column before LicenseKey_ID, also in a join with the license key
+            // table whose first column "ID" is the key's (SQL Server names); Jet names joined
+            // columns by table.
             if (reader.GetName(0) == "ID")
             {
-                ID = (int)reader[0];
+                ID = (int)reader[reader.GetOrdinal("LicenseKey_ID") - 1];
             }
             else 
             {

@@ -162,6 +162,7 @@ namespace Infralution.Licensing.Data
             FirstAuthenticationDate = Database.ReadNullableDateTime(reader, "FirstAuthenticationDate");
             ExpiryDate = Database.ReadNullableDateTime(reader, "ExpiryDate");
             ExpiryDays = Database.ReadNullableInt32(reader, "ExpiryDays");
+            ChangedDate = Database.ReadNullableDateTime(reader, "ChangedDate");
             Comments = reader["Comments"] as string;
         }
         

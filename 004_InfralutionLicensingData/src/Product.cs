@@ -329,6 +329,7 @@ namespace Infralution.Licensing.Data
             IpnDownloadPassword             = reader["IpnDownloadPassword"] as string;
             IpnPrerequisiteItemNumber       = reader["IpnPrerequisiteItemNumber"] as string;
             ImportAsParentProduct           = (bool)reader["ImportAsParentProduct"];
+            ImportAsUpgrade                 = (bool)reader["ImportAsUpgrade"];
             KeyMaxAuthentications           = Database.ReadNullableInt32(reader, "KeyMaxAuthentications");
             KeyMaxDeauthentications         = Database.ReadNullableInt32(reader, "KeyMaxDeauthentications");
             KeyNumFloatingLicenses          = Database.ReadNullableInt32(reader, "KeyNumFloatingLicenses");
@@ -528,7 +529,7 @@ namespace Infralution.Licensing.Data
                 throw new ArgumentOutOfRangeException("increment", "Increment must be one or greater"); 
 
             long nextSerialNo = 0;
-            long maxSerialNo = LicenseParameters.MaxSerialNo;
+            long maxSerialNo = LicenseParameters?.MaxSerialNo ?? int.MaxValue;
 
             using (DbCommand command = _database.Connection.CreateCommand())
             {
@@ -655,7 +656,7 @@ namespace Infralution.Licensing.Data
                 // This repeats the wrap rule from GetNextSerialNo so the keys follow the reserved
                 // block in order. With MaxSerialNo 100, a start of 99 and a count of 3, the keys
                 // are 99, 100, 1.
-                if (serialNo >= LicenseParameters.MaxSerialNo)
+                if (serialNo >= (LicenseParameters?.MaxSerialNo ?? int.MaxValue))
                 {
                     serialNo = 1;
                 }
