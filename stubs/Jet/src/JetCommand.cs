@@ -82,7 +82,7 @@ namespace Jet
             {
                 values.Add(parameter.Value);
             }
-            return _connection.Prepare(CommandText, values);
+            return Run(() => _connection.Prepare(CommandText, values));
         }
 
         /// <summary>Run a statement that returns no rows</summary>

@@ -373,6 +373,7 @@ namespace Jet
             common.RemoveAll(column => !oldColumns.Exists(old => string.Equals(old, column, StringComparison.OrdinalIgnoreCase)));
             string columns = "[" + string.Join("], [", common.ToArray()) + "]";
             ExecuteSqlite("PRAGMA foreign_keys = OFF");
+            ExecuteSqlite("SAVEPOINT jet_rebuild");
             try
             {
                 ExecuteSqlite(JetSql.JoinCreateTable("CREATE TABLE [jet_rebuild]", items));
@@ -390,6 +391,13 @@ namespace Jet
                         // an index or trigger on a column that is gone goes with it
                     }
                 }
+                ExecuteSqlite("RELEASE jet_rebuild");
+            }
+            catch
+            {
+                ExecuteSqlite("ROLLBACK TO jet_rebuild");
+                ExecuteSqlite("RELEASE jet_rebuild");
+                throw;
             }
             finally
             {
