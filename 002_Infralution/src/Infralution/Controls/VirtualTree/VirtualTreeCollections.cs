@@ -1,0 +1,155 @@
+using System.Collections.ObjectModel;
+
+namespace Infralution.Controls.VirtualTree
+{
+    /// <summary>
+    /// The columns of a VirtualTree
+    /// </summary>
+    public class ColumnList : Collection<Column>
+    {
+        private VirtualTree _tree;
+
+        internal ColumnList(VirtualTree tree)
+        {
+            _tree = tree;
+        }
+
+        /// <summary>
+        /// Add the given columns in order
+        /// </summary>
+        public void AddRange(Column[] columns)
+        {
+            foreach (Column column in columns)
+            {
+                Add(column);
+            }
+        }
+
+        protected override void InsertItem(int index, Column item)
+        {
+            base.InsertItem(index, item);
+            _tree.UpdateColumns();
+        }
+
+        protected override void SetItem(int index, Column item)
+        {
+            base.SetItem(index, item);
+            _tree.UpdateColumns();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            this[index].Tree = null;
+            base.RemoveItem(index);
+            _tree.UpdateColumns();
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (Column column in this)
+            {
+                column.Tree = null;
+            }
+            base.ClearItems();
+            _tree.UpdateColumns();
+        }
+    }
+
+    /// <summary>
+    /// The row bindings of a VirtualTree
+    /// </summary>
+    public class RowBindingList : Collection<RowBinding>
+    {
+        /// <summary>
+        /// Add the given bindings in order
+        /// </summary>
+        public void AddRange(RowBinding[] bindings)
+        {
+            foreach (RowBinding binding in bindings)
+            {
+                Add(binding);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The cell bindings of a row binding
+    /// </summary>
+    public class CellBindingList : Collection<CellBinding>
+    {
+        /// <summary>
+        /// Add the given bindings in order
+        /// </summary>
+        public void AddRange(CellBinding[] bindings)
+        {
+            foreach (CellBinding binding in bindings)
+            {
+                Add(binding);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The cell editors of a VirtualTree
+    /// </summary>
+    public class CellEditorList : Collection<CellEditor>
+    {
+        /// <summary>
+        /// Add the given editors in order
+        /// </summary>
+        public void AddRange(CellEditor[] editors)
+        {
+            foreach (CellEditor editor in editors)
+            {
+                Add(editor);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The selected rows of a VirtualTree: changing this list changes the selection shown
+    /// </summary>
+    public class RowList : Collection<Row>
+    {
+        private VirtualTree _tree;
+
+        /// <summary>
+        /// True while the tree itself fills the list
+        /// </summary>
+        internal bool Updating;
+
+        internal RowList(VirtualTree tree)
+        {
+            _tree = tree;
+        }
+
+        protected override void InsertItem(int index, Row item)
+        {
+            base.InsertItem(index, item);
+            Changed();
+        }
+
+        protected override void SetItem(int index, Row item)
+        {
+            base.SetItem(index, item);
+            Changed();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            Changed();
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            Changed();
+        }
+
+        private void Changed()
+        {
+            if (!Updating) _tree.ShowSelection();
+        }
+    }
+}
