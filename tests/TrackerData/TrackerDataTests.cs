@@ -1,0 +1,222 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using Infralution.LicenseTracker;
+using Infralution.VirtualData;
+using Xunit;
+
+namespace Infralution.Tests.TrackerData
+{
+    /// <summary>
+    /// The tracker's data layer as the views and dialogs use it, on a new database made from
+    /// License.schema (which the build puts beside the tests)
+    /// </summary>
+    public class TrackerDataTests : IDisposable
+    {
+        private string _path = Path.Combine(Path.GetTempPath(), "TrackerData" + Guid.NewGuid().ToString("N") + ".mdb");
+
+        public TrackerDataTests()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.schema"), _path);
+            LicenseDatabase.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _path, "#{0:MM/dd/yyyy HH:mm:ss}#", "%", 255);
+        }
+
+        public void Dispose()
+        {
+            LicenseDatabase.Close();
+            File.Delete(_path);
+        }
+
+        private static Customer NewCustomer(string lastName)
+        {
+            Customer customer = new CustomerRecordset().AddNew();
+            customer.LastName = lastName;
+            customer.Update(true);
+            return customer;
+        }
+
+        private static int NewRow(string table, string name)
+        {
+            LicenseDatabase.VirtualConnection.Execute("INSERT INTO " + table + " (Name) VALUES (?)", name);
+            return Convert.ToInt32(LicenseDatabase.VirtualConnection.ExecuteScalar("SELECT @@IDENTITY"));
+        }
+
+        private static Sale NewSale(Customer customer, int productID, int distributorID, decimal price, bool evaluation)
+        {
+            Sale sale = new SaleRecordset(false).AddNew();
+            sale.Evaluation = evaluation;
+            sale.Date = new DateTime(2024, 3, 5);
+            sale.Customer_ID = customer.ID;
+            sale.Product_ID = productID;
+            sale.Distributor_ID = distributorID;
+            sale.Quantity = 1;
+            sale.Price = price;
+            sale.Update(true);
+            return sale;
+        }
+
+        private static LicenseKey NewKey(Sale sale, string text)
+        {
+            LicenseKey key = new LicenseKeyRecordset(false).AddNew();
+            key.Product_ID = sale.Product_ID;
+            key.Distributor_ID = sale.Distributor_ID;
+            key.Key = text;
+            key.SerialNo = 1;
+            key.Update(false);
+            LicenseKeySale link = new LicenseKeySaleRecordset().AddNew();
+            link.LicenseKey_ID = key.ID;
+            link.Sale_ID = sale.ID;
+            link.Update(false);
+            return key;
+        }
+
+        [Fact]
+        public void OpenRejectsADatabaseThatIsNotATrackerDatabaseOfThisVersion()
+        {
+            Assert.True(LicenseDatabase.IsOpen);
+            LicenseDatabase.VirtualConnection.Execute("UPDATE [System] SET [Schema] = ?", "5.4.0");
+            LicenseDatabase.Close();
+            Assert.Throws<InvalidDataException>(() =>
+                LicenseDatabase.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _path, "{0}", "%", 255));
+            Assert.False(LicenseDatabase.IsOpen);
+        }
+
+        [Fact]
+        public void CustomerIsInsertedEditedAndDeletedAsTheDialogsDoIt()
+        {
+            // the customer dialog: AddNew, Edit, bound values, Update(true)
+            Customer customer = new CustomerRecordset().AddNew();
+            customer.Edit();
+            customer.LastName = "Smith";
+            customer.Email = "smith@example.com";
+            customer.Update(true);
+            Assert.False(customer.IsNew);
+            Assert.Equal("smith@example.com", Customer.GetCustomer(customer.ID).Email);
+
+            // a cancelled edit leaves the row as it was
+            customer.Edit();
+            customer.City = "Perth";
+            customer.CancelUpdate();
+            Assert.Null(Customer.GetCustomer(customer.ID).City);
+
+            // a tree cell edit writes through at once
+            customer.City = "Sydney";
+            Assert.Equal("Sydney", Customer.GetCustomer(customer.ID).City);
+
+            // a record from another recordset is the same customer
+            CustomerRecordset customers = new CustomerRecordset();
+            Assert.Equal(customer, customers[customers.FindUsingPrimaryKey(customer)]);
+
+            int id = customer.ID;
+            customer.Delete(false);
+            Assert.Null(Customer.GetCustomer(id));
+            Assert.Throws<InvalidRecord>(() => customers[0]["ID"]);
+        }
+
+        [Fact]
+        public void SaleWithKeysIsWrittenInOneTransactionAndRolledBackAsAWhole()
+        {
+            Customer customer = NewCustomer("Jones");
+            int productID = NewRow("Product", "Widget");
+            int distributorID = NewRow("Distributor", "Self");
+
+            LicenseDatabase.BeginTransaction();
+            Sale sale = NewSale(customer, productID, distributorID, 10m, false);
+            LicenseKey key = NewKey(sale, "KEY-1");
+            LicenseDatabase.CommitTransaction();
+
+            LicenseKeyRecordset keys = new LicenseKeyRecordset(sale);
+            Assert.Single(keys);
+            LicenseKey soldKey = (LicenseKey)keys[0];
+            Assert.Equal(customer.ID, soldKey.Customer_ID);
+            Assert.Equal("Jones", soldKey.CustomerName);
+            Assert.Equal("Widget", soldKey.ProductName);
+            Assert.Equal("Widget", new SaleRecordset(customer)[0] is Sale s ? s.ProductName : null);
+
+            // the sale dialog cancelled: a new customer, a sale and its keys all go
+            LicenseDatabase.BeginTransaction();
+            Customer newCustomer = NewCustomer("Brown");
+            Sale cancelled = NewSale(newCustomer, productID, distributorID, 20m, false);
+            NewKey(cancelled, "KEY-2");
+            int newCustomerID = newCustomer.ID;
+            LicenseDatabase.RollbackTransaction();
+
+            Assert.Null(Customer.GetCustomer(newCustomerID));
+            Assert.Single(new SaleRecordset(true));
+            Assert.Single(new LicenseKeyRecordset(true));
+        }
+
+        [Fact]
+        public void FiltersAndSortOfTheViewsApplyToTheRecordsetsAndTheReports()
+        {
+            int productID = NewRow("Product", "Widget");
+            int distributorID = NewRow("Distributor", "Self");
+            NewSale(NewCustomer("Smith"), productID, distributorID, 10m, false);
+            NewSale(NewCustomer("smithers"), productID, distributorID, 15m, false);
+            NewSale(NewCustomer("Adams"), productID, distributorID, 0m, true);
+
+            CustomerRecordset customers = new CustomerRecordset();
+            Assert.Equal("Adams", ((Customer)customers[0]).LastName);
+            customers.WhereClause = "LastName LIKE 'smith" + LicenseDatabase.WildCard + "'";
+            Assert.Equal(2, customers.Count);
+            customers.SortField = "LastName DESC";
+            Assert.Equal("smithers", ((Customer)customers[0]).LastName);
+
+            // the sales filter and the sales totals of the main form
+            SaleRecordset sales = new SaleRecordset(true);
+            sales.WhereClause = string.Format("Evaluation = 0 AND Product_ID = {0} AND LastName LIKE 'Smith'", productID);
+            Assert.Single(sales);
+            VirtualRecordset totals = new VirtualRecordset(LicenseDatabase.ReportConnection, "Sale", null,
+                "SELECT Sum(Sale.Price) AS SumOfPrice, Sum(Sale.Quantity) as SumOfQuantity " +
+                "FROM ((Sale LEFT JOIN Customer ON Sale.Customer_ID=Customer.ID) LEFT JOIN Distributor ON Sale.Distributor_ID=Distributor.ID) LEFT JOIN Product ON Sale.Product_ID=Product.ID");
+            totals.WhereClause = "Evaluation = 0";
+            totals.Refresh(false);
+            Assert.Equal(25m, Convert.ToDecimal(totals[0]["SumOfPrice"]));
+        }
+
+        [Fact]
+        public void RefreshRecordsetsRaisesListChangedUnlessNotificationIsSuspended()
+        {
+            CustomerRecordset customers = new CustomerRecordset();
+            int resets = 0;
+            customers.ListChanged += delegate(object sender, ListChangedEventArgs e)
+            {
+                if (e.ListChangedType == ListChangedType.Reset) resets++;
+            };
+            NewCustomer("Smith");
+            LicenseDatabase.VirtualConnection.RefreshRecordsets(false);
+            Assert.Equal(1, resets);
+            Assert.Equal(1, customers.Count);
+
+            // suspended once per selected record, as the main form deletes
+            customers.SuspendChangeNotification();
+            customers.SuspendChangeNotification();
+            customers.ResumeChangeNotification(false);
+            LicenseDatabase.VirtualConnection.RefreshRecordsets(false);
+            Assert.Equal(1, resets);
+            customers.ResumeChangeNotification(false);
+            LicenseDatabase.VirtualConnection.RefreshRecordsets(false);
+            Assert.Equal(2, resets);
+        }
+
+        [Fact]
+        public void RecordReadAfterAStaticDeleteIsInvalidAndCanStillBeDeleted()
+        {
+            Customer customer = NewCustomer("Smith");
+            int productID = NewRow("Product", "Widget");
+            int distributorID = NewRow("Distributor", "Self");
+            LicenseKey key = NewKey(NewSale(customer, productID, distributorID, 10m, false), "KEY-1");
+            LicenseDatabase.VirtualConnection.Execute(
+                "INSERT INTO Authentication (LicenseKey_ID, Computer, IPAddress, FirstDate, LastDate) VALUES (?, ?, ?, ?, ?)",
+                key.ID, "PC1", "127.0.0.1", DateTime.Now, DateTime.Now);
+            Authentication authentication = (Authentication)new AuthenticationRecordset(key)[0];
+            Assert.Equal("PC1", authentication.Computer);
+
+            // the main form removes the authentications, then deletes the selected records
+            Authentication.Delete(key, authentication.Computer);
+            Assert.Throws<InvalidRecord>(() => authentication[authentication.VirtualRecordset.PrimaryKey]);
+            authentication.Delete(false);
+            Assert.Empty(new AuthenticationRecordset(key));
+        }
+    }
+}
