@@ -870,11 +870,11 @@ namespace Infralution.LicenseTracker
             authenticationClause = AddTextFilterClause(authenticationClause, "IPAddress", _ipAddress);
             if (_fromAuthenticationDate != DateTime.MinValue)
             {
-                authenticationClause = AddDateFilterClause(authenticationClause, "AuthenticationDate", _fromAuthenticationDate, ">=");
+                authenticationClause = AddDateFilterClause(authenticationClause, "FirstDate", _fromAuthenticationDate, ">=");
             }
             if (_toAuthenticationDate != DateTime.MinValue)
             {
-                authenticationClause = AddDateFilterClause(authenticationClause, "AuthenticationDate", _toAuthenticationDate.AddDays(1), "<");
+                authenticationClause = AddDateFilterClause(authenticationClause, "FirstDate", _toAuthenticationDate.AddDays(1), "<");
             }
 
             if (authenticationClause != null)

@@ -341,7 +341,7 @@ namespace Infralution.LicenseTracker
             objectCellBinding8.Column = this.colIpnPrerequisite;
             objectCellBinding8.Field = "IpnPrerequisiteItemNumber";
             objectCellBinding9.Column = this.colIpnProductInfo;
-            objectCellBinding9.Field = "IpnProductInfo";
+            objectCellBinding9.Field = "DefaultProductInfo";
             objectCellBinding10.Column = this.colIpnUpgrade;
             objectCellBinding10.Field = "IpnIsUpgrade";
             objectCellBinding11.Column = this.colIpnPackageQuantity;
