@@ -37,6 +37,15 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
+        /// Let the tree note the focused row before the click moves it
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            _tree.OnGridMouseDown();
+            base.OnMouseDown(e);
+        }
+
+        /// <summary>
         /// Let the tree handle the keys that expand, collapse and edit rows
         /// </summary>
         protected override bool ProcessDialogKey(Keys keyData)

@@ -424,9 +424,11 @@ namespace Infralution.Controls.VirtualTree
                 _selectedRows.Updating = false;
                 RefreshGrid();
                 int index = _visibleRows.IndexOf(row);
-                if (index >= 0 && _grid.RowCount > 0 && !_grid.Rows[index].Displayed)
+                if (index >= 0 && _grid.IsHandleCreated && !_grid.Rows[index].Displayed)
                 {
+                    _updating++;
                     _grid.FirstDisplayedScrollingRowIndex = index;
+                    _updating--;
                 }
                 OnSelectionChanged();
             }
@@ -1203,7 +1205,6 @@ namespace Infralution.Controls.VirtualTree
         {
             Row row;
             Column column;
-            _mouseDownFocus = _focusRow;
             if (!GetCell(e.RowIndex, e.ColumnIndex, out row, out column)) return;
             EndEdit(true);
             if (e.Button == MouseButtons.Left && column == MainColumn && row.HasChildren)
@@ -1215,6 +1216,14 @@ namespace Infralution.Controls.VirtualTree
                     _mouseDownFocus = null;
                 }
             }
+        }
+
+        /// <summary>
+        /// Note the focused row before a click moves it: a click on the focused row edits the cell
+        /// </summary>
+        internal void OnGridMouseDown()
+        {
+            _mouseDownFocus = _focusRow;
         }
 
         private void OnCellClick(object sender, DataGridViewCellEventArgs e)
