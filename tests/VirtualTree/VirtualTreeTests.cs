@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using Infralution.Controls.VirtualTree;
 using Xunit;
+using Tree = Infralution.Controls.VirtualTree.VirtualTree;
 
 namespace Infralution.Tests.VirtualTree
 {
@@ -65,7 +66,7 @@ namespace Infralution.Tests.VirtualTree
 
     public class VirtualTreeTests
     {
-        private Controls.VirtualTree.VirtualTree _tree = new Controls.VirtualTree.VirtualTree();
+        private Tree _tree = new Tree();
         private Column _colMain = new Column() { Name = "colMain", DataField = "__MAIN__" };
         private Column _colSize = new Column() { Name = "colSize", DataField = "Size" };
         private ObjectRowBinding _listBinding = new ObjectRowBinding() { ChildProperty = "this", TypeName = typeof(ItemList).FullName };
@@ -150,7 +151,7 @@ namespace Infralution.Tests.VirtualTree
             _tree.SelectionChanged += (sender, e) => changes++;
             _tree.SelectedItem = new Item("a21", 0, "a2");
             Assert.Equal("a21", ((Item)_tree.SelectedItem).Name);
-            Assert.Equal(1, _tree.SelectedRows.Count);
+            Assert.Single(_tree.SelectedRows);
             Assert.Equal(1, changes);
             Assert.Equal("a,a1,a2,a21,b,c", Shown());
             Assert.Null(_tree.FindRow(new Item("none", 0)));

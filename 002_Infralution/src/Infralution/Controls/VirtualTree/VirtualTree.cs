@@ -1398,6 +1398,9 @@ namespace Infralution.Controls.VirtualTree
                 case ImageDrawMode.Stretch:
                     graphics.DrawImage(image, area);
                     break;
+                case ImageDrawMode.Centered:
+                    graphics.DrawImage(image, area.X + (area.Width - image.Width) / 2, area.Y + (area.Height - image.Height) / 2, image.Width, image.Height);
+                    break;
                 case ImageDrawMode.StretchSymmetric:
                     float scale = Math.Max((float)area.Width / image.Width, (float)area.Height / image.Height);
                     graphics.DrawImage(image, area.X, area.Y, image.Width * scale, image.Height * scale);
