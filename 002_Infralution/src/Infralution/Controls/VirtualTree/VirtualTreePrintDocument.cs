@@ -41,9 +41,10 @@ namespace Infralution.Controls.VirtualTree
                     columns.Add(column.GridColumn.DisplayIndex, column);
                 }
             }
-            Margins margins = DefaultPageSettings.Margins;
-            Rectangle bounds = DefaultPageSettings.Bounds;
-            int pageWidth = bounds.Width - margins.Left - margins.Right;
+            PageSettings settings = DefaultPageSettings;
+            Margins margins = settings.Margins;
+            int paperWidth = settings.Landscape ? settings.PaperSize.Height : settings.PaperSize.Width;
+            int pageWidth = paperWidth - margins.Left - margins.Right;
             _columnPages = new List<List<Column>>();
             List<Column> page = new List<Column>();
             int width = 0;
