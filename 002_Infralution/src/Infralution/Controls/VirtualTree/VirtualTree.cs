@@ -57,6 +57,7 @@ namespace Infralution.Controls.VirtualTree
         private CellEditor _editor;
         private object _editOldValue;
         private Row _mouseDownFocus;
+        private bool _glyphClicked;
 
         #endregion
 
@@ -1086,8 +1087,39 @@ namespace Infralution.Controls.VirtualTree
             {
                 _updating--;
             }
+            ShowContextColumns();
             AutoSizeColumns();
             _grid.Invalidate();
+        }
+
+        /// <summary>
+        /// Show the context sensitive columns that the binding of the focused row (else of the
+        /// first row) has a cell binding for, and hide the others
+        /// </summary>
+        private void ShowContextColumns()
+        {
+            Row row = _focusRow ?? ((_visibleRows.Count > 0) ? _visibleRows[0] : null);
+            RowBinding binding = (row == null) ? null : GetBindingForRow(row);
+            _updating++;
+            try
+            {
+                foreach (Column column in _columns)
+                {
+                    DataGridViewColumn gridColumn = column.GridColumn;
+                    if (gridColumn == null || !column.ContextSensitive) continue;
+                    bool visible = column.Visible && (binding == null || binding.FindCellBinding(column) != null);
+                    if (!visible && _grid.CurrentCell != null && _grid.CurrentCell.ColumnIndex == gridColumn.Index)
+                    {
+                        int first = FirstVisibleColumn();
+                        if (first >= 0 && first != gridColumn.Index) _grid.CurrentCell = _grid.Rows[_grid.CurrentCell.RowIndex].Cells[first];
+                    }
+                    if (gridColumn.Visible != visible) gridColumn.Visible = visible;
+                }
+            }
+            finally
+            {
+                _updating--;
+            }
         }
 
         /// <summary>
@@ -1104,6 +1136,10 @@ namespace Infralution.Controls.VirtualTree
                     int column = (_grid.CurrentCell != null && _grid.Columns[_grid.CurrentCell.ColumnIndex].Visible) 
                         ? _grid.CurrentCell.ColumnIndex : FirstVisibleColumn();
                     if (column >= 0) _grid.CurrentCell = _grid.Rows[focus].Cells[column];
+                }
+                else
+                {
+                    _grid.CurrentCell = null;
                 }
                 _grid.ClearSelection();
                 foreach (Row row in _selectedRows)
@@ -1171,6 +1207,7 @@ namespace Infralution.Controls.VirtualTree
             EndEdit(true);
             DataGridViewCell cell = _grid.CurrentCell;
             _focusRow = (cell != null && cell.RowIndex < _visibleRows.Count) ? _visibleRows[cell.RowIndex] : null;
+            ShowContextColumns();
         }
 
         /// <summary>
@@ -1205,6 +1242,7 @@ namespace Infralution.Controls.VirtualTree
         {
             Row row;
             Column column;
+            _glyphClicked = false;
             if (!GetCell(e.RowIndex, e.ColumnIndex, out row, out column)) return;
             EndEdit(true);
             if (e.Button == MouseButtons.Left && column == MainColumn && row.HasChildren)
@@ -1214,6 +1252,7 @@ namespace Infralution.Controls.VirtualTree
                 {
                     row.Expanded = !row.Expanded;
                     _mouseDownFocus = null;
+                    _glyphClicked = true;
                 }
             }
         }
@@ -1249,7 +1288,7 @@ namespace Infralution.Controls.VirtualTree
 
         private void OnCellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex < 0 || e.RowIndex >= _visibleRows.Count) return;
+            if (e.RowIndex < 0 || e.RowIndex >= _visibleRows.Count || _glyphClicked) return;
             Row row = _visibleRows[e.RowIndex];
             if (_expandOnDoubleClick && row.HasChildren) row.Expanded = !row.Expanded;
             if (CellDoubleClick != null) CellDoubleClick(this, EventArgs.Empty);
@@ -1260,8 +1299,14 @@ namespace Infralution.Controls.VirtualTree
         /// </summary>
         internal bool ProcessGridKey(Keys keyData)
         {
+            if (_editor != null)
+            {
+                if (keyData != Keys.Enter && keyData != Keys.Escape) return false;
+                EndEdit(keyData == Keys.Enter);
+                return true;
+            }
             Row row = _focusRow;
-            if (row == null || _editor != null) return false;
+            if (row == null) return false;
             switch (keyData)
             {
                 case Keys.Right:
