@@ -847,17 +847,29 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
-        /// A list shown has changed: read the rows again
+        /// A list shown has changed: read the rows again. Once the tree is shown, this waits for
+        /// the message loop, so that lists refreshed together give one reload.
         /// </summary>
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (_loading > 0) return;
-            if (_committing > 0)
+            if (_committing == 0 && !IsHandleCreated)
+            {
+                Reload(true);
+            }
+            else if (!_reloadPending)
             {
                 _reloadPending = true;
-                return;
+                if (IsHandleCreated) BeginInvoke(new MethodInvoker(ReloadPending));
             }
-            Reload(true);
+        }
+
+        /// <summary>
+        /// Read the rows again if a list changed since the last reload
+        /// </summary>
+        private void ReloadPending()
+        {
+            if (_reloadPending) Reload(true);
         }
 
         /// <summary>
@@ -1498,7 +1510,14 @@ namespace Infralution.Controls.VirtualTree
                 graphics.DrawLine(pen, bounds.Right - 1, bounds.Top, bounds.Right - 1, bounds.Bottom - 1);
             }
             Color foreColor = selected ? _grid.DefaultCellStyle.SelectionForeColor : _grid.DefaultCellStyle.ForeColor;
-            DrawCellContent(graphics, bounds, row, column, _grid.Font, foreColor.IsEmpty ? ForeColor : foreColor);
+            try
+            {
+                DrawCellContent(graphics, bounds, row, column, _grid.Font, foreColor.IsEmpty ? ForeColor : foreColor);
+            }
+            catch (Exception)
+            {
+                // an item that can no longer be read (a deleted record) leaves its cell blank
+            }
             e.Handled = true;
         }
 
