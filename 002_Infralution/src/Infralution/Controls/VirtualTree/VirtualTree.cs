@@ -140,6 +140,15 @@ namespace Infralution.Controls.VirtualTree
             RefreshGrid();
         }
 
+        /// <summary>
+        /// The context menu shows over the rows too
+        /// </summary>
+        protected override void OnContextMenuStripChanged(EventArgs e)
+        {
+            _grid.ContextMenuStrip = ContextMenuStrip;
+            base.OnContextMenuStripChanged(e);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing) UnbindLists();
@@ -410,28 +419,7 @@ namespace Infralution.Controls.VirtualTree
             }
             set
             {
-                Row row = FindRow(value);
-                if (row != null)
-                {
-                    for (Row parent = row.ParentRow; parent != null; parent = parent.ParentRow)
-                    {
-                        parent.SetExpanded(true);
-                    }
-                }
-                _focusRow = row;
-                _selectedRows.Updating = true;
-                _selectedRows.Clear();
-                if (row != null) _selectedRows.Add(row);
-                _selectedRows.Updating = false;
-                RefreshGrid();
-                int index = _visibleRows.IndexOf(row);
-                if (index >= 0 && _grid.IsHandleCreated && !_grid.Rows[index].Displayed)
-                {
-                    _updating++;
-                    _grid.FirstDisplayedScrollingRowIndex = index;
-                    _updating--;
-                }
-                OnSelectionChanged();
+                SelectRow(FindRow(value));
             }
         }
 
@@ -642,6 +630,34 @@ namespace Infralution.Controls.VirtualTree
                 if (name != null && column.Name == name) return column;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Select and focus the row alone (none when null), expanding its parents and scrolling to it
+        /// </summary>
+        private void SelectRow(Row row)
+        {
+            if (row != null)
+            {
+                for (Row parent = row.ParentRow; parent != null; parent = parent.ParentRow)
+                {
+                    parent.SetExpanded(true);
+                }
+            }
+            _focusRow = row;
+            _selectedRows.Updating = true;
+            _selectedRows.Clear();
+            if (row != null) _selectedRows.Add(row);
+            _selectedRows.Updating = false;
+            RefreshGrid();
+            int index = _visibleRows.IndexOf(row);
+            if (index >= 0 && _grid.IsHandleCreated && !_grid.Rows[index].Displayed)
+            {
+                _updating++;
+                _grid.FirstDisplayedScrollingRowIndex = index;
+                _updating--;
+            }
+            OnSelectionChanged();
         }
 
         /// <summary>
@@ -1257,6 +1273,11 @@ namespace Infralution.Controls.VirtualTree
             _glyphClicked = false;
             if (!GetCell(e.RowIndex, e.ColumnIndex, out row, out column)) return;
             EndEdit(true);
+            if (e.Button == MouseButtons.Right && !_selectedRows.Contains(row))
+            {
+                // the context menu acts on the row clicked
+                SelectRow(row);
+            }
             if (e.Button == MouseButtons.Left && column == MainColumn && row.HasChildren)
             {
                 int glyph = GlyphLeft(row);
