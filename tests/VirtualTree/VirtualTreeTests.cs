@@ -27,9 +27,15 @@ namespace Infralution.Tests.VirtualTree
         public string ParentName { get; set; }
         public string Label { get { return "#" + Name; } }
 
+        /// <summary>
+        /// A deleted record throws when its key is read
+        /// </summary>
+        public bool Deleted;
+
         public override bool Equals(object obj)
         {
             Item item = obj as Item;
+            if (Deleted || (item != null && item.Deleted)) throw new System.InvalidOperationException("deleted");
             return item != null && item.Name == Name;
         }
 
@@ -209,6 +215,17 @@ namespace Infralution.Tests.VirtualTree
             _all.Add(new Item("a3", 0, "a"));
             _items.Add(new Item("d", 0));
             Assert.Equal("a,a1,a2,a3,b,c,d", Shown());
+        }
+
+        [Fact]
+        public void ARefreshAfterTheSelectedItemIsDeletedDropsItsRow()
+        {
+            _tree.DataSource = _items;
+            _tree.SelectedItem = new Item("b", 0);
+            _items[0].Deleted = true;
+            _items.RemoveAt(0);
+            Assert.Null(_tree.SelectedItem);
+            Assert.Equal("a,c", Shown());
         }
 
         [Fact]

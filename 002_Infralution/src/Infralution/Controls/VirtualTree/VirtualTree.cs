@@ -117,7 +117,7 @@ namespace Infralution.Controls.VirtualTree
             _grid.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
             _grid.SelectionChanged += OnGridSelectionChanged;
             _grid.CurrentCellChanged += OnGridCurrentCellChanged;
-            _grid.Scroll += delegate { EndEdit(true); };
+            _grid.Scroll += OnGridScroll;
             Controls.Add(_grid);
         }
 
@@ -483,11 +483,11 @@ namespace Infralution.Controls.VirtualTree
             if (row != null) return row;
             object parent = GetParentItem(item);
             if (parent == null) return null;
-            Row parentRow = parent.Equals(_rootRow.Item) ? _rootRow : FindRow(parent);
+            Row parentRow = SameItem(parent, _rootRow.Item) ? _rootRow : FindRow(parent);
             if (parentRow == null) return null;
             foreach (Row child in parentRow.Children)
             {
-                if (item.Equals(child.Item)) return child;
+                if (SameItem(item, child.Item)) return child;
             }
             return null;
         }
@@ -661,6 +661,33 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
+        /// Whether two items are equal; an item that can no longer be read (a deleted record) equals none
+        /// </summary>
+        private static bool SameItem(object x, object y)
+        {
+            try
+            {
+                return x != null && x.Equals(y);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Whether the list holds an item equal to the given one
+        /// </summary>
+        private static bool Contains(List<object> items, object item)
+        {
+            foreach (object x in items)
+            {
+                if (SameItem(x, item)) return true;
+            }
+            return false;
+        }
+
+        /// <summary>
         /// Return the first row binding that matches the item
         /// </summary>
         private RowBinding DefaultBinding(object item, IList list)
@@ -730,7 +757,7 @@ namespace Infralution.Controls.VirtualTree
         /// </summary>
         private Row FindLoadedRow(Row row, object item)
         {
-            if (item.Equals(row.Item)) return row;
+            if (SameItem(item, row.Item)) return row;
             if (row.ChildrenLoaded)
             {
                 foreach (Row child in row.Children)
@@ -918,8 +945,8 @@ namespace Infralution.Controls.VirtualTree
             _selectedRows.Clear();
             foreach (Row row in BuildVisibleRows())
             {
-                if (selected.Contains(row.Item)) _selectedRows.Add(row);
-                if (focus != null && focus.Equals(row.Item)) _focusRow = row;
+                if (Contains(selected, row.Item)) _selectedRows.Add(row);
+                if (SameItem(focus, row.Item)) _focusRow = row;
             }
             _selectedRows.Updating = false;
             RefreshGrid();
@@ -944,7 +971,7 @@ namespace Infralution.Controls.VirtualTree
         /// </summary>
         private static void Expand(Row row, List<object> items)
         {
-            if (!items.Contains(row.Item)) return;
+            if (!Contains(items, row.Item)) return;
             row.SetExpanded(true);
             foreach (Row child in row.Children)
             {
@@ -974,17 +1001,8 @@ namespace Infralution.Controls.VirtualTree
         internal void OnExpandedChanged(Row row)
         {
             EndEdit(true);
-            if (!row.Expanded)
-            {
-                // the rows that are hidden now leave the selection
-                _selectedRows.Updating = true;
-                for (int i = _selectedRows.Count - 1; i >= 0; i--)
-                {
-                    if (IsDescendant(_selectedRows[i], row)) _selectedRows.RemoveAt(i);
-                }
-                _selectedRows.Updating = false;
-                if (_focusRow != null && IsDescendant(_focusRow, row)) _focusRow = row;
-            }
+            // SelectedRows keeps the rows hidden now: the caller may be going through it
+            if (!row.Expanded && _focusRow != null && IsDescendant(_focusRow, row)) _focusRow = row;
             RefreshGrid();
         }
 
@@ -1151,6 +1169,16 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
+        /// SelectedRows was changed from outside: the focus stays only on a selected row
+        /// </summary>
+        internal void OnSelectedRowsChanged()
+        {
+            if (!_selectedRows.Contains(_focusRow)) _focusRow = null;
+            ShowSelection();
+            OnSelectionChanged();
+        }
+
+        /// <summary>
         /// Show SelectedRows and the focused row in the grid
         /// </summary>
         internal void ShowSelection()
@@ -1214,6 +1242,12 @@ namespace Infralution.Controls.VirtualTree
                 }
                 if (width > column.GridColumn.Width) column.GridColumn.Width = width;
             }
+        }
+
+        private void OnGridScroll(object sender, ScrollEventArgs e)
+        {
+            EndEdit(true);
+            if (e.ScrollOrientation == ScrollOrientation.VerticalScroll) AutoSizeColumns();
         }
 
         private void OnGridSelectionChanged(object sender, EventArgs e)

@@ -149,7 +149,7 @@ namespace Infralution.Controls.VirtualTree
 
         private void Changed()
         {
-            if (!Updating) _tree.ShowSelection();
+            if (!Updating) _tree.OnSelectedRowsChanged();
         }
     }
 }
