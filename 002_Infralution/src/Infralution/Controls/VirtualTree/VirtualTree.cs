@@ -591,9 +591,11 @@ namespace Infralution.Controls.VirtualTree
                     Column column = FindColumn(reader.GetAttribute("name"));
                     if (reader.Name == "Column" && column != null)
                     {
-                        column.Width = XmlConvert.ToInt32(reader.GetAttribute("width"));
-                        column.Visible = XmlConvert.ToBoolean(reader.GetAttribute("visible"));
+                        string width = reader.GetAttribute("width");
+                        string visible = reader.GetAttribute("visible");
                         string displayIndex = reader.GetAttribute("displayIndex");
+                        if (width != null) column.Width = XmlConvert.ToInt32(width);
+                        if (visible != null) column.Visible = XmlConvert.ToBoolean(visible);
                         if (displayIndex != null) order[XmlConvert.ToInt32(displayIndex)] = column;
                     }
                     reader.Skip();
