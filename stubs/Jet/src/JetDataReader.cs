@@ -101,7 +101,17 @@ namespace Jet
                     return JetFunctions.ToDateTime(_reader.GetString(ordinal));
                 }
             }
-            object value = _reader.GetValue(ordinal);
+            object value;
+            try
+            {
+                value = _reader.GetValue(ordinal);
+            }
+            catch (OverflowException)
+            {
+                // Jet stores true as -1, which a Byte column keeps as 255
+                long raw = _reader.GetInt64(ordinal);
+                value = (type == typeof(byte)) ? (object)unchecked((byte)raw) : raw;
+            }
             if (type == null)
             {
                 if (value is long && (long)value >= int.MinValue && (long)value <= int.MaxValue)
