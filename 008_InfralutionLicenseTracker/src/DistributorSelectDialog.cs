@@ -6,7 +6,7 @@ using Infralution.Common;
 using Infralution.VirtualData;
 using Infralution.Controls;
 using Infralution.Controls.VirtualTree;
-using Infralution.Licensing.LicenseExpress;
+using Infralution.Licensing;
 
 namespace Infralution.LicenseTracker
 {

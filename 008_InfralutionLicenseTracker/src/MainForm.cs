@@ -248,7 +248,7 @@ namespace Infralution.LicenseTracker
 			{
 				_saleFilterDialog = new SaleFilterDialog();
 				_saleFilterDialog.FormClosed += OnSaleFilterDialogClosed;
-				_saleFilterDialog.Show(this.ParentForm, _saleView.Sales);
+				_saleFilterDialog.Show(this, _saleView.Sales);
 			}
 			else
 			{
@@ -266,7 +266,7 @@ namespace Infralution.LicenseTracker
 			{
 				_customerFilterDialog = new CustomerFilterDialog();
 				_customerFilterDialog.FormClosed += OnCustomerFilterDialogClosed;
-				_customerFilterDialog.Show(this.ParentForm, _customerView.Customers);
+				_customerFilterDialog.Show(this, _customerView.Customers);
 			}
 			else
 			{
@@ -284,7 +284,7 @@ namespace Infralution.LicenseTracker
 			{
 				_licenseKeyFilterDialog = new LicenseKeyFilterDialog();
 				_licenseKeyFilterDialog.FormClosed += OnLicenseKeyFilterDialogClosed;
-				_licenseKeyFilterDialog.Show(this.ParentForm, _licenseKeyView.LicenseKeys);
+				_licenseKeyFilterDialog.Show(this, _licenseKeyView.LicenseKeys);
 			}
 			else
 			{
