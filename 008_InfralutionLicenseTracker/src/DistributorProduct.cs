@@ -9,5 +9,20 @@ namespace Infralution.LicenseTracker
     /// </summary>
     public class DistributorProduct : VirtualRecord
     {
+        /// <summary>
+        /// The name of the product
+        /// </summary>
+        public string ProductName
+        {
+            get { return this["ProductName"] as string; }
+        }
+
+        /// <summary>
+        /// The distributor's own reference (product code) for the product
+        /// </summary>
+        public string Reference
+        {
+            get { return this["Reference"] as string; }
+        }
     }
 }
