@@ -137,6 +137,7 @@ namespace Infralution.LicenseTracker
                 {
                     if (ImportError(Properties.Resources.KeyTooLongMsg, key))
                         break;
+                    continue;
                 }
 
                 try

@@ -1713,7 +1713,8 @@ namespace Infralution.LicenseTracker
 			else
 			{
 				DistributorSelectDialog select = new DistributorSelectDialog();
-				return select.ShowDialog();
+				Distributor distributor = select.ShowDialog();
+				return (select.DialogResult == DialogResult.OK) ? distributor : null;
 			}
 
 		}
@@ -2614,8 +2615,10 @@ namespace Infralution.LicenseTracker
 							finally
 							{
 								// Each MailItem is released straight away rather than waiting for
-								// garbage collection.
-								System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+								// garbage collection. Only a COM object can be released: Mono throws
+								// for any other object, such as the Outlook stand-in's mails.
+								if (System.Runtime.InteropServices.Marshal.IsComObject(item))
+									System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
 							}
 						}
 					}

@@ -140,8 +140,8 @@ namespace Infralution.LicenseTracker
             {
                 _sale.Customer_ID = (_customers[0] as Customer).ID;
             }
-            UpdateLicenseControls();
             BindData();
+            UpdateLicenseControls();
 
             this.ShowDialog();
         }

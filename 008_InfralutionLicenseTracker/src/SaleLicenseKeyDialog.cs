@@ -127,7 +127,7 @@ namespace Infralution.LicenseTracker
             // colLicenseKey
             // 
             resources.ApplyResources(this.colLicenseKey, "colLicenseKey");
-            this.colLicenseKey.DataField = "Date";
+            this.colLicenseKey.DataField = "Key";
             this.colLicenseKey.Movable = false;
             this.colLicenseKey.Name = "colLicenseKey";
             // 

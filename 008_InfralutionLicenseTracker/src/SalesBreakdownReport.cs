@@ -16,10 +16,10 @@ namespace Infralution.LicenseTracker
         #region Fields ...
         /// <summary>
         /// These options are static, so every report window shares them and the last choice is kept
-        /// when the report is opened again.
+        /// when the report is opened again. The breakdown type belongs to each window.
         /// </summary>
         private static bool _showRevenue = true;
-        private static BreakdownType _breakdownType = BreakdownType.Product;
+        private BreakdownType _breakdownType = BreakdownType.Product;
         private static bool _showUpgrades = false;
         private SaleRecordset _sales;
         private System.ComponentModel.IContainer components;
@@ -84,6 +84,7 @@ namespace Infralution.LicenseTracker
         {
             if (_sales != null)
                 _sales.ListChanged -= new ListChangedEventHandler(OnSalesChanged);
+            SaleFilterDialog.FilterChanged -= new EventHandler(OnSalesFilterChanged);
             base.OnClosed(e);
         }
 
@@ -213,7 +214,7 @@ namespace Infralution.LicenseTracker
             // add a text object saying total
             pane.GraphObjList.Clear();
             string totalFormat = _showRevenue ? Properties.Resources.BreakdownRevenueText : Properties.Resources.BreakdownSalesText;
-            TextObj totalText = new TextObj(String.Format(totalFormat, total), 0.05F, 0.98F, CoordType.AxisFraction);
+            TextObj totalText = new TextObj(String.Format(totalFormat, total), 0.05F, 0.98F, CoordType.ChartFraction);
             totalText.Location.AlignH = AlignH.Left;
             totalText.Location.AlignV = AlignV.Top;
             totalText.FontSpec.Border.IsVisible = false;
