@@ -128,6 +128,7 @@ namespace Microsoft.Office.Interop.Outlook
             box.Dock = DockStyle.Fill;
             box.Text = text.ToString().Replace("\r\n", "\n").Replace("\n", "\r\n");
             form.Controls.Add(box);
+            form.Shown += delegate { box.Select(0, 0); };
             if (Modal is bool && (bool)Modal)
             {
                 form.ShowDialog();
