@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Infralution.LicenseTracker;
+
+namespace Infralution.Tests.TrackerDialogs
+{
+    /// <summary>
+    /// A new tracker database made from License.schema for each test, and a way to work a modal
+    /// dialog from inside its own message loop
+    /// </summary>
+    public abstract class TrackerDatabase : IDisposable
+    {
+        private string _path = Path.Combine(Path.GetTempPath(), "TrackerDialogs" + Guid.NewGuid().ToString("N") + ".mdb");
+
+        protected TrackerDatabase()
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.schema"), _path);
+            LicenseDatabase.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _path, "#{0:MM/dd/yyyy HH:mm:ss}#", "%", 255);
+        }
+
+        public virtual void Dispose()
+        {
+            LicenseDatabase.Close();
+            File.Delete(_path);
+        }
+
+        /// <summary>
+        /// Add a row with the given name and return its ID
+        /// </summary>
+        protected static int NewRow(string table, string name)
+        {
+            LicenseDatabase.VirtualConnection.Execute("INSERT INTO " + table + " (Name) VALUES (?)", name);
+            return Convert.ToInt32(LicenseDatabase.VirtualConnection.ExecuteScalar("SELECT @@IDENTITY"));
+        }
+
+        /// <summary>
+        /// Return the number of rows of a table that meet a condition
+        /// </summary>
+        protected static int Count(string table, string condition = "1 = 1")
+        {
+            return Convert.ToInt32(LicenseDatabase.VirtualConnection.ExecuteScalar("SELECT COUNT(*) FROM " + table + " WHERE " + condition));
+        }
+
+        /// <summary>
+        /// Run the action on the first shown form of the given type, from the message loop of the
+        /// modal dialog that is about to open
+        /// </summary>
+        protected static void WhenShown<T>(Action<T> action) where T : Form
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form is T && form.Visible)
+                    {
+                        timer.Dispose();
+                        action((T)form);
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+        }
+
+        /// <summary>
+        /// Return the control of a form with the given name
+        /// </summary>
+        protected static T Find<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+    }
+}
