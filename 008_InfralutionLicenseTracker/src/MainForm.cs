@@ -248,7 +248,7 @@ namespace Infralution.LicenseTracker
 			{
 				_saleFilterDialog = new SaleFilterDialog();
 				_saleFilterDialog.FormClosed += OnSaleFilterDialogClosed;
-				_saleFilterDialog.Show(this.ParentForm, _saleView.Sales);
+				_saleFilterDialog.Show(this, _saleView.Sales);
 			}
 			else
 			{
@@ -266,7 +266,7 @@ namespace Infralution.LicenseTracker
 			{
 				_customerFilterDialog = new CustomerFilterDialog();
 				_customerFilterDialog.FormClosed += OnCustomerFilterDialogClosed;
-				_customerFilterDialog.Show(this.ParentForm, _customerView.Customers);
+				_customerFilterDialog.Show(this, _customerView.Customers);
 			}
 			else
 			{
@@ -284,7 +284,7 @@ namespace Infralution.LicenseTracker
 			{
 				_licenseKeyFilterDialog = new LicenseKeyFilterDialog();
 				_licenseKeyFilterDialog.FormClosed += OnLicenseKeyFilterDialogClosed;
-				_licenseKeyFilterDialog.Show(this.ParentForm, _licenseKeyView.LicenseKeys);
+				_licenseKeyFilterDialog.Show(this, _licenseKeyView.LicenseKeys);
 			}
 			else
 			{
@@ -1713,7 +1713,8 @@ namespace Infralution.LicenseTracker
 			else
 			{
 				DistributorSelectDialog select = new DistributorSelectDialog();
-				return select.ShowDialog();
+				Distributor distributor = select.ShowDialog();
+				return (select.DialogResult == DialogResult.OK) ? distributor : null;
 			}
 
 		}
@@ -2614,8 +2615,10 @@ namespace Infralution.LicenseTracker
 							finally
 							{
 								// Each MailItem is released straight away rather than waiting for
-								// garbage collection.
-								System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+								// garbage collection. Only a COM object can be released: Mono throws
+								// for any other object, such as the Outlook stand-in's mails.
+								if (System.Runtime.InteropServices.Marshal.IsComObject(item))
+									System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
 							}
 						}
 					}
