@@ -19,6 +19,11 @@ namespace AuthenticationServer
     /// </summary>
     public class Server : IDisposable
     {
+        /// <summary>
+        /// The XML namespace of the service's messages
+        /// </summary>
+        public const string ServiceNamespace = "http://licensing-service.example/webservices";
+
         private Database _database;
         private string _settingsFile;
         private DateTime _settingsTime;
@@ -32,7 +37,12 @@ namespace AuthenticationServer
         /// (written by AuthenticatedLicenseParameters.ConfigureServerSettings)</param>
         public Server(string databaseFile, string settingsFile)
         {
+            // a new server starts with an empty database file, which gets the schema
             Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
+            if (!File.Exists(databaseFile))
+            {
+                File.WriteAllBytes(databaseFile, new byte[0]);
+            }
             _database = new Database("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + databaseFile, false, false);
             _database.InstallSchema(SchemaKind.Authentication);
             _settingsFile = settingsFile;
@@ -51,7 +61,7 @@ namespace AuthenticationServer
         /// </summary>
         public void Start(int port)
         {
-            _listener = new SoapListener(AuthenticationService.Namespace, Call);
+            _listener = new SoapListener(ServiceNamespace, Call);
             _listener.Start(port);
         }
 
