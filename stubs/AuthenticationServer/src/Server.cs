@@ -302,7 +302,7 @@ namespace AuthenticationServer
         }
 
         /// <summary>
-        /// Take the license keys and authentications of the records as those of the server
+        /// Take the authentications, limits and data of the license keys of the records as those of the server
         /// </summary>
         private void UploadAuthenticationRecords(Product product, XElement records)
         {
@@ -311,8 +311,9 @@ namespace AuthenticationServer
                 LicenseKey uploaded = new LicenseKey(_database, key.Element("LicenseKey").CreateReader());
                 LicenseKey licenseKey = GetLicenseKey(product, uploaded.Key);
                 if (licenseKey == null) continue;
-                licenseKey.MaxAuthentications = uploaded.MaxAuthentications;
-                licenseKey.AuthenticationData = uploaded.AuthenticationData;
+                // a limit or data that the records leave out stays as it is
+                if (uploaded.MaxAuthentications != null) licenseKey.MaxAuthentications = uploaded.MaxAuthentications;
+                if (uploaded.AuthenticationData != null) licenseKey.AuthenticationData = uploaded.AuthenticationData;
                 licenseKey.ChangedDate = DateTime.UtcNow;
                 licenseKey.Update();
                 DeleteAuthentication(licenseKey, null);
