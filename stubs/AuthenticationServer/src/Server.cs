@@ -37,11 +37,15 @@ namespace AuthenticationServer
         /// (written by AuthenticatedLicenseParameters.ConfigureServerSettings)</param>
         public Server(string databaseFile, string settingsFile)
         {
-            // a new server starts with an empty database file, which gets the schema
-            Directory.CreateDirectory(Path.GetDirectoryName(databaseFile));
-            if (!File.Exists(databaseFile))
+            // a new server starts with an empty database file, which gets the schema, and an empty
+            // settings file for the License Key Generator and the License Tracker to choose
+            foreach (string file in new string[] { databaseFile, settingsFile })
             {
-                File.WriteAllBytes(databaseFile, new byte[0]);
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                if (!File.Exists(file))
+                {
+                    File.WriteAllBytes(file, new byte[0]);
+                }
             }
             _database = new Database("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + databaseFile, false, false);
             _database.InstallSchema(SchemaKind.Authentication);
@@ -82,8 +86,8 @@ namespace AuthenticationServer
         /// </summary>
         private void ConfigureProducts()
         {
-            DateTime time = File.Exists(_settingsFile) ? File.GetLastWriteTimeUtc(_settingsFile) : DateTime.MinValue;
-            if (time == _settingsTime) return;
+            DateTime time = File.GetLastWriteTimeUtc(_settingsFile);
+            if (time == _settingsTime || new FileInfo(_settingsFile).Length == 0) return;
             // the settings hold the full parameters of each product; 004 takes them as <Configure>
             // with a <Product> for each, keyed by ID, so a product keeps the ID it was given
             XmlDocument settings = new XmlDocument();
