@@ -195,9 +195,9 @@ namespace Infralution.Licensing
             if (DesignSignature != null) element.Add(new XElement("DesignSignature", DesignSignature));
             if (RuntimeSignature != null) element.Add(new XElement("RuntimeSignature", RuntimeSignature));
             element.Add(new XElement("KeyStrength", KeyStrength),
-                new XElement("ShortSerialNo", ShortSerialNo),
+                new XElement("ShortSerialNo", ShortSerialNo.ToString()),
                 new XElement("TextEncoding", TextEncoding),
-                new XElement("ChecksumProductInfo", ChecksumProductInfo),
+                new XElement("ChecksumProductInfo", ChecksumProductInfo.ToString()),
                 _otherElements);
             return element;
         }
