@@ -177,10 +177,10 @@ namespace Infralution.LicenseTracker.Installer
             // version so that later blocks run as well. A database at 2.0.0 therefore passes
             // through every step up to the current version.
             string statusMessage = Properties.Resources.UpgradingDatabaseSchemaMsg;
-            // maxValue is the total count of OnProgress calls along the longest path, from 2.0.0.
-            // Starting later still reports every step between the blocks, so the bar still reaches
-            // its end.
-            int maxValue = 22;
+            // maxValue is the last value reported along the longest path, from 2.0.0 (25 OnProgress
+            // calls, 0 to 24). Starting later still reports every step between the blocks, so the
+            // bar still reaches its end.
+            int maxValue = 24;
             int value = 0;
             OnProgress(statusMessage, maxValue, value++);
 
@@ -564,8 +564,7 @@ namespace Infralution.LicenseTracker.Installer
 
                 schema = "6.0.0";
             }
-            // There is no OnProgress call between 5.5.0 and 6.0.0, which is part of why maxValue
-            // is 22.
+            // There is no OnProgress call between 5.5.0 and 6.0.0.
             if (schema == "6.0.0")
             {
                 Execute("ALTER TABLE IpnServer ADD APICredentials NVARCHAR(255) NULL");

@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 using System.Configuration;
 
 using Infralution.Common;
-using Infralution.Licensing.Forms;
+using Infralution.Licensing;
 
 namespace Infralution.LicenseTracker.Installer
 {
@@ -502,8 +502,12 @@ namespace Infralution.LicenseTracker.Installer
             {
                 _connection.Close();
                 // The COM object is released explicitly so the database file or connection is
-                // freed now rather than at garbage collection.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(_connection);
+                // freed now rather than at garbage collection. ReleaseComObject throws for an object
+                // that is not a COM object (such as Mono's stand-in for ADO).
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_connection))
+                {
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(_connection);
+                }
                 _connection = null;
             }
         }
@@ -1000,14 +1004,15 @@ namespace Infralution.LicenseTracker.Installer
 
             // add the time difference between UTC time and the time on the computer
             // executing the installation
-            int utcHourOffset = DateTime.UtcNow.Subtract(DateTime.Now).Hours;
+            int utcHourOffset = -(int)Math.Round(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours);
             // The filter "<> ipnDistributor" keeps IPN rows from being shifted a second time. When
-            // the ID is zero, the filter matches every distributor with a nonzero ID.
+            // the ID is zero, the filter matches every distributor with a nonzero ID; rows without
+            // a distributor are converted too.
             Execute(String.Format(
-                "UPDATE Sale SET [Date] = DateAdd({0}, {1}, [Date]) WHERE Distributor_ID <> {2}",
+                "UPDATE Sale SET [Date] = DateAdd({0}, {1}, [Date]) WHERE (Distributor_ID <> {2} OR Distributor_ID IS NULL)",
                 hourParameter, utcHourOffset, ipnDistributor));
             Execute(String.Format(
-                "UPDATE LicenseKey SET DateIssued = DateAdd({0}, {1}, DateIssued) WHERE Distributor_ID <> {2} AND DateIssued IS NOT NULL",
+                "UPDATE LicenseKey SET DateIssued = DateAdd({0}, {1}, DateIssued) WHERE (Distributor_ID <> {2} OR Distributor_ID IS NULL) AND DateIssued IS NOT NULL",
                 hourParameter, utcHourOffset, ipnDistributor));
         }
 
@@ -1111,6 +1116,7 @@ namespace Infralution.LicenseTracker.Installer
             // against the parent.
             products.Fields["ImportAsParentProduct"].Value = true;
             products.Update(Type.Missing, Type.Missing);
+            products.Close();
         }
         /// <summary>
         /// Creates a sample product for IPN
