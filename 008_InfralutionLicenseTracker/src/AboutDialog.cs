@@ -21,7 +21,7 @@ namespace Infralution.LicenseTracker
             _label = new Label();
             _label.Location = new Point(12, 12);
             _label.Size = new Size(336, 90);
-            _label.Text = string.Format(Resources.AboutText, Application.ProductVersion);
+            _label.Text = Resources.AboutText;
             _okButton = new Button();
             _okButton.DialogResult = DialogResult.OK;
             _okButton.Location = new Point(273, 110);
