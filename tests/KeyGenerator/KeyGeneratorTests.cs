@@ -89,11 +89,10 @@ namespace Infralution.Tests.KeyGenerator
         public void SampleKeysGeneratedInEvaluationValidate()
         {
             string keys = null;
-            decimal maxKeys = 0;
+            decimal maxKeys = 0, maxSerialNo = 0;
             using (MainForm form = new MainForm())
             {
                 form.Show();
-                Field<RadioButton>(form, "_authenticatedLicenseButton").Checked = true;
                 Field<Button>(form, "_sampleSettingsButton").PerformClick();
                 Assert.Equal("My Product", Field<TextBox>(form, "_productNameText").Text);
                 Assert.True(Field<TextBox>(form, "_productPasswordText").ReadOnly);
@@ -103,6 +102,7 @@ namespace Infralution.Tests.KeyGenerator
                     NumericUpDown count = Field<NumericUpDown>(keyForm, "_numUpDown");
                     maxKeys = count.Maximum;
                     count.Value = 2;
+                    maxSerialNo = Field<NumericUpDown>(keyForm, "_serialNoUpDown").Maximum;
                     Field<Button>(keyForm, "_generateButton").PerformClick();
                     keys = Field<TextBox>(keyForm, "_keysText").Text;
                     Field<Button>(keyForm, "_okButton").PerformClick();
@@ -110,7 +110,9 @@ namespace Infralution.Tests.KeyGenerator
                 Field<Button>(form, "_generateKeysButton").PerformClick();
             }
             Assert.Equal(2, maxKeys);
-            EncryptedLicenseParameters parameters = LicenseUtilities.ReadLicenseParameters(Sample("AUTHENTICATED_SAMPLE_PARAMETERS"));
+            // two short serials can start at 65534, so the last one is 65535
+            Assert.Equal(65534, maxSerialNo);
+            EncryptedLicenseParameters parameters = LicenseUtilities.ReadLicenseParameters(Sample("ENCRYPTED_SAMPLE_PARAMETERS"));
             string[] lines = keys.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             for (int serialNo = 0; serialNo < 2; serialNo++)
             {
