@@ -119,7 +119,8 @@ namespace Infralution.LicenseTracker
             if (keyID == null || keyID == DBNull.Value) return;
             DateTime now = DateTime.UtcNow;
             LicenseDatabase.Execute("DELETE FROM Authentication WHERE LicenseKey_ID = ? AND Computer = ?", keyID, license.ComputerID);
-            InsertAuthentication(keyID, license.ComputerID, 0, null, null, now, now, 1, 0);
+            // signed here, the authentication came from no address
+            InsertAuthentication(keyID, license.ComputerID, 0, null, "", now, now, 1, 0);
         }
 
         /// <summary>
