@@ -26,9 +26,9 @@ namespace Infralution.Tests.AuthenticationServer
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
             _parameters = NewParameters(port);
-            _parameters.ConfigureServerSettings(Path.Combine(_folder, "AuthenticationServer.settings"));
+            _parameters.ConfigureServerSettings(Path.Combine(_folder, "AuthenticationServer.xml"));
             _server = new global::AuthenticationServer.Server(Path.Combine(_folder, "Authentication.mdb"),
-                Path.Combine(_folder, "AuthenticationServer.settings"));
+                Path.Combine(_folder, "AuthenticationServer.xml"));
             _server.Start(port);
             AuthenticatedLicenseProvider.Parameters = _parameters;
         }

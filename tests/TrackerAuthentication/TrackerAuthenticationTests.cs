@@ -38,7 +38,7 @@ namespace Infralution.Tests.TrackerAuthentication
             _product = NewProduct(_parameters);
             _key = NewKey(_product, 7);
             // Authentication > Configure: the settings file gets the parameters of each authenticated product
-            _settingsFile = Path.Combine(_folder, "AuthenticationServer.settings");
+            _settingsFile = Path.Combine(_folder, "AuthenticationServer.xml");
             ((AuthenticatedLicenseParameters)_product.GetLicenseParameters()).ConfigureServerSettings(_settingsFile);
             _server = new global::AuthenticationServer.Server(Path.Combine(_folder, "Authentication.mdb"), _settingsFile);
             _server.Start(port);
