@@ -66,6 +66,25 @@ namespace Infralution.Tests.Data
                 Assert.Single(database.Connection.GetSchema("tables").Select("TABLE_NAME = '" + table + "'"));
                 database.InstallSchema(kind);
                 Assert.Throws<InvalidDataException>(() => database.InstallSchema(kind == SchemaKind.IPN ? SchemaKind.Authentication : SchemaKind.IPN));
+
+                // back to the 5.5.0 layout: the upgrade adds the columns again
+                foreach (string column in new[] { "Product.KeyNumFloatingLicenses", "Product.KeyBlockTerminalServices", "Product.KeyDetectClonedComputers",
+                    "LicenseKey.NumFloatingLicenses", "LicenseKey.BlockTerminalServices", "LicenseKey.DetectClonedComputers" })
+                {
+                    Execute(database, "ALTER TABLE " + column.Replace(".", " DROP COLUMN "));
+                }
+                if (kind == SchemaKind.IPN)
+                {
+                    Execute(database, "ALTER TABLE IpnServer DROP COLUMN APICredentials");
+                }
+                Execute(database, "UPDATE [System] SET [Schema] = '5.5.0'");
+                database.InstallSchema(kind);
+            }
+            using (Database database = new Database(ConnectionString, false))
+            {
+                Configure(database, Distributor + Products);
+                database.GetProduct(10).CreateLicenseKey(1);
+                Assert.Null(database.GetLicenseKey(10, 10001).NumFloatingLicenses);
             }
         }
 
