@@ -159,6 +159,18 @@ namespace Jet
         }
 
         /// <summary>
+        /// Close the connection when disposed
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Close();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// Jet has one database per file
         /// </summary>
         public override void ChangeDatabase(string databaseName)
