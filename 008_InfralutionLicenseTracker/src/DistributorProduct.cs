@@ -1,0 +1,28 @@
+using System;
+using Infralution.VirtualData;
+
+namespace Infralution.LicenseTracker
+{
+    /// <summary>
+    /// A record linking a distributor's product code (its Reference) to a product. These records
+    /// are deleted only along with their distributor.
+    /// </summary>
+    public class DistributorProduct : VirtualRecord
+    {
+        /// <summary>
+        /// The name of the product
+        /// </summary>
+        public string ProductName
+        {
+            get { return this["ProductName"] as string; }
+        }
+
+        /// <summary>
+        /// The distributor's own reference (product code) for the product
+        /// </summary>
+        public string Reference
+        {
+            get { return this["Reference"] as string; }
+        }
+    }
+}
