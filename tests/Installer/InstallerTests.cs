@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ADODB;
 using Infralution.LicenseTracker.Installer;
 using Xunit;
@@ -333,6 +334,48 @@ namespace Infralution.Tests.Installer
             Assert.Equal(new object[] { "Old Product" }, Values(database.DatabasePath, "SELECT * FROM Product", "Name"));
             Assert.Equal(new object[] { "OLD-KEY" }, Values(database.DatabasePath, "SELECT * FROM LicenseKey", "Key"));
             Assert.Equal(1, Count(database.DatabasePath, "Sale"));
+        }
+
+        /// <summary>
+        /// Connect as the wizard does to a database that cannot be reached: the program's own
+        /// message is shown (and closed here), and the wizard stays on its page
+        /// </summary>
+        private static string ConnectionFailure(Database database)
+        {
+            string title = null;
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.Visible)
+                    {
+                        timer.Dispose();
+                        title = form.Text;
+                        form.Close();
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            Assert.False(database.CheckConnection(true, "{0} {1}"));
+            return title;
+        }
+
+        [Fact]
+        public void ADatabaseThatCannotBeReachedIsReported()
+        {
+            SqlDatabase server = new SqlDatabase();
+            server.ServerName = "";
+            server.DatabaseName = SqlDatabase.DefaultDatabaseName;
+            server.IntegratedSecurity = true;
+            Assert.Equal("Database Connection Error", ConnectionFailure(server));
+            Assert.Empty(SqlDatabase.LocalServerNames);
+
+            AccessDatabase file = new AccessDatabase();
+            file.DatabasePath = "/proc/nowhere/License.mdb";
+            Assert.Equal("Database Connection Error", ConnectionFailure(file));
         }
 
         /// <summary>
