@@ -9,7 +9,7 @@ using Infralution.LicenseTracker;
 using Infralution.Tests.AuthenticationServer;
 using Infralution.Tests.TrackerDialogs;
 using Xunit;
-using Data = Infralution.Licensing.Data;
+using LicensingData = Infralution.Licensing.Data;
 
 namespace Infralution.Tests.TrackerAuthentication
 {
@@ -179,16 +179,16 @@ namespace Infralution.Tests.TrackerAuthentication
             Assert.Equal(1, settings.SelectNodes("/Configure/Product").Count);
             string file = Path.Combine(_folder, "ipn.mdb");
             File.WriteAllBytes(file, new byte[0]);
-            using (Data.Database database = new Data.Database("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + file, false, false))
+            using (LicensingData.Database database = new LicensingData.Database("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + file, false, false))
             {
-                database.InstallSchema(Data.SchemaKind.IPN);
+                database.InstallSchema(LicensingData.SchemaKind.IPN);
                 database.Configure(new XmlNodeReader(settings));
-                Data.Product product = database.GetProductByIpnItemNumber("ITEM-1");
+                LicensingData.Product product = database.GetProductByIpnItemNumber("ITEM-1");
                 Assert.Equal(9.5m, product.IpnCostPerUnit);
                 // a key sold with limits sets them on the authentication server
                 CustomGeneratorData data = new CustomGeneratorData(product.Name);
                 data.MaxAuthentications = 2;
-                Data.LicenseKey key = product.CreateLicenseKey(1, data);
+                LicensingData.LicenseKey key = product.CreateLicenseKey(1, data);
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "FIRST"));
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "SECOND"));
             }
