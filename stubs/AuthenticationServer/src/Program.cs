@@ -20,26 +20,19 @@ namespace AuthenticationServer
     public static class Program
     {
         /// <summary>
-        /// Start the server
+        /// Start the server; relative paths in the settings are taken from the program's folder
         /// </summary>
         public static void Main()
         {
-            int port = int.Parse(Setting("Port"));
-            using (Server server = new Server(Path.GetFullPath(Setting("DatabaseFile")), Path.GetFullPath(Setting("SettingsFile"))))
+            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
+            int port = int.Parse(ConfigurationManager.AppSettings["Port"]);
+            using (Server server = new Server(Path.GetFullPath(ConfigurationManager.AppSettings["DatabaseFile"]),
+                Path.GetFullPath(ConfigurationManager.AppSettings["SettingsFile"])))
             {
                 server.Start(port);
                 Console.WriteLine("Serving http://localhost:{0}/AuthenticationService.asmx", port);
                 Thread.Sleep(Timeout.Infinite);
             }
-        }
-
-        /// <summary>
-        /// Return a setting of the configuration file; relative paths are taken from the program's folder
-        /// </summary>
-        private static string Setting(string key)
-        {
-            Directory.SetCurrentDirectory(AppDomain.CurrentDomain.BaseDirectory);
-            return ConfigurationManager.AppSettings[key];
         }
     }
 }
