@@ -195,6 +195,8 @@ namespace Infralution.Tests.Installer
 
             database.Install(null, OnProgress);
             Assert.Equal(new object[] { "Self" }, Values(path, "SELECT * FROM Distributor", "Name"));
+            string importer = File.ReadAllText(Path.Combine(Application.StartupPath, "ImportDefinitions", "PayPalIPN.xml"));
+            Assert.Equal(new object[] { importer }, Values(path, "SELECT * FROM Distributor", "SaleImporter"));
             List<object> products = Values(path, "SELECT * FROM Product ORDER BY ID", "IpnItemNumber");
             Assert.Equal(new object[] { "SLP", "SLP5", "SLPU", "SLPU5", "SLPSC", "SAP" }, products);
             Assert.Equal(3, Values(path, "SELECT * FROM Product WHERE Parent_ID = 1", "ID").Count);
