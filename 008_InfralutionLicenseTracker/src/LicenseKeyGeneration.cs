@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Infralution.Licensing;
+using Infralution.Licensing.CustomGenerator;
 
 namespace Infralution.LicenseTracker
 {
@@ -25,7 +26,9 @@ namespace Infralution.LicenseTracker
         }
 
         /// <summary>
-        /// Generate and save keys for a product with the given product info
+        /// Generate and save keys for a product with the given product info. The product's custom
+        /// generator, if it has one, is handed the customer and sale and may change the data of the
+        /// keys or cancel.
         /// </summary>
         /// <param name="distributor">The distributor the keys are issued to</param>
         /// <param name="product">The product (or variant) the keys are for</param>
@@ -33,12 +36,29 @@ namespace Infralution.LicenseTracker
         /// <param name="sale">The sale the keys are for (null if none); the caller links the keys to it</param>
         /// <param name="quantity">The number of keys</param>
         /// <param name="productInfo">The product info encoded in the keys (may be null)</param>
-        /// <returns>The new keys</returns>
+        /// <returns>The new keys, or null if the base product has no license parameters or the
+        /// custom generator cancels</returns>
         public static List<LicenseKey> GenerateKeys(Distributor distributor, Product product, Customer customer, Sale sale,
                                                     int quantity, string productInfo)
         {
             Product baseProduct = product.BaseProduct;
             EncryptedLicenseParameters parameters = baseProduct.GetLicenseParameters();
+            if (parameters == null)
+            {
+                return null;
+            }
+            CustomGeneratorData data = new CustomGeneratorData(product.Name);
+            data.ProductInfo = productInfo;
+            ICustomGenerator generator = product.GetCustomGenerator();
+            if (generator != null && generator.SupportsGetLicenseKeyData())
+            {
+                generator.GetLicenseKeyData(data, customer, sale);
+                if (data.Cancel)
+                {
+                    return null;
+                }
+                productInfo = data.ProductInfo;
+            }
             AuthenticatedLicenseParameters authenticatedParameters = parameters as AuthenticatedLicenseParameters;
             int serialNo = baseProduct.LastSerialNo;
             LicenseKeyRecordset keys = new LicenseKeyRecordset(false);
@@ -52,6 +72,8 @@ namespace Infralution.LicenseTracker
                 key.Distributor_ID = distributor.ID;
                 key.SerialNo = serialNo;
                 key.ProductInfo = productInfo;
+                key.Comments = data.Comments;
+                key.MaxAuthentications = data.MaxAuthentications;
                 key.DateIssued = DateTime.Now;
                 key.Key = (authenticatedParameters != null)
                     ? new AuthenticatedLicenseProvider().GenerateKey(authenticatedParameters, productInfo, serialNo)
@@ -72,7 +94,7 @@ namespace Infralution.LicenseTracker
         /// <param name="key">The license key</param>
         public static EncryptedLicense ValidateLicenseKey(System.ComponentModel.LicenseProvider provider, EncryptedLicenseParameters parameters, string key)
         {
-            return new EncryptedLicenseProvider(parameters, null).ValidateLicenseKey(key);
+            return ((EncryptedLicenseProvider)provider).ValidateLicenseKey(parameters, key);
         }
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using Infralution.Licensing;
+using Infralution.Licensing.CustomGenerator;
 
 namespace Infralution.LicenseTracker
 {
@@ -8,11 +10,13 @@ namespace Infralution.LicenseTracker
     public partial class Product
     {
         /// <summary>
-        /// Return the product's license parameters (the authenticated ones for an authenticated product)
+        /// Return the product's license parameters (the authenticated ones for an authenticated
+        /// product), or null if it has none
         /// </summary>
         public EncryptedLicenseParameters GetLicenseParameters()
         {
-            return LicenseUtilities.ReadLicenseParameters((string)this["LicenseParameters"]);
+            string parameters = (string)this["LicenseParameters"];
+            return string.IsNullOrEmpty(parameters) ? null : LicenseUtilities.ReadLicenseParameters(parameters);
         }
 
         /// <summary>
@@ -25,6 +29,30 @@ namespace Infralution.LicenseTracker
                 return new AuthenticatedLicenseProvider();
             }
             return new EncryptedLicenseProvider();
+        }
+
+        /// <summary>
+        /// Return the custom generator of the product's keys (its own, or else its parent's), or
+        /// null if it has none
+        /// </summary>
+        public ICustomGenerator GetCustomGenerator()
+        {
+            string typeName = (string)this["CustomGenerator"];
+            if (string.IsNullOrEmpty(typeName))
+            {
+                return IsBaseProduct ? null : ParentProduct.GetCustomGenerator();
+            }
+            Type type = Type.GetType(typeName);
+            if (type == null)
+            {
+                throw new TypeLoadException(string.Format("Cannot load CustomGenerator type ({0})", typeName));
+            }
+            ICustomGenerator generator = Activator.CreateInstance(type) as ICustomGenerator;
+            if (generator == null)
+            {
+                throw new InvalidCastException(string.Format("CustomGenerator type ({0}) does not implement ICustomGenerator interface", typeName));
+            }
+            return generator;
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.ComponentModel;
 using System.IO;
 using Infralution.LicenseTracker;
+using Infralution.Licensing;
+using Infralution.Licensing.CustomGenerator;
 using Infralution.VirtualData;
 using Xunit;
 
@@ -197,6 +199,61 @@ namespace Infralution.Tests.TrackerData
             customers.ResumeChangeNotification(false);
             LicenseDatabase.VirtualConnection.RefreshRecordsets(false);
             Assert.Equal(2, resets);
+        }
+
+        /// <summary>
+        /// A custom generator that puts the customer's name into the keys
+        /// </summary>
+        public class CustomerNameGenerator : ICustomGenerator
+        {
+            public void GetLicenseKeyData(CustomGeneratorData data, ICustomer customer, ISale sale)
+            {
+                data.ProductInfo = customer.LastName + " " + sale.Quantity;
+            }
+
+            public void UpdateAuthenticationData(CustomGeneratorData data, ICustomer customer, ISale sale)
+            {
+            }
+
+            public bool SupportsGetLicenseKeyData()
+            {
+                return true;
+            }
+
+            public bool SupportsUpdateAuthenticationData()
+            {
+                return false;
+            }
+        }
+
+        [Fact]
+        public void KeysGeneratedForAVariantContinueTheSerialsOfItsBaseProductAndValidate()
+        {
+            EncryptedLicenseParameters parameters = new EncryptedLicenseParameters();
+            parameters.ProductName = "Widget";
+            parameters.ProductPassword = "TEST";
+            parameters.KeyStrength = 7;
+            parameters.ShortSerialNo = true;
+            Product baseProduct = Product.GetProduct(NewRow("Product", "Widget"));
+            baseProduct["LicenseParameters"] = parameters.WriteToString(true);
+            baseProduct["CustomGenerator"] = typeof(CustomerNameGenerator).AssemblyQualifiedName;
+            baseProduct.LastSerialNo = parameters.MaxSerialNo - 1;
+            Product variant = new ProductRecordset().AddNew();
+            variant.Name = "Widget Pro";
+            variant.Parent_ID = baseProduct.ID;
+            variant.Update(true);
+            Customer customer = NewCustomer("Jones");
+            Sale sale = NewSale(customer, variant.ID, NewRow("Distributor", "Self"), 20m, false);
+
+            var keys = LicenseKey.GenerateKeys((Distributor)new DistributorRecordset()[0], variant, customer, sale, 2);
+
+            Assert.Equal(new[] { parameters.MaxSerialNo, 1 }, new[] { keys[0].SerialNo, keys[1].SerialNo });
+            Assert.Equal(1, Product.GetProduct(baseProduct.ID).LastSerialNo);
+            EncryptedLicense license = LicenseKey.ValidateLicenseKey(baseProduct.GetLicenseProvider(),
+                baseProduct.GetLicenseParameters(), LicenseKey.GetLicenseKey(keys[1].ID).Key);
+            Assert.Equal(1, license.SerialNo);
+            Assert.Equal("Jones 1", license.ProductInfo);
+            Assert.Equal(variant.ID, keys[1].Product_ID);
         }
 
         [Fact]
