@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using System.Xml;
 using Infralution.LicenseTracker;
 using Microsoft.Xml;
 using Xunit;
@@ -67,6 +66,8 @@ namespace Infralution.Tests.TrackerDialogs
             {
                 Find<TextBox>(dialog, "_lastNameText").Text = "Smith";
                 Find<TextBox>(dialog, "_emailText").Text = "smith@example.com";
+                // leaving the fields (as a click on OK does) writes them to the customer
+                dialog.ValidateChildren();
                 Find<Button>(dialog, "_okButton").PerformClick();
             });
             new CustomerDialog().ShowDialog(customer);
@@ -76,6 +77,7 @@ namespace Infralution.Tests.TrackerDialogs
             WhenShown<CustomerDialog>(dialog =>
             {
                 Find<TextBox>(dialog, "_emailText").Text = "other@example.com";
+                dialog.ValidateChildren();
                 Find<Button>(dialog, "_cancelButton").PerformClick();
             });
             new CustomerDialog().ShowDialog(Customer.GetCustomer(customer.ID));
@@ -121,7 +123,8 @@ namespace Infralution.Tests.TrackerDialogs
             Assert.Contains("NOPE", error.Message);
             Assert.Equal(0, Count("Sale"));
             Assert.Equal(0, Count("Customer"));
-            Assert.Throws<XmlException>(() => ImportSales("<"));
+            // a file without the product column
+            Assert.Throws<FormatException>(() => ImportSales("txn_id,qty\nT9,1\n"));
         }
 
         [Fact]
