@@ -57,6 +57,7 @@ namespace Infralution.Controls.VirtualTree
         private CellEditor _editor;
         private object _editOldValue;
         private Row _mouseDownFocus;
+        private bool _glyphClicked;
 
         #endregion
 
@@ -116,7 +117,7 @@ namespace Infralution.Controls.VirtualTree
             _grid.ColumnHeaderMouseClick += OnColumnHeaderMouseClick;
             _grid.SelectionChanged += OnGridSelectionChanged;
             _grid.CurrentCellChanged += OnGridCurrentCellChanged;
-            _grid.Scroll += delegate { EndEdit(true); };
+            _grid.Scroll += OnGridScroll;
             Controls.Add(_grid);
         }
 
@@ -137,6 +138,15 @@ namespace Infralution.Controls.VirtualTree
             UpdateColumns();
             UpdateGridSettings();
             RefreshGrid();
+        }
+
+        /// <summary>
+        /// The context menu shows over the rows too
+        /// </summary>
+        protected override void OnContextMenuStripChanged(EventArgs e)
+        {
+            _grid.ContextMenuStrip = ContextMenuStrip;
+            base.OnContextMenuStripChanged(e);
         }
 
         protected override void Dispose(bool disposing)
@@ -409,26 +419,7 @@ namespace Infralution.Controls.VirtualTree
             }
             set
             {
-                Row row = FindRow(value);
-                if (row != null)
-                {
-                    for (Row parent = row.ParentRow; parent != null; parent = parent.ParentRow)
-                    {
-                        parent.SetExpanded(true);
-                    }
-                }
-                _focusRow = row;
-                _selectedRows.Updating = true;
-                _selectedRows.Clear();
-                if (row != null) _selectedRows.Add(row);
-                _selectedRows.Updating = false;
-                RefreshGrid();
-                int index = _visibleRows.IndexOf(row);
-                if (index >= 0 && _grid.RowCount > 0 && !_grid.Rows[index].Displayed)
-                {
-                    _grid.FirstDisplayedScrollingRowIndex = index;
-                }
-                OnSelectionChanged();
+                SelectRow(FindRow(value));
             }
         }
 
@@ -492,11 +483,11 @@ namespace Infralution.Controls.VirtualTree
             if (row != null) return row;
             object parent = GetParentItem(item);
             if (parent == null) return null;
-            Row parentRow = parent.Equals(_rootRow.Item) ? _rootRow : FindRow(parent);
+            Row parentRow = SameItem(parent, _rootRow.Item) ? _rootRow : FindRow(parent);
             if (parentRow == null) return null;
             foreach (Row child in parentRow.Children)
             {
-                if (item.Equals(child.Item)) return child;
+                if (SameItem(item, child.Item)) return child;
             }
             return null;
         }
@@ -600,9 +591,11 @@ namespace Infralution.Controls.VirtualTree
                     Column column = FindColumn(reader.GetAttribute("name"));
                     if (reader.Name == "Column" && column != null)
                     {
-                        column.Width = XmlConvert.ToInt32(reader.GetAttribute("width"));
-                        column.Visible = XmlConvert.ToBoolean(reader.GetAttribute("visible"));
+                        string width = reader.GetAttribute("width");
+                        string visible = reader.GetAttribute("visible");
                         string displayIndex = reader.GetAttribute("displayIndex");
+                        if (width != null) column.Width = XmlConvert.ToInt32(width);
+                        if (visible != null) column.Visible = XmlConvert.ToBoolean(visible);
                         if (displayIndex != null) order[XmlConvert.ToInt32(displayIndex)] = column;
                     }
                     reader.Skip();
@@ -639,6 +632,61 @@ namespace Infralution.Controls.VirtualTree
                 if (name != null && column.Name == name) return column;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Select and focus the row alone (none when null), expanding its parents and scrolling to it
+        /// </summary>
+        private void SelectRow(Row row)
+        {
+            if (row != null)
+            {
+                for (Row parent = row.ParentRow; parent != null; parent = parent.ParentRow)
+                {
+                    parent.SetExpanded(true);
+                }
+            }
+            _focusRow = row;
+            _selectedRows.Updating = true;
+            _selectedRows.Clear();
+            if (row != null) _selectedRows.Add(row);
+            _selectedRows.Updating = false;
+            RefreshGrid();
+            int index = _visibleRows.IndexOf(row);
+            if (index >= 0 && _grid.IsHandleCreated && !_grid.Rows[index].Displayed)
+            {
+                _updating++;
+                _grid.FirstDisplayedScrollingRowIndex = index;
+                _updating--;
+            }
+            OnSelectionChanged();
+        }
+
+        /// <summary>
+        /// Whether two items are equal; an item that can no longer be read (a deleted record) equals none
+        /// </summary>
+        private static bool SameItem(object x, object y)
+        {
+            try
+            {
+                return x != null && x.Equals(y);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Whether the list holds an item equal to the given one
+        /// </summary>
+        private static bool Contains(List<object> items, object item)
+        {
+            foreach (object x in items)
+            {
+                if (SameItem(x, item)) return true;
+            }
+            return false;
         }
 
         /// <summary>
@@ -711,7 +759,7 @@ namespace Infralution.Controls.VirtualTree
         /// </summary>
         private Row FindLoadedRow(Row row, object item)
         {
-            if (item.Equals(row.Item)) return row;
+            if (SameItem(item, row.Item)) return row;
             if (row.ChildrenLoaded)
             {
                 foreach (Row child in row.Children)
@@ -844,17 +892,29 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
-        /// A list shown has changed: read the rows again
+        /// A list shown has changed: read the rows again. Once the tree is shown, this waits for
+        /// the message loop, so that lists refreshed together give one reload.
         /// </summary>
         private void OnListChanged(object sender, ListChangedEventArgs e)
         {
             if (_loading > 0) return;
-            if (_committing > 0)
+            if (_committing == 0 && !IsHandleCreated)
+            {
+                Reload(true);
+            }
+            else if (!_reloadPending)
             {
                 _reloadPending = true;
-                return;
+                if (IsHandleCreated) BeginInvoke(new MethodInvoker(ReloadPending));
             }
-            Reload(true);
+        }
+
+        /// <summary>
+        /// Read the rows again if a list changed since the last reload
+        /// </summary>
+        private void ReloadPending()
+        {
+            if (_reloadPending) Reload(true);
         }
 
         /// <summary>
@@ -887,8 +947,8 @@ namespace Infralution.Controls.VirtualTree
             _selectedRows.Clear();
             foreach (Row row in BuildVisibleRows())
             {
-                if (selected.Contains(row.Item)) _selectedRows.Add(row);
-                if (focus != null && focus.Equals(row.Item)) _focusRow = row;
+                if (Contains(selected, row.Item)) _selectedRows.Add(row);
+                if (SameItem(focus, row.Item)) _focusRow = row;
             }
             _selectedRows.Updating = false;
             RefreshGrid();
@@ -913,7 +973,7 @@ namespace Infralution.Controls.VirtualTree
         /// </summary>
         private static void Expand(Row row, List<object> items)
         {
-            if (!items.Contains(row.Item)) return;
+            if (!Contains(items, row.Item)) return;
             row.SetExpanded(true);
             foreach (Row child in row.Children)
             {
@@ -943,17 +1003,8 @@ namespace Infralution.Controls.VirtualTree
         internal void OnExpandedChanged(Row row)
         {
             EndEdit(true);
-            if (!row.Expanded)
-            {
-                // the rows that are hidden now leave the selection
-                _selectedRows.Updating = true;
-                for (int i = _selectedRows.Count - 1; i >= 0; i--)
-                {
-                    if (IsDescendant(_selectedRows[i], row)) _selectedRows.RemoveAt(i);
-                }
-                _selectedRows.Updating = false;
-                if (_focusRow != null && IsDescendant(_focusRow, row)) _focusRow = row;
-            }
+            // SelectedRows keeps the rows hidden now: the caller may be going through it
+            if (!row.Expanded && _focusRow != null && IsDescendant(_focusRow, row)) _focusRow = row;
             RefreshGrid();
         }
 
@@ -1084,8 +1135,49 @@ namespace Infralution.Controls.VirtualTree
             {
                 _updating--;
             }
+            ShowContextColumns();
             AutoSizeColumns();
             _grid.Invalidate();
+        }
+
+        /// <summary>
+        /// Show the context sensitive columns that the binding of the focused row (else of the
+        /// first row) has a cell binding for, and hide the others
+        /// </summary>
+        private void ShowContextColumns()
+        {
+            Row row = _focusRow ?? ((_visibleRows.Count > 0) ? _visibleRows[0] : null);
+            RowBinding binding = (row == null) ? null : GetBindingForRow(row);
+            _updating++;
+            try
+            {
+                foreach (Column column in _columns)
+                {
+                    DataGridViewColumn gridColumn = column.GridColumn;
+                    if (gridColumn == null || !column.ContextSensitive) continue;
+                    bool visible = column.Visible && (binding == null || binding.FindCellBinding(column) != null);
+                    if (!visible && _grid.CurrentCell != null && _grid.CurrentCell.ColumnIndex == gridColumn.Index)
+                    {
+                        int first = FirstVisibleColumn();
+                        if (first >= 0 && first != gridColumn.Index) _grid.CurrentCell = _grid.Rows[_grid.CurrentCell.RowIndex].Cells[first];
+                    }
+                    if (gridColumn.Visible != visible) gridColumn.Visible = visible;
+                }
+            }
+            finally
+            {
+                _updating--;
+            }
+        }
+
+        /// <summary>
+        /// SelectedRows was changed from outside: the focus stays only on a selected row
+        /// </summary>
+        internal void OnSelectedRowsChanged()
+        {
+            if (!_selectedRows.Contains(_focusRow)) _focusRow = null;
+            ShowSelection();
+            OnSelectionChanged();
         }
 
         /// <summary>
@@ -1102,6 +1194,10 @@ namespace Infralution.Controls.VirtualTree
                     int column = (_grid.CurrentCell != null && _grid.Columns[_grid.CurrentCell.ColumnIndex].Visible) 
                         ? _grid.CurrentCell.ColumnIndex : FirstVisibleColumn();
                     if (column >= 0) _grid.CurrentCell = _grid.Rows[focus].Cells[column];
+                }
+                else
+                {
+                    _grid.CurrentCell = null;
                 }
                 _grid.ClearSelection();
                 foreach (Row row in _selectedRows)
@@ -1150,6 +1246,12 @@ namespace Infralution.Controls.VirtualTree
             }
         }
 
+        private void OnGridScroll(object sender, ScrollEventArgs e)
+        {
+            EndEdit(true);
+            if (e.ScrollOrientation == ScrollOrientation.VerticalScroll) AutoSizeColumns();
+        }
+
         private void OnGridSelectionChanged(object sender, EventArgs e)
         {
             if (_updating > 0) return;
@@ -1169,6 +1271,7 @@ namespace Infralution.Controls.VirtualTree
             EndEdit(true);
             DataGridViewCell cell = _grid.CurrentCell;
             _focusRow = (cell != null && cell.RowIndex < _visibleRows.Count) ? _visibleRows[cell.RowIndex] : null;
+            ShowContextColumns();
         }
 
         /// <summary>
@@ -1203,9 +1306,14 @@ namespace Infralution.Controls.VirtualTree
         {
             Row row;
             Column column;
-            _mouseDownFocus = _focusRow;
+            _glyphClicked = false;
             if (!GetCell(e.RowIndex, e.ColumnIndex, out row, out column)) return;
             EndEdit(true);
+            if (e.Button == MouseButtons.Right && !_selectedRows.Contains(row))
+            {
+                // the context menu acts on the row clicked
+                SelectRow(row);
+            }
             if (e.Button == MouseButtons.Left && column == MainColumn && row.HasChildren)
             {
                 int glyph = GlyphLeft(row);
@@ -1213,8 +1321,17 @@ namespace Infralution.Controls.VirtualTree
                 {
                     row.Expanded = !row.Expanded;
                     _mouseDownFocus = null;
+                    _glyphClicked = true;
                 }
             }
+        }
+
+        /// <summary>
+        /// Note the focused row before a click moves it: a click on the focused row edits the cell
+        /// </summary>
+        internal void OnGridMouseDown()
+        {
+            _mouseDownFocus = _focusRow;
         }
 
         private void OnCellClick(object sender, DataGridViewCellEventArgs e)
@@ -1240,7 +1357,7 @@ namespace Infralution.Controls.VirtualTree
 
         private void OnCellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex < 0 || e.RowIndex >= _visibleRows.Count) return;
+            if (e.RowIndex < 0 || e.RowIndex >= _visibleRows.Count || _glyphClicked) return;
             Row row = _visibleRows[e.RowIndex];
             if (_expandOnDoubleClick && row.HasChildren) row.Expanded = !row.Expanded;
             if (CellDoubleClick != null) CellDoubleClick(this, EventArgs.Empty);
@@ -1251,8 +1368,14 @@ namespace Infralution.Controls.VirtualTree
         /// </summary>
         internal bool ProcessGridKey(Keys keyData)
         {
+            if (_editor != null)
+            {
+                if (keyData != Keys.Enter && keyData != Keys.Escape) return false;
+                EndEdit(keyData == Keys.Enter);
+                return true;
+            }
             Row row = _focusRow;
-            if (row == null || _editor != null) return false;
+            if (row == null) return false;
             switch (keyData)
             {
                 case Keys.Right:
@@ -1389,6 +1512,9 @@ namespace Infralution.Controls.VirtualTree
                 case ImageDrawMode.Stretch:
                     graphics.DrawImage(image, area);
                     break;
+                case ImageDrawMode.Centered:
+                    graphics.DrawImage(image, area.X + (area.Width - image.Width) / 2, area.Y + (area.Height - image.Height) / 2, image.Width, image.Height);
+                    break;
                 case ImageDrawMode.StretchSymmetric:
                     float scale = Math.Max((float)area.Width / image.Width, (float)area.Height / image.Height);
                     graphics.DrawImage(image, area.X, area.Y, image.Width * scale, image.Height * scale);
@@ -1441,7 +1567,14 @@ namespace Infralution.Controls.VirtualTree
                 graphics.DrawLine(pen, bounds.Right - 1, bounds.Top, bounds.Right - 1, bounds.Bottom - 1);
             }
             Color foreColor = selected ? _grid.DefaultCellStyle.SelectionForeColor : _grid.DefaultCellStyle.ForeColor;
-            DrawCellContent(graphics, bounds, row, column, _grid.Font, foreColor.IsEmpty ? ForeColor : foreColor);
+            try
+            {
+                DrawCellContent(graphics, bounds, row, column, _grid.Font, foreColor.IsEmpty ? ForeColor : foreColor);
+            }
+            catch (Exception)
+            {
+                // an item that can no longer be read (a deleted record) leaves its cell blank
+            }
             e.Handled = true;
         }
 
