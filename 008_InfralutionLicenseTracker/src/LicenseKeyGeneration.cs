@@ -72,7 +72,13 @@ namespace Infralution.LicenseTracker
         /// <param name="key">The license key</param>
         public static EncryptedLicense ValidateLicenseKey(System.ComponentModel.LicenseProvider provider, EncryptedLicenseParameters parameters, string key)
         {
-            return new EncryptedLicenseProvider(parameters, null).ValidateLicenseKey(key);
+            // authenticated keys are encrypted keys too, so an encrypted license provider reads both
+            EncryptedLicenseProvider encryptedProvider = provider as EncryptedLicenseProvider;
+            if (encryptedProvider == null)
+            {
+                encryptedProvider = new EncryptedLicenseProvider();
+            }
+            return encryptedProvider.ValidateLicenseKey(parameters, key);
         }
     }
 }

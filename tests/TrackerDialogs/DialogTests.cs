@@ -15,49 +15,6 @@ namespace Infralution.Tests.TrackerDialogs
     /// </summary>
     public class DialogTests : TrackerDatabase
     {
-        private const string Importer =
-            "<CsvSalesImporter><EmailSubject>Sale</EmailSubject><ReferenceField>txn_id</ReferenceField><DateField>date</DateField>" +
-            "<ProductField>item</ProductField><QuantityField>qty</QuantityField><PriceField>gross</PriceField>" +
-            "<LastNameField>last_name</LastNameField><EmailField>email</EmailField><CountryField>country</CountryField></CsvSalesImporter>";
-
-        private const string Sales =
-            "txn_id,date,item,qty,gross,last_name,email,country\n" +
-            "T1,2024-03-05 10:00:00,W1,2,200.00,Lee,lee@example.com,Australia\n" +
-            "T2,2024-05-01 09:00:00,W1,1,99.50,Ray,ray@example.com,France\n";
-
-        private int _productID;
-        private int _distributorID;
-
-        public DialogTests()
-        {
-            // a product without keys, known to the distributor as W1
-            _productID = NewRow("Product", "Widget");
-            LicenseDatabase.VirtualConnection.Execute("UPDATE Product SET LicenseType = 3 WHERE ID = ?", _productID);
-            _distributorID = NewRow("Distributor", "Self");
-            LicenseDatabase.VirtualConnection.Execute("UPDATE Distributor SET SaleImporter = ? WHERE ID = ?", Importer, _distributorID);
-            LicenseDatabase.VirtualConnection.Execute("INSERT INTO DistributorProduct (Distributor_ID, Product_ID, Reference) VALUES (?, ?, ?)",
-                                                      _distributorID, _productID, "W1");
-        }
-
-        private Distributor Distributor
-        {
-            get { return (Distributor)new DistributorRecordset()[0]; }
-        }
-
-        /// <summary>
-        /// Import the given CSV text with the distributor's importer
-        /// </summary>
-        private void ImportSales(string csv)
-        {
-            XmlCsvReader reader = new XmlCsvReader();
-            reader.FirstRowHasColumnNames = true;
-            reader.TextReader = new StringReader(csv);
-            using (SaleImportProgressForm progress = new SaleImportProgressForm())
-            {
-                ((XmlSalesImporter)Distributor.SaleImporter).Import(reader, progress);
-            }
-        }
-
         [Fact]
         public void NewCustomerIsSavedOnlyWhenTheDialogIsConfirmed()
         {
@@ -147,44 +104,6 @@ namespace Infralution.Tests.TrackerDialogs
             finally
             {
                 dialog.Close();
-            }
-        }
-
-        [Fact]
-        public void TrendReportTotalsEachMonthFromTheFirstSaleToTheLast()
-        {
-            ImportSales(Sales);
-            SalesTrendReport report = new SalesTrendReport();
-            report.ShowReport(null, new SaleRecordset(true));
-            try
-            {
-                SortedDictionary<DateTime, double> totals = report.GetMonthlyTotals();
-                Assert.Equal(new[] { new DateTime(2024, 3, 1), new DateTime(2024, 4, 1), new DateTime(2024, 5, 1) }, totals.Keys.ToArray());
-                Assert.Equal(new[] { 200.0, 0.0, 99.5 }, totals.Values.ToArray());
-            }
-            finally
-            {
-                report.Close();
-            }
-        }
-
-        [Fact]
-        public void BreakdownByCountryHasASliceForEachCountryWithItsRevenue()
-        {
-            ImportSales(Sales);
-            SalesBreakdownReport report = new SalesBreakdownReport();
-            report.ShowReport(null, new SaleRecordset(true), BreakdownType.Country);
-            try
-            {
-                ZedGraphControl graph = (ZedGraphControl)report.Controls.Find("_graphControl", true)[0];
-                Dictionary<string, double> slices = graph.GraphPane.CurveList.Cast<PieItem>().ToDictionary(p => p.Label.Text, p => p.Value);
-                Assert.Equal(200.0, slices["Australia"]);
-                Assert.Equal(99.5, slices["France"]);
-                Assert.Equal(2, slices.Count);
-            }
-            finally
-            {
-                report.Close();
             }
         }
     }

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Infralution.LicenseTracker;
+using Xunit;
+using ZedGraph;
+
+namespace Infralution.Tests.TrackerDialogs
+{
+    /// <summary>
+    /// The sales reports, drawn from the sales that the sales list holds
+    /// </summary>
+    public class ReportTests : TrackerDatabase
+    {
+        [Fact]
+        public void TrendReportTotalsEachMonthFromTheFirstSaleToTheLast()
+        {
+            ImportSales(Sales);
+            SalesTrendReport report = new SalesTrendReport();
+            report.ShowReport(null, new SaleRecordset(true));
+            try
+            {
+                SortedDictionary<DateTime, double> totals = report.GetMonthlyTotals();
+                Assert.Equal(new[] { new DateTime(2024, 3, 1), new DateTime(2024, 4, 1), new DateTime(2024, 5, 1) }, totals.Keys.ToArray());
+                Assert.Equal(new[] { 200.0, 0.0, 99.5 }, totals.Values.ToArray());
+            }
+            finally
+            {
+                report.Close();
+            }
+        }
+
+        [Fact]
+        public void BreakdownByCountryHasASliceForEachCountryWithItsRevenue()
+        {
+            ImportSales(Sales);
+            SalesBreakdownReport report = new SalesBreakdownReport();
+            report.ShowReport(null, new SaleRecordset(true), BreakdownType.Country);
+            try
+            {
+                ZedGraphControl graph = (ZedGraphControl)report.Controls.Find("_graphControl", true)[0];
+                Dictionary<string, double> slices = graph.GraphPane.CurveList.Cast<PieItem>().ToDictionary(p => p.Label.Text, p => p.Value);
+                Assert.Equal(200.0, slices["Australia"]);
+                Assert.Equal(99.5, slices["France"]);
+                Assert.Equal(2, slices.Count);
+            }
+            finally
+            {
+                report.Close();
+            }
+        }
+    }
+}
