@@ -23,7 +23,7 @@ namespace Infralution.Tests.TrackerDialogs
             "T1,2024-03-05 10:00:00,W1,2,200.00,Lee,lee@example.com,Australia\n" +
             "T2,2024-05-01 09:00:00,W1,1,99.50,Ray,ray@example.com,France\n";
 
-        private string _path = Path.Combine(Path.GetTempPath(), "TrackerDialogs" + Guid.NewGuid().ToString("N") + ".mdb");
+        protected string _path = Path.Combine(Path.GetTempPath(), "TrackerDialogs" + Guid.NewGuid().ToString("N") + ".mdb");
 
         protected TrackerDatabase()
         {
@@ -104,6 +104,28 @@ namespace Infralution.Tests.TrackerDialogs
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Answer every message box shown until the returned timer is disposed
+        /// </summary>
+        protected static IDisposable AnswerMessageBoxes(DialogResult answer)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.Visible && form.GetType().Name.Contains("MessageBox"))
+                    {
+                        form.DialogResult = answer;
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
         }
 
         /// <summary>
