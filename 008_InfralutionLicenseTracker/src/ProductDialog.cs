@@ -41,6 +41,7 @@ namespace Infralution.LicenseTracker
         private System.ComponentModel.IContainer components = null;
 
         private Product _product;
+        private EncryptedLicenseParameters _parameters;
         private ComponentResourceManager _resources = new ComponentResourceManager(typeof(ProductDialog));
 
         #endregion
@@ -90,11 +91,11 @@ namespace Infralution.LicenseTracker
             _lastSerialNoUpDown.Value = _product.LastSerialNo;
             _generateKeyOnSaleCheckBox.Checked = _product.GenerateKeyOnSale;
             _licenseTypeCombo.SelectedItem = _product.LicenseType;
-            EncryptedLicenseParameters parameters = GetParameters();
-            if (parameters != null)
+            _parameters = GetParameters();
+            if (_parameters != null)
             {
-                _passwordText.Text = parameters.ProductPassword;
-                AuthenticatedLicenseParameters authenticated = parameters as AuthenticatedLicenseParameters;
+                _passwordText.Text = _parameters.ProductPassword;
+                AuthenticatedLicenseParameters authenticated = _parameters as AuthenticatedLicenseParameters;
                 if (authenticated != null)
                 {
                     _serverUrlText.Text = authenticated.AuthenticationServerURL;
@@ -150,25 +151,24 @@ namespace Infralution.LicenseTracker
         }
 
         /// <summary>
-        /// Return the license parameters for the values entered, keeping the keys of the product's
-        /// present parameters when the license type is unchanged
+        /// Return the license parameters for the values entered. Their keys stay the same while the
+        /// dialog is open, unless the license type changes.
         /// </summary>
         private EncryptedLicenseParameters UpdateParameters()
         {
             LicenseType type = (LicenseType)_licenseTypeCombo.SelectedItem;
-            EncryptedLicenseParameters parameters = GetParameters();
             bool authenticated = type == LicenseType.AuthenticatedLicense;
-            if (parameters == null || (parameters is AuthenticatedLicenseParameters) != authenticated)
+            if (_parameters == null || (_parameters is AuthenticatedLicenseParameters) != authenticated)
             {
-                parameters = authenticated ? new AuthenticatedLicenseParameters() : new EncryptedLicenseParameters();
+                _parameters = authenticated ? new AuthenticatedLicenseParameters() : new EncryptedLicenseParameters();
             }
-            parameters.ProductName = _nameText.Text.Trim();
-            parameters.ProductPassword = _passwordText.Text;
+            _parameters.ProductName = _nameText.Text.Trim();
+            _parameters.ProductPassword = _passwordText.Text;
             if (authenticated)
             {
-                ((AuthenticatedLicenseParameters)parameters).AuthenticationServerURL = _serverUrlText.Text;
+                ((AuthenticatedLicenseParameters)_parameters).AuthenticationServerURL = _serverUrlText.Text;
             }
-            return parameters;
+            return _parameters;
         }
 
         /// <summary>

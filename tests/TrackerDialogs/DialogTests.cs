@@ -13,7 +13,7 @@ namespace Infralution.Tests.TrackerDialogs
     /// <summary>
     /// The tracker's record dialogs, importers, filters and reports, through their own code
     /// </summary>
-    public class DialogTests : TrackerDatabase
+    public class DialogTests : SalesDatabase
     {
         [Fact]
         public void NewCustomerIsSavedOnlyWhenTheDialogIsConfirmed()

@@ -11,7 +11,7 @@ namespace Infralution.Tests.TrackerDialogs
     /// <summary>
     /// The dialogs that make products, keys and sales with keys, through their own code
     /// </summary>
-    public class LicensingDialogTests : TrackerDatabase
+    public class LicensingDialogTests : SalesDatabase
     {
         /// <summary>
         /// Add a product with encrypted license keys
@@ -43,15 +43,24 @@ namespace Infralution.Tests.TrackerDialogs
         public void NewProductGetsParametersThatItsKeysValidateWith()
         {
             Product product = new ProductRecordset().AddNew();
+            string shown = null;
             WhenShown<ProductDialog>(dialog =>
             {
                 Find<TextBox>(dialog, "_nameText").Text = "Gadget";
                 Find<TextBox>(dialog, "_passwordText").Text = "SECRET";
-                Find<Button>(dialog, "_okButton").PerformClick();
+                // the parameters shown before OK are the ones saved
+                WhenShown<LicenseKeyParametersDialog>(parametersDialog =>
+                {
+                    shown = Find<TextBox>(parametersDialog, "_dataText").Text;
+                    Find<Button>(parametersDialog, "_okButton").PerformClick();
+                    Find<Button>(dialog, "_okButton").PerformClick();
+                });
+                Find<Button>(dialog, "_parametersButton").PerformClick();
             });
             new ProductDialog().ShowDialog(product);
             product = Product.GetProductByName("Gadget");
             EncryptedLicenseParameters parameters = product.GetLicenseParameters();
+            Assert.Equal(LicenseUtilities.FormatVBParameters(parameters.WriteToString(false)), shown);
             Assert.Equal(LicenseType.EncryptedLicense, product.LicenseType);
             Assert.Equal("SECRET", parameters.ProductPassword);
             string key = new EncryptedLicenseProvider().GenerateKey(parameters, "Pro", 5);

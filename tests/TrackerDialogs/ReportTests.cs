@@ -10,7 +10,7 @@ namespace Infralution.Tests.TrackerDialogs
     /// <summary>
     /// The sales reports, drawn from the sales that the sales list holds
     /// </summary>
-    public class ReportTests : TrackerDatabase
+    public class ReportTests : SalesDatabase
     {
         [Fact]
         public void TrendReportTotalsEachMonthFromTheFirstSaleToTheLast()
