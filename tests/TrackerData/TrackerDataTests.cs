@@ -133,7 +133,7 @@ namespace Infralution.Tests.TrackerData
             Assert.Equal(customer.ID, soldKey.Customer_ID);
             Assert.Equal("Jones", soldKey.CustomerName);
             Assert.Equal("Widget", soldKey.ProductName);
-            Assert.Equal("Widget", new SaleRecordset(customer)[0] is Sale s ? s.ProductName : null);
+            Assert.Equal("Widget", ((Sale)new SaleRecordset(customer)[0]).ProductName);
 
             // the sale dialog cancelled: a new customer, a sale and its keys all go
             LicenseDatabase.BeginTransaction();
