@@ -24,6 +24,10 @@ namespace Infralution.VirtualData
         private string _whereClause;
         private string _groupByClause;
         private string _sortField;
+        private string _defaultSortField;
+        private PropertyDescriptor _sortProperty;
+        private ListSortDirection _sortDirection;
+        private List<string> _fieldNames;
         private string _fixedClause;
         private object[] _fixedValues = new object[0];
         private List<VirtualRecord> _records;
@@ -111,6 +115,7 @@ namespace Infralution.VirtualData
             set
             {
                 _sortField = value;
+                _sortProperty = null;
                 Refresh();
             }
         }
@@ -372,6 +377,11 @@ namespace Infralution.VirtualData
             using (DbCommand cmd = _connection.CreateCommand(sql, _fixedValues))
             using (DbDataReader reader = cmd.ExecuteReader())
             {
+                _fieldNames = new List<string>();
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    _fieldNames.Add(reader.GetName(i));
+                }
                 while (reader.Read())
                 {
                     VirtualRecord record = CreateRecord();
@@ -432,22 +442,22 @@ namespace Infralution.VirtualData
 
         bool IBindingList.SupportsSorting
         {
-            get { return false; }
+            get { return true; }
         }
 
         bool IBindingList.IsSorted
         {
-            get { return false; }
+            get { return _sortProperty != null; }
         }
 
         PropertyDescriptor IBindingList.SortProperty
         {
-            get { return null; }
+            get { return _sortProperty; }
         }
 
         ListSortDirection IBindingList.SortDirection
         {
-            get { return ListSortDirection.Ascending; }
+            get { return _sortDirection; }
         }
 
         object IBindingList.AddNew()
@@ -459,9 +469,18 @@ namespace Infralution.VirtualData
         {
         }
 
+        /// <summary>
+        /// Sort the records in the database by the field the property reads
+        /// </summary>
         void IBindingList.ApplySort(PropertyDescriptor property, ListSortDirection direction)
         {
-            throw new NotSupportedException();
+            if (_sortProperty == null)
+            {
+                _defaultSortField = _sortField;
+            }
+            SortField = "[" + property.Name + "]" + ((direction == ListSortDirection.Descending) ? " DESC" : "");
+            _sortProperty = property;
+            _sortDirection = direction;
         }
 
         int IBindingList.Find(PropertyDescriptor property, object key)
@@ -473,9 +492,15 @@ namespace Infralution.VirtualData
         {
         }
 
+        /// <summary>
+        /// Restore the sort the recordset had before <see cref="IBindingList.ApplySort"/>
+        /// </summary>
         void IBindingList.RemoveSort()
         {
-            throw new NotSupportedException();
+            if (_sortProperty != null)
+            {
+                SortField = _defaultSortField;
+            }
         }
 
         #endregion
@@ -558,11 +583,21 @@ namespace Infralution.VirtualData
         #region ITypedList Members
 
         /// <summary>
-        /// Return the properties of the records of this recordset
+        /// Return the properties of the records of this recordset that are fields of its query
+        /// (so that it can be sorted by them)
         /// </summary>
         public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
         {
-            return TypeDescriptor.GetProperties(CreateRecord().GetType());
+            List<VirtualRecord> records = Records; // reads the field names
+            PropertyDescriptorCollection properties = new PropertyDescriptorCollection(null);
+            foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(CreateRecord().GetType()))
+            {
+                if (_fieldNames.Exists(name => string.Equals(name, property.Name, StringComparison.OrdinalIgnoreCase)))
+                {
+                    properties.Add(property);
+                }
+            }
+            return properties;
         }
 
         /// <summary>

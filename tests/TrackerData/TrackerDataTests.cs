@@ -1,6 +1,10 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Infralution.Controls.VirtualTree;
 using Infralution.LicenseTracker;
 using Infralution.Licensing;
 using Infralution.Licensing.CustomGenerator;
@@ -174,6 +178,50 @@ namespace Infralution.Tests.TrackerData
             totals.WhereClause = "Evaluation = 0";
             totals.Refresh(false);
             Assert.Equal(25m, Convert.ToDecimal(totals[0]["SumOfPrice"]));
+        }
+
+        /// <summary>
+        /// Click the header of a column of a tree as the user does
+        /// </summary>
+        private static void ClickHeader(Column column)
+        {
+            MouseEventArgs mouse = new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0);
+            typeof(DataGridView).GetMethod("OnColumnHeaderMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(column.GridColumn.DataGridView, new object[] { new DataGridViewCellMouseEventArgs(column.GridColumn.Index, -1, 0, 0, mouse) });
+        }
+
+        [Fact]
+        public void AColumnHeaderOfTheSalesViewSortsInTheDatabaseOrByTheNamesShown()
+        {
+            int distributorID = NewRow("Distributor", "Self");
+            Sale smith = NewSale(NewCustomer("Smith"), NewRow("Product", "Widget"), distributorID, 0m, false);
+            Sale young = NewSale(NewCustomer("Young"), NewRow("Product", "Gadget"), distributorID, 0m, false);
+            using (Form form = new Form())
+            {
+                SaleView view = new SaleView();
+                form.Controls.Add(view);
+                form.Show();
+                Infralution.Controls.VirtualTree.VirtualTree tree = view.Tree;
+                Column product = tree.Columns.Cast<Column>().First(column => column.DataField == "ProductName");
+                Column customer = tree.Columns.Cast<Column>().First(column => column.DataField == "CustomerName");
+
+                // the query sorts by the product name; a second click turns the order round
+                ClickHeader(product);
+                Assert.Equal("[ProductName]", view.Sales.SortField);
+                Assert.Equal(young, view.Sales[0]);
+                tree.SelectAllRows();
+                Assert.Equal(young, tree.SelectedItems[0]);
+                ClickHeader(product);
+                Assert.Equal("[ProductName] DESC", view.Sales.SortField);
+                Assert.Equal(smith, view.Sales[0]);
+
+                // the customer name is made from two fields: the tree sorts the names it shows
+                ClickHeader(customer);
+                ClickHeader(customer);
+                Assert.Equal("[ProductName] DESC", view.Sales.SortField);
+                tree.SelectAllRows();
+                Assert.Equal(young, tree.SelectedItems[0]);
+            }
         }
 
         [Fact]
