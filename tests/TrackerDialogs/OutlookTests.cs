@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -114,19 +115,19 @@ namespace Infralution.Tests.TrackerDialogs
             WhenShown<ForwardMailSelectDialog>(dialog =>
             {
                 // open the folders down to the mail and choose it
-                VirtualTree tree = (VirtualTree)dialog.Controls.Find("_virtualTree", true)[0];
+                Infralution.Controls.VirtualTree.VirtualTree tree = Find<Infralution.Controls.VirtualTree.VirtualTree>(dialog, "_virtualTree");
+                FieldInfo rows = tree.GetType().GetField("_visibleRows", BindingFlags.Instance | BindingFlags.NonPublic);
                 object mail = null;
-                while (mail == null)
+                for (int i = 0; i < 4 && mail == null; i++)
                 {
-                    tree.SelectAllRows();
-                    mail = tree.SelectedItems.Cast<object>().FirstOrDefault(item => item is Outlook.MailItem);
-                    foreach (Row row in tree.SelectedRows.Cast<Row>().ToArray())
+                    foreach (Row row in ((IList)rows.GetValue(tree)).Cast<Row>().ToArray())
                     {
-                        if (!row.Expanded) row.Expand();
+                        if (row.Item is Outlook.MailItem) mail = row.Item;
+                        row.Expand();
                     }
                 }
                 tree.SelectedItem = mail;
-                Find<Button>(dialog, "_okButton").PerformClick();
+                Find<Button>(dialog, mail != null ? "_okButton" : "_cancelButton").PerformClick();
             });
             Run("ForwardEmail");
             MimeMessage forward = Outbox().Single();
