@@ -34,20 +34,35 @@ namespace Infralution.Tests.TrackerDialogs
         public void BreakdownByCountryHasASliceForEachCountryWithItsRevenue()
         {
             ImportSales(Sales);
-            SalesBreakdownReport report = new SalesBreakdownReport();
-            report.ShowReport(null, new SaleRecordset(true), BreakdownType.Country);
+            SaleRecordset sales = new SaleRecordset(true);
+            SalesBreakdownReport byProduct = new SalesBreakdownReport();
+            byProduct.ShowReport(null, sales, BreakdownType.Product);
+            SalesBreakdownReport byCountry = new SalesBreakdownReport();
+            byCountry.ShowReport(null, sales, BreakdownType.Country);
             try
             {
-                ZedGraphControl graph = (ZedGraphControl)report.Controls.Find("_graphControl", true)[0];
-                Dictionary<string, double> slices = graph.GraphPane.CurveList.Cast<PieItem>().ToDictionary(p => p.Label.Text, p => p.Value);
+                Dictionary<string, double> slices = Slices(byCountry);
                 Assert.Equal(200.0, slices["Australia"]);
                 Assert.Equal(99.5, slices["France"]);
                 Assert.Equal(2, slices.Count);
+                // each window keeps its own breakdown when the sales change
+                sales.Refresh();
+                Assert.Equal(299.5, Slices(byProduct)["Widget"]);
             }
             finally
             {
-                report.Close();
+                byProduct.Close();
+                byCountry.Close();
             }
+        }
+
+        /// <summary>
+        /// Return the values of the pie slices of a breakdown report by their labels
+        /// </summary>
+        private static Dictionary<string, double> Slices(SalesBreakdownReport report)
+        {
+            ZedGraphControl graph = (ZedGraphControl)report.Controls.Find("_graphControl", true)[0];
+            return graph.GraphPane.CurveList.Cast<PieItem>().ToDictionary(p => p.Label.Text, p => p.Value);
         }
     }
 }
