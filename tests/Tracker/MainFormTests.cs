@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Infralution.Controls.VirtualTree;
 using Infralution.LicenseTracker;
+using Infralution.Licensing;
 using Infralution.Tests.TrackerDialogs;
 using Xunit;
 
@@ -317,6 +318,22 @@ namespace Infralution.Tests.Tracker
             });
             Click("_aboutMenu");
             Assert.True(shown);
+        }
+
+        [Fact]
+        public void InstallingALicenseForTheTrackerIsRefused()
+        {
+            Func<string> message = null;
+            WhenShown<AuthenticatedLicenseInstallForm>(form =>
+            {
+                form.Controls.OfType<TextBox>().First().Text = "AAAA-BBBB-CCCC";
+                message = WhenMessage(DialogResult.OK);
+                form.Controls.OfType<Button>().First(button => button.Text == "&Install").PerformClick();
+                form.Close();
+            });
+            Assert.Null(Program.InstallLicense());
+            Assert.StartsWith("The license could not be authenticated", message());
+            Assert.Null(LicenseUtilities.ILSLicense);
         }
 
         [Fact]
