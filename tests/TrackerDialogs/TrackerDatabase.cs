@@ -11,7 +11,7 @@ namespace Infralution.Tests.TrackerDialogs
     /// </summary>
     public abstract class TrackerDatabase : IDisposable
     {
-        private string _path = Path.Combine(Path.GetTempPath(), "TrackerDialogs" + Guid.NewGuid().ToString("N") + ".mdb");
+        protected string _path = Path.Combine(Path.GetTempPath(), "TrackerDialogs" + Guid.NewGuid().ToString("N") + ".mdb");
 
         protected TrackerDatabase()
         {
@@ -63,6 +63,28 @@ namespace Infralution.Tests.TrackerDialogs
                 }
             };
             timer.Start();
+        }
+
+        /// <summary>
+        /// Answer every message box shown until the returned timer is disposed
+        /// </summary>
+        protected static IDisposable AnswerMessageBoxes(DialogResult answer)
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.Visible && form.GetType().Name.Contains("MessageBox"))
+                    {
+                        form.DialogResult = answer;
+                        return;
+                    }
+                }
+            };
+            timer.Start();
+            return timer;
         }
 
         /// <summary>

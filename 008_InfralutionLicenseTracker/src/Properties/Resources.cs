@@ -94,6 +94,7 @@ namespace Infralution.LicenseTracker.Properties
         internal static string ConfigureSuccessMsg { get { return GetString("ConfigureSuccessMsg"); } }
         internal static string ConfigureErrorMsg { get { return GetString("ConfigureErrorMsg"); } }
         internal static string AuthenticationSettingsTitle { get { return GetString("AuthenticationSettingsTitle"); } }
+        internal static string SettingsFileFilter { get { return GetString("SettingsFileFilter"); } }
         internal static string OutlookErrorTitle { get { return GetString("OutlookErrorTitle"); } }
         internal static string OutlookErrorMsg { get { return GetString("OutlookErrorMsg"); } }
         internal static string DataErrorMsg { get { return GetString("DataErrorMsg"); } }

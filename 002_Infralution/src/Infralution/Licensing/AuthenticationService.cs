@@ -30,6 +30,14 @@
 //                           expiryDays, numFloatingLicenses, blockTerminalServices, detectClonedComputers
 //                           that are set; signed; result true or false
 //   SetAuthenticationData   args password, licenseKey, authenticationData; signed; result true or false
+//   DeleteAuthentication    args password, licenseKey and, to delete only that one, computer; signed;
+//                           result true or false
+//   GetAuthenticationRecords args password, fromDate ("u" format, UTC); signed; result the
+//                           <AuthenticationRecords> of the product's keys changed since then: a <Key>
+//                           for each, holding its <LicenseKey> and <Authentication> elements
+//   UploadAuthenticationRecords args password, records (<AuthenticationRecords> as above: each key's
+//                           MaxAuthentications, AuthenticationData and authentications replace the
+//                           server's); signed; result true
 using System;
 using System.Globalization;
 using System.IO;
@@ -89,6 +97,45 @@ namespace Infralution.Licensing
             XElement args = new XElement("Args", new XElement("password", parameters.AuthenticationPassword),
                 new XElement("licenseKey", licenseKey), new XElement("authenticationData", authenticationData));
             Call(parameters, "SetAuthenticationData", args, true);
+        }
+
+        /// <summary>
+        /// Delete the authentication of a license key on a computer, or all its authentications
+        /// </summary>
+        /// <param name="parameters">The full license parameters of the product</param>
+        /// <param name="licenseKey">The license key</param>
+        /// <param name="computer">The computer, or null for every computer</param>
+        public void DeleteAuthentication(AuthenticatedLicenseParameters parameters, string licenseKey, string computer)
+        {
+            XElement args = new XElement("Args", new XElement("password", parameters.AuthenticationPassword),
+                new XElement("licenseKey", licenseKey));
+            AddArg(args, "computer", computer);
+            Call(parameters, "DeleteAuthentication", args, true);
+        }
+
+        /// <summary>
+        /// Return the product's license keys changed on the server since the given date, with their authentications
+        /// </summary>
+        /// <param name="parameters">The full license parameters of the product</param>
+        /// <param name="fromDate">The date (UTC) of the earliest change returned</param>
+        /// <returns>The &lt;AuthenticationRecords&gt; XML</returns>
+        public string GetAuthenticationRecords(AuthenticatedLicenseParameters parameters, DateTime fromDate)
+        {
+            XElement args = new XElement("Args", new XElement("password", parameters.AuthenticationPassword),
+                new XElement("fromDate", fromDate.ToString("u", CultureInfo.InvariantCulture)));
+            return Call(parameters, "GetAuthenticationRecords", args, true);
+        }
+
+        /// <summary>
+        /// Replace the limits and authentications of license keys on the server with those of the records
+        /// </summary>
+        /// <param name="parameters">The full license parameters of the product</param>
+        /// <param name="records">The &lt;AuthenticationRecords&gt; XML</param>
+        public void UploadAuthenticationRecords(AuthenticatedLicenseParameters parameters, string records)
+        {
+            XElement args = new XElement("Args", new XElement("password", parameters.AuthenticationPassword),
+                new XElement("records", records));
+            Call(parameters, "UploadAuthenticationRecords", args, true);
         }
 
         /// <summary>
