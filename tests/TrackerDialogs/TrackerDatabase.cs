@@ -12,15 +12,30 @@ namespace Infralution.Tests.TrackerDialogs
     public abstract class TrackerDatabase : IDisposable
     {
         protected string _path = Path.Combine(Path.GetTempPath(), "TrackerDialogs" + Guid.NewGuid().ToString("N") + ".mdb");
+        private Timer _watchdog = new Timer();
 
         protected TrackerDatabase()
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.schema"), _path);
             LicenseDatabase.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _path, "#{0:MM/dd/yyyy HH:mm:ss}#", "%", 255);
+            // a dialog that a test leaves waiting (an unexpected message, say) is cancelled after a
+            // while, so the test fails instead of hanging
+            DateTime end = DateTime.Now.AddSeconds(30);
+            _watchdog.Interval = 1000;
+            _watchdog.Tick += delegate
+            {
+                if (DateTime.Now < end) return;
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.Modal) form.DialogResult = DialogResult.Cancel;
+                }
+            };
+            _watchdog.Start();
         }
 
         public virtual void Dispose()
         {
+            _watchdog.Dispose();
             LicenseDatabase.Close();
             File.Delete(_path);
         }
