@@ -15,7 +15,6 @@ namespace Infralution.Controls.VirtualTree
         private int _level;
         private bool _expanded;
         private List<Row> _children;
-        private IList _childList;
 
         internal Row(VirtualTree tree, object item, Row parent, IList list)
         {
@@ -83,14 +82,6 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
-        /// The list that the child rows came from
-        /// </summary>
-        internal IList ChildList
-        {
-            get { return _childList; }
-        }
-
-        /// <summary>
         /// True once the children have been read
         /// </summary>
         internal bool ChildrenLoaded
@@ -107,20 +98,10 @@ namespace Infralution.Controls.VirtualTree
             {
                 if (_children == null)
                 {
-                    _childList = _tree.GetChildList(this);
-                    _children = _tree.CreateChildRows(this, _childList);
+                    _children = _tree.CreateChildRows(this, _tree.GetChildList(this));
                 }
                 return _children;
             }
-        }
-
-        /// <summary>
-        /// Forget the children, so that they are read again when next needed
-        /// </summary>
-        internal void ClearChildren()
-        {
-            _children = null;
-            _childList = null;
         }
 
         /// <summary>
