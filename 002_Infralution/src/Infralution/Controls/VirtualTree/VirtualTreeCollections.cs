@@ -30,29 +30,6 @@ namespace Infralution.Controls.VirtualTree
             base.InsertItem(index, item);
             _tree.UpdateColumns();
         }
-
-        protected override void SetItem(int index, Column item)
-        {
-            base.SetItem(index, item);
-            _tree.UpdateColumns();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Tree = null;
-            base.RemoveItem(index);
-            _tree.UpdateColumns();
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (Column column in this)
-            {
-                column.Tree = null;
-            }
-            base.ClearItems();
-            _tree.UpdateColumns();
-        }
     }
 
     /// <summary>
@@ -107,7 +84,7 @@ namespace Infralution.Controls.VirtualTree
     }
 
     /// <summary>
-    /// The selected rows of a VirtualTree: changing this list changes the selection shown
+    /// The selected rows of a VirtualTree: clearing this list clears the selection shown
     /// </summary>
     public class RowList : Collection<Row>
     {
@@ -123,32 +100,9 @@ namespace Infralution.Controls.VirtualTree
             _tree = tree;
         }
 
-        protected override void InsertItem(int index, Row item)
-        {
-            base.InsertItem(index, item);
-            Changed();
-        }
-
-        protected override void SetItem(int index, Row item)
-        {
-            base.SetItem(index, item);
-            Changed();
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            base.RemoveItem(index);
-            Changed();
-        }
-
         protected override void ClearItems()
         {
             base.ClearItems();
-            Changed();
-        }
-
-        private void Changed()
-        {
             if (!Updating) _tree.OnSelectedRowsChanged();
         }
     }
