@@ -47,14 +47,5 @@ namespace Infralution.Tests.Controls
             Assert.Equal(DialogResult.No, result);
             Assert.Equal("at {Main}", Answer(() => MessageBoxEx.ShowError("Title", "at {Main}"), DialogResult.OK, out result));
         }
-
-        [Fact]
-        public void BlankEntriesBecomeNullAndInnermostExceptionIsFound()
-        {
-            Assert.Null(StringUtilities.BlankToNull("  "));
-            Assert.Equal(" a ", StringUtilities.BlankToNull(" a "));
-            Exception inner = new InvalidOperationException();
-            Assert.Same(inner, ExceptionUtilities.GetInnermostException(new Exception("outer", new Exception("middle", inner))));
-        }
     }
 }

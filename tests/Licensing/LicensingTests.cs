@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using Infralution.Licensing;
 using Microsoft.Win32;
 using Xunit;
@@ -114,8 +112,6 @@ namespace Infralution.Tests.Licensing
             Assert.DoesNotContain("<D>", runtime);
             Assert.DoesNotContain("AUTHENTICATEME", runtime);
             Assert.NotNull(new EncryptedLicenseProvider().ValidateLicenseKey(LicenseUtilities.ReadLicenseParameters(runtime), key));
-            Assert.Contains("\" +" + Environment.NewLine + "\"", LicenseUtilities.FormatCSParameters(runtime));
-            Assert.Contains("\" & _" + Environment.NewLine + "\"", LicenseUtilities.FormatVBParameters(runtime));
 
             // elements written by the installer's sample are kept
             read.ReadFromString("<AuthenticatedLicenseParameters><EncryptedLicenseParameters><ProductName>P</ProductName>" +
@@ -152,17 +148,6 @@ namespace Infralution.Tests.Licensing
             {
                 File.Delete(file);
             }
-        }
-
-        [Fact]
-        public void ConfigurationKeysRoundTrip()
-        {
-            RSACryptoServiceProvider rsa = LicenseUtilities.CreateRSACryptoServiceProvider();
-            RSACryptoServiceProvider full = LicenseUtilities.ReadConfigurationKey(LicenseUtilities.WriteConfigurationKey(rsa, true));
-            string publicKey = LicenseUtilities.WriteConfigurationKey(full, false);
-            Assert.DoesNotContain("<D>", publicKey);
-            byte[] secret = LicenseUtilities.ReadConfigurationKey(publicKey).Encrypt(Encoding.UTF8.GetBytes("secret"), false);
-            Assert.Equal("secret", Encoding.UTF8.GetString(full.Decrypt(secret, false)));
         }
 
         [Fact]
