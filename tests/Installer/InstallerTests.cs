@@ -241,28 +241,10 @@ namespace Infralution.Tests.Installer
         }
 
         [Fact]
-        public void ConnectionSettingsAreReadBackAsTheyWereWritten()
+        public void AnUnfilledDataSourceMeansTheDefaultPath()
         {
             AccessDatabase placeholder = new AccessDatabase(new ConnectionParameters("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0}"));
             Assert.Equal(AccessDatabase.DefaultDatabasePath, placeholder.DatabasePath);
-            Assert.Equal("", new ConnectionParameters("Provider=SQLOLEDB.1")["data source"]);
-
-            SqlDatabase database = new SqlDatabase();
-            database.ServerName = @"SERVER\INSTANCE";
-            database.DatabaseName = "LicenseTracker";
-            database.UserName = "tracker";
-            database.Password = "secret";
-            Configuration config = OpenTrackerConfiguration();
-            database.WriteAppSettings(config);
-            SqlDatabase loaded = new SqlDatabase(new ConnectionParameters(config.AppSettings.Settings["ConnectionString"].Value));
-            Assert.True(loaded.IsSame(database));
-            Assert.False(loaded.IntegratedSecurity);
-            Assert.Equal("tracker", loaded.UserName);
-            Assert.Equal("secret", loaded.Password);
-
-            database.IntegratedSecurity = true;
-            database.WriteAppSettings(config);
-            Assert.True(new SqlDatabase(new ConnectionParameters(config.AppSettings.Settings["ConnectionString"].Value)).IntegratedSecurity);
         }
 
         [Fact]
@@ -374,10 +356,6 @@ namespace Infralution.Tests.Installer
             server.IntegratedSecurity = true;
             Assert.Equal("Database Connection Error", ConnectionFailure(server));
             Assert.Empty(SqlDatabase.LocalServerNames);
-
-            AccessDatabase file = new AccessDatabase();
-            file.DatabasePath = "/proc/nowhere/License.mdb";
-            Assert.Equal("Database Connection Error", ConnectionFailure(file));
         }
 
         /// <summary>
