@@ -1,6 +1,5 @@
 namespace Infralution.LicenseKeyGenerator.Properties
 {
-    using System.Globalization;
     using System.Resources;
 
     /// <summary>
@@ -25,14 +24,9 @@ namespace Infralution.LicenseKeyGenerator.Properties
             }
         }
 
-        /// <summary>
-        /// The culture of the resources looked up, or null for the current UI culture
-        /// </summary>
-        internal static CultureInfo Culture { get; set; }
-
         private static string GetString(string name)
         {
-            return ResourceManager.GetString(name, Culture);
+            return ResourceManager.GetString(name);
         }
 
         internal static string EvaluationMsg { get { return GetString("EvaluationMsg"); } }
