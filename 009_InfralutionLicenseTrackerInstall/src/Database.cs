@@ -503,7 +503,7 @@ namespace Infralution.LicenseTracker.Installer
                 _connection.Close();
                 // The COM object is released explicitly so the database file or connection is
                 // freed now rather than at garbage collection. ReleaseComObject throws for an object
-                // that is not a COM object (such as Mono's stand-in for ADO).
+                // that is not a COM object (such as the ADO stand-in in stubs/ADODB).
                 if (System.Runtime.InteropServices.Marshal.IsComObject(_connection))
                 {
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(_connection);

@@ -182,8 +182,8 @@ namespace Infralution.LicenseTracker.Installer
             finally
             {
                 master.Close();
-                // ReleaseComObject throws for an object that is not a COM object (such as Mono's
-                // stand-in for ADO)
+                // ReleaseComObject throws for an object that is not a COM object (such as the ADO
+                // stand-in in stubs/ADODB)
                 if (Marshal.IsComObject(master))
                 {
                     Marshal.ReleaseComObject(master);
