@@ -1,3 +1,7 @@
+//
+// STAND-IN: part of the authentication server stand-in (see Program.cs): the operations of the
+// web service, done on part 004's Database.
+//
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -1,3 +1,7 @@
+//
+// STAND-IN: part of the authentication server stand-in (see Program.cs): the SOAP over HTTP
+// listener.
+//
 using System;
 using System.Collections.Generic;
 using System.IO;
