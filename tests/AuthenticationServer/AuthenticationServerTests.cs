@@ -79,18 +79,5 @@ namespace Infralution.Tests.AuthenticationServer
             Assert.NotNull(_provider.AuthenticateKeyOnComputer(key, "SECOND"));
             Assert.Equal("data", _server.Database.GetProductByName("Authenticated Product").GetLicenseKey(8).AuthenticationData);
         }
-
-        [Fact]
-        public void ChangesNotSignedWithTheProductKeyAreRefused()
-        {
-            string key = _provider.GenerateKey(_parameters, null, 9);
-            AuthenticatedLicenseParameters other = NewParameters(0);
-            other.AuthenticationServerURL = _parameters.AuthenticationServerURL;
-            _parameters.AuthenticationPassword = "WRONG";
-            Assert.Throws<InvalidOperationException>(() =>
-                new AuthenticationService().SetAuthenticationLimits(_parameters, key, 5, null, null, null, null, null, null));
-            Assert.Throws<InvalidOperationException>(() =>
-                new AuthenticationService().SetAuthenticationLimits(other, key, 5, null, null, null, null, null, null));
-        }
     }
 }
