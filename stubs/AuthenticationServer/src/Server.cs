@@ -233,7 +233,8 @@ namespace AuthenticationServer
             licenseKey.LastAuthenticationDate = now;
             licenseKey.ChangedDate = now;
             licenseKey.Update();
-            return SignLicense(product.AuthenticatedLicenseParameters, key, computer, licenseKey.ExpiryDate).ToElement().ToString();
+            return new AuthenticatedLicenseProvider().SignLicense(product.AuthenticatedLicenseParameters, key, computer,
+                licenseKey.ExpiryDate).ToElement().ToString();
         }
 
         /// <summary>
@@ -417,20 +418,6 @@ namespace AuthenticationServer
                     return "true";
                 }
             }
-        }
-
-        /// <summary>
-        /// Sign a license for a computer with the product's server key, with the key's expiry date
-        /// </summary>
-        private static AuthenticatedLicense SignLicense(AuthenticatedLicenseParameters parameters, string key, string computer, DateTime? expiryDate)
-        {
-            AuthenticatedLicense license = new AuthenticatedLicense(parameters.ProductName, key, computer);
-            license.ExpiryDate = expiryDate;
-            using (RSACryptoServiceProvider rsa = EncryptedLicenseParameters.CreateProvider(parameters.ServerRSAKeyXml))
-            {
-                license.Signature = Convert.ToBase64String(rsa.SignData(Encoding.UTF8.GetBytes(license.SignedText), new SHA1CryptoServiceProvider()));
-            }
-            return license;
         }
     }
 }

@@ -77,11 +77,14 @@ namespace Infralution.Licensing
         /// <param name="parameters">The full license parameters (holding the private server key)</param>
         /// <param name="licenseKey">The license key</param>
         /// <param name="computerID">The ID of the computer</param>
+        /// <param name="expiryDate">The date the license expires (null if it never expires)</param>
         /// <returns>The signed license, or null if the key is not valid for the parameters</returns>
-        public AuthenticatedLicense SignLicense(AuthenticatedLicenseParameters parameters, string licenseKey, string computerID)
+        public AuthenticatedLicense SignLicense(AuthenticatedLicenseParameters parameters, string licenseKey, string computerID,
+            DateTime? expiryDate = null)
         {
             if (ValidateLicenseKey(parameters, licenseKey) == null) return null;
             AuthenticatedLicense license = new AuthenticatedLicense(parameters.ProductName, licenseKey, computerID);
+            license.ExpiryDate = expiryDate;
             using (RSACryptoServiceProvider rsa = EncryptedLicenseParameters.CreateProvider(parameters.ServerRSAKeyXml))
             {
                 byte[] signature = rsa.SignData(Encoding.UTF8.GetBytes(license.SignedText), new SHA1CryptoServiceProvider());
