@@ -1,3 +1,7 @@
+//
+// STAND-IN: part of the authentication server stand-in (see Program.cs): the operations of the
+// web service, done on part 004's Database.
+//
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
@@ -229,7 +233,8 @@ namespace AuthenticationServer
             licenseKey.LastAuthenticationDate = now;
             licenseKey.ChangedDate = now;
             licenseKey.Update();
-            return SignLicense(product.AuthenticatedLicenseParameters, key, computer, licenseKey.ExpiryDate).ToElement().ToString();
+            return new AuthenticatedLicenseProvider().SignLicense(product.AuthenticatedLicenseParameters, key, computer,
+                licenseKey.ExpiryDate).ToElement().ToString();
         }
 
         /// <summary>
@@ -413,20 +418,6 @@ namespace AuthenticationServer
                     return "true";
                 }
             }
-        }
-
-        /// <summary>
-        /// Sign a license for a computer with the product's server key, with the key's expiry date
-        /// </summary>
-        private static AuthenticatedLicense SignLicense(AuthenticatedLicenseParameters parameters, string key, string computer, DateTime? expiryDate)
-        {
-            AuthenticatedLicense license = new AuthenticatedLicense(parameters.ProductName, key, computer);
-            license.ExpiryDate = expiryDate;
-            using (RSACryptoServiceProvider rsa = EncryptedLicenseParameters.CreateProvider(parameters.ServerRSAKeyXml))
-            {
-                license.Signature = Convert.ToBase64String(rsa.SignData(Encoding.UTF8.GetBytes(license.SignedText), new SHA1CryptoServiceProvider()));
-            }
-            return license;
         }
     }
 }
