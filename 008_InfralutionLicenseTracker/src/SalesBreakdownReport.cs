@@ -315,6 +315,8 @@ namespace Infralution.LicenseTracker
             // The printer dialog comes first, so cancelling it also skips the preview.
             if (dlg.ShowDialog() == DialogResult.OK)
             {
+                // for Mono: its PrintDialog leaves a printing controller on the document, through which the preview would print instead of showing the pages
+                dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
                 previewDialog.Document = dlg.Document;
                 previewDialog.ShowDialog(this);
             }

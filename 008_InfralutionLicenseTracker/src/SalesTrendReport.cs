@@ -198,6 +198,8 @@ namespace Infralution.LicenseTracker
             dlg.Document = _graphControl.PrintDocument;
             if (dlg.ShowDialog() == DialogResult.OK)
             {
+                // for Mono: its PrintDialog leaves a printing controller on the document, through which the preview would print instead of showing the pages
+                dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
                 PrintPreviewDialog previewDialog = new PrintPreviewDialog();
                 previewDialog.Document = dlg.Document;
                 previewDialog.ShowDialog(this);
