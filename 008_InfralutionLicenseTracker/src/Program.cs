@@ -1,8 +1,11 @@
 using System;
+using System.Configuration;
+using System.IO;
 using System.Threading;
 using System.Windows.Forms;
 using Infralution.Common;
 using Infralution.Licensing;
+using Infralution.LicenseTracker.Installer;
 using Infralution.LicenseTracker.Properties;
 
 namespace Infralution.LicenseTracker
@@ -60,7 +63,34 @@ namespace Infralution.LicenseTracker
 
             try
             {
-                LicenseDatabase.Open();
+                try
+                {
+                    LicenseDatabase.Open();
+                }
+                catch (InvalidDataException)
+                {
+                    // a database of an older schema is upgraded as the installer does it, then opened
+                    DatabaseUpgradeProgressForm progress = new DatabaseUpgradeProgressForm();
+                    progress.Show();
+                    try
+                    {
+                        if (!UpgradeDatabase(ConfigurationManager.AppSettings["ConnectionString"],
+                            delegate(string message, int maxValue, int currentValue)
+                            {
+                                progress.Message = message;
+                                progress.Maximum = maxValue;
+                                progress.PerformStep();
+                            }))
+                        {
+                            throw;
+                        }
+                    }
+                    finally
+                    {
+                        progress.Close();
+                    }
+                    LicenseDatabase.Open();
+                }
             }
             catch (Exception ex)
             {
@@ -80,6 +110,32 @@ namespace Infralution.LicenseTracker
             {
                 LicenseDatabase.Close();
             }
+        }
+
+        /// <summary>
+        /// Upgrade the database to the installer's schema, as the installer does, if its schema is older
+        /// </summary>
+        /// <param name="connectionString">The connection string the installer wrote</param>
+        /// <param name="progressHandler">Reports the progress of the upgrade</param>
+        /// <returns>True if the database was upgraded</returns>
+        public static bool UpgradeDatabase(string connectionString, ProgressHandler progressHandler)
+        {
+            ConnectionParameters parameters = new ConnectionParameters(connectionString);
+            Database database;
+            if (parameters["provider"].Equals("SQLOLEDB.1", StringComparison.InvariantCultureIgnoreCase))
+            {
+                database = new SqlDatabase(parameters);
+            }
+            else
+            {
+                database = new AccessDatabase(parameters);
+            }
+            if (!database.CheckConnection(false, Installer.Properties.Resources.ConnectionErrorMsg) || !database.RequiresUpgrade)
+            {
+                return false;
+            }
+            database.Install(null, progressHandler);
+            return true;
         }
 
         /// <summary>

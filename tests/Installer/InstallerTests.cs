@@ -277,6 +277,26 @@ namespace Infralution.Tests.Installer
         }
 
         [Fact]
+        public void TheTrackerStartUpgradesAnOlderDatabaseThenOpensIt()
+        {
+            string path = MakeSchema200Database("Old.mdb");
+            string connectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + path;
+            Assert.Throws<InvalidDataException>(() => Infralution.LicenseTracker.LicenseDatabase.Open(connectionString, "#{0:MM/dd/yyyy HH:mm:ss}#", "%", 255));
+            Assert.True(Infralution.LicenseTracker.Program.UpgradeDatabase(connectionString, OnProgress));
+            Assert.Equal(new object[] { "6.2.0" }, Values(path, "SELECT * FROM [System]", "Schema"));
+            Assert.False(Infralution.LicenseTracker.Program.UpgradeDatabase(connectionString, OnProgress));
+            Infralution.LicenseTracker.LicenseDatabase.Open(connectionString, "#{0:MM/dd/yyyy HH:mm:ss}#", "%", 255);
+            try
+            {
+                Assert.Equal("Smith", new Infralution.LicenseTracker.CustomerRecordset()[0]["LastName"]);
+            }
+            finally
+            {
+                Infralution.LicenseTracker.LicenseDatabase.Close();
+            }
+        }
+
+        [Fact]
         public void DataOfTheConfiguredDatabaseIsCopiedIntoANewOne()
         {
             AccessDatabase existing = Connect("Existing.mdb", true);
