@@ -209,6 +209,8 @@ namespace Infralution.LicenseTracker
         private void _printButton_Click(object sender, EventArgs e)
         {
             if (_sales == null) return;
+            // for Mono: a print preview leaves its own controller on the document, through which this would print nothing
+            _graphControl.PrintDocument.PrintController = new System.Drawing.Printing.StandardPrintController();
             _graphControl.PrintDocument.Print();
         }
 
