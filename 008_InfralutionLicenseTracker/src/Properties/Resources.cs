@@ -1,7 +1,6 @@
 namespace Infralution.LicenseTracker.Properties
 {
     using System.Drawing;
-    using System.Globalization;
     using System.Resources;
 
     /// <summary>
@@ -10,7 +9,6 @@ namespace Infralution.LicenseTracker.Properties
     internal static class Resources
     {
         private static ResourceManager _resourceManager;
-        private static CultureInfo _culture;
 
         /// <summary>
         /// The resource manager of Resources.resx
@@ -27,23 +25,14 @@ namespace Infralution.LicenseTracker.Properties
             }
         }
 
-        /// <summary>
-        /// The culture of the resources looked up, or null for the current UI culture
-        /// </summary>
-        internal static CultureInfo Culture
-        {
-            get { return _culture; }
-            set { _culture = value; }
-        }
-
         private static string GetString(string name)
         {
-            return ResourceManager.GetString(name, _culture);
+            return ResourceManager.GetString(name);
         }
 
         private static Bitmap GetBitmap(string name)
         {
-            return (Bitmap)ResourceManager.GetObject(name, _culture);
+            return (Bitmap)ResourceManager.GetObject(name);
         }
 
         // the strings, then the images (blank placeholders for the missing art)
@@ -161,7 +150,7 @@ namespace Infralution.LicenseTracker.Properties
         /// <summary>The icon of an evaluation</summary>
         internal static Icon EvaluationIcon
         {
-            get { return (Icon)ResourceManager.GetObject("EvaluationIcon", _culture); }
+            get { return (Icon)ResourceManager.GetObject("EvaluationIcon"); }
         }
     }
 }
