@@ -68,16 +68,5 @@ namespace Infralution.Tests.AuthenticationServer
             other.ProductPassword = "OTHER";
             Assert.Null(_provider.AuthenticateKeyOnComputer(_provider.GenerateKey(other, null, 7), "FIRST"));
         }
-
-        [Fact]
-        public void NewLimitsAndDataSetOnTheServerApplyToTheKey()
-        {
-            string key = _provider.GenerateKey(_parameters, null, 8);
-            new AuthenticationService().SetAuthenticationLimits(_parameters, key, 2, null, null, null, null, null, null);
-            new AuthenticationService().SetAuthenticationData(_parameters, key, "data");
-            Assert.NotNull(_provider.AuthenticateKeyOnComputer(key, "FIRST"));
-            Assert.NotNull(_provider.AuthenticateKeyOnComputer(key, "SECOND"));
-            Assert.Equal("data", _server.Database.GetProductByName("Authenticated Product").GetLicenseKey(8).AuthenticationData);
-        }
     }
 }

@@ -185,12 +185,14 @@ namespace Infralution.Tests.TrackerAuthentication
                 database.Configure(new XmlNodeReader(settings));
                 LicensingData.Product product = database.GetProductByIpnItemNumber("ITEM-1");
                 Assert.Equal(9.5m, product.IpnCostPerUnit);
-                // a key sold with limits sets them on the authentication server
+                // a key sold with limits and data sets them on the authentication server
                 CustomGeneratorData data = new CustomGeneratorData(product.Name);
                 data.MaxAuthentications = 2;
+                data.AuthenticationData = "data";
                 LicensingData.LicenseKey key = product.CreateLicenseKey(1, data);
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "FIRST"));
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "SECOND"));
+                Assert.Equal("data", _server.Database.GetProductByName(product.Name).GetLicenseKey(key.SerialNo).AuthenticationData);
             }
         }
     }
