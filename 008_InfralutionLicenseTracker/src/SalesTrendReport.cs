@@ -187,6 +187,8 @@ namespace Infralution.LicenseTracker
             if (_sales == null) return;
             PrintDialog dlg = new PrintDialog();
             dlg.Document = _graphControl.PrintDocument;
+            // for Mono: a print preview leaves its own controller on the document, which its PrintDialog wraps, so this would print nothing
+            dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 dlg.Document.Print();
         }
