@@ -53,7 +53,7 @@ namespace Microsoft.Office.Interop.Outlook
     public class ApplicationClass : Application
     {
         private const string MailboxSetting = "OutlookMailbox";
-        private const string InboxName = "Inbox";
+        internal const string InboxName = "Inbox";
         private const string OutboxName = "Outbox";
         private NameSpaceClass _namespace;
 
@@ -109,7 +109,6 @@ namespace Microsoft.Office.Interop.Outlook
     /// </summary>
     public class NameSpaceClass : NameSpace
     {
-        private const string InboxName = "Inbox";
         private MAPIFolder _mailbox;
 
         internal NameSpaceClass(string path)
@@ -126,7 +125,7 @@ namespace Microsoft.Office.Interop.Outlook
         /// <inheritdoc/>
         public MAPIFolder GetDefaultFolder(OlDefaultFolders folderType)
         {
-            return _mailbox.Folders[InboxName];
+            return _mailbox.Folders[ApplicationClass.InboxName];
         }
     }
 }
