@@ -1263,10 +1263,10 @@ namespace Infralution.Licensing.Data
                         Execute(cmd, "CREATE UNIQUE INDEX AuthenticationComputer_Index ON Authentication(LicenseKey_ID, Computer)");
                     }
                     // add the schema kind
-                    Execute(cmd, String.Format("INSERT INTO [System] (SchemaKind, [Schema]) VALUES ('{0}', '{1}')", SchemaKind.ToString(), "5.0.0")); 
-                    // The new database is stored as 5.0.0, the version of the tables just made, so
-                    // every later upgrade step runs on it and a failed step is tried again; the
-                    // final UPDATE of System stores the current version once all steps are done.
+                    Execute(cmd, String.Format("INSERT INTO [System] (SchemaKind, [Schema]) VALUES ('{0}', '{1}')", SchemaKind.ToString(), SERVER_SCHEMA_VERSION)); 
+                    // The version is set back to 5.0.0 after the insert so that every later
+                    // upgrade step still runs on a new database; the final UPDATE of System
+                    // rewrites the stored version once all steps are done.
                     _schemaVersion = "5.0.0";
                 }
                 if (_schemaVersion == "5.0.0")

@@ -529,7 +529,7 @@ namespace Infralution.Licensing.Data
                 throw new ArgumentOutOfRangeException("increment", "Increment must be one or greater"); 
 
             long nextSerialNo = 0;
-            long maxSerialNo = LicenseParameters?.MaxSerialNo ?? int.MaxValue;
+            long maxSerialNo = LicenseParameters == null ? int.MaxValue : LicenseParameters.MaxSerialNo;
 
             using (DbCommand command = _database.Connection.CreateCommand())
             {
@@ -656,7 +656,7 @@ namespace Infralution.Licensing.Data
                 // This repeats the wrap rule from GetNextSerialNo so the keys follow the reserved
                 // block in order. With MaxSerialNo 100, a start of 99 and a count of 3, the keys
                 // are 99, 100, 1.
-                if (serialNo >= (LicenseParameters?.MaxSerialNo ?? int.MaxValue))
+                if (serialNo >= (LicenseParameters == null ? int.MaxValue : LicenseParameters.MaxSerialNo))
                 {
                     serialNo = 1;
                 }

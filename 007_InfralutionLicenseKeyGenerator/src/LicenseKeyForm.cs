@@ -48,9 +48,9 @@ namespace Infralution.LicenseKeyGenerator
         {
             int maxSerial = _parameters.ShortSerialNo ? ushort.MaxValue : int.MaxValue;
             // Keeps the last serial (serial + num - 1) within the limit; e.g. with short serials,
-            // 65535 - 2 + 1 gives a maximum start of 65534, so the keys use 65534 and 65535. Long
-            // serials stop one lower, which keeps serial + num in the loop from overflowing int.
-            _serialNoUpDown.Maximum = maxSerial - _numUpDown.Value + (_parameters.ShortSerialNo ? 1 : 0);
+            // 65535 - 2 gives a maximum start of 65533, so the keys use 65533 and 65534. This also
+            // keeps serial + num in the loop from overflowing int.
+            _serialNoUpDown.Maximum = maxSerial - _numUpDown.Value;
         }
 
         /// <summary>

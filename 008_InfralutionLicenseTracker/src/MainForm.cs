@@ -2698,7 +2698,8 @@ namespace Infralution.LicenseTracker
 			// The print dialog comes first, so the preview uses the settings chosen there.
 			if (printDialog.ShowDialog() == DialogResult.OK)
 			{
-				// for Mono: its PrintDialog leaves a printing controller on the document, through which the preview would print instead of showing the pages
+				// for Mono: its PrintDialog leaves a printing controller on the document, through
+				// which the preview would print instead of showing the pages
 				printDialog.Document.PrintController = new StandardPrintController();
 				previewDialog.Document = printDialog.Document;
 				previewDialog.ShowDialog(this);

@@ -298,7 +298,8 @@ namespace Infralution.LicenseTracker
             if (_sales == null) return;
             PrintDialog dlg = new PrintDialog();
             dlg.Document = _graphControl.PrintDocument;
-            // for Mono: a print preview leaves its own controller on the document, which its PrintDialog wraps, so this would print nothing
+            // for Mono: a print preview leaves its own controller on the document, which its
+            // PrintDialog wraps, so this would print nothing
             dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 dlg.Document.Print();
@@ -317,7 +318,8 @@ namespace Infralution.LicenseTracker
             // The printer dialog comes first, so cancelling it also skips the preview.
             if (dlg.ShowDialog() == DialogResult.OK)
             {
-                // for Mono: its PrintDialog leaves a printing controller on the document, through which the preview would print instead of showing the pages
+                // for Mono: its PrintDialog leaves a printing controller on the document, through
+                // which the preview would print instead of showing the pages
                 dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
                 previewDialog.Document = dlg.Document;
                 previewDialog.ShowDialog(this);
@@ -330,7 +332,8 @@ namespace Infralution.LicenseTracker
         private void _printButton_Click(object sender, EventArgs e)
         {
             if (_sales == null) return;
-            // for Mono: a print preview leaves its own controller on the document, through which this would print nothing
+            // for Mono: a print preview leaves its own controller on the document, through which
+            // this would print nothing
             _graphControl.PrintDocument.PrintController = new System.Drawing.Printing.StandardPrintController();
             // This prints straight to the document's current printer without asking.
             _graphControl.PrintDocument.Print();

@@ -1006,13 +1006,12 @@ namespace Infralution.LicenseTracker.Installer
             // executing the installation
             int utcHourOffset = -(int)Math.Round(TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).TotalHours);
             // The filter "<> ipnDistributor" keeps IPN rows from being shifted a second time. When
-            // the ID is zero, the filter matches every distributor with a nonzero ID; rows without
-            // a distributor are converted too.
+            // the ID is zero, the filter matches every distributor with a nonzero ID.
             Execute(String.Format(
-                "UPDATE Sale SET [Date] = DateAdd({0}, {1}, [Date]) WHERE (Distributor_ID <> {2} OR Distributor_ID IS NULL)",
+                "UPDATE Sale SET [Date] = DateAdd({0}, {1}, [Date]) WHERE Distributor_ID <> {2}",
                 hourParameter, utcHourOffset, ipnDistributor));
             Execute(String.Format(
-                "UPDATE LicenseKey SET DateIssued = DateAdd({0}, {1}, DateIssued) WHERE (Distributor_ID <> {2} OR Distributor_ID IS NULL) AND DateIssued IS NOT NULL",
+                "UPDATE LicenseKey SET DateIssued = DateAdd({0}, {1}, DateIssued) WHERE Distributor_ID <> {2} AND DateIssued IS NOT NULL",
                 hourParameter, utcHourOffset, ipnDistributor));
         }
 
@@ -1116,7 +1115,6 @@ namespace Infralution.LicenseTracker.Installer
             // against the parent.
             products.Fields["ImportAsParentProduct"].Value = true;
             products.Update(Type.Missing, Type.Missing);
-            products.Close();
         }
         /// <summary>
         /// Creates a sample product for IPN

@@ -110,8 +110,8 @@ namespace Infralution.Tests.KeyGenerator
                 Field<Button>(form, "_generateKeysButton").PerformClick();
             }
             Assert.Equal(2, maxKeys);
-            // two short serials can start at 65534, so the last one is 65535
-            Assert.Equal(65534, maxSerialNo);
+            // serial numbers + number of keys <= max: two short serials start at most at 65533
+            Assert.Equal(65533, maxSerialNo);
             EncryptedLicenseParameters parameters = LicenseUtilities.ReadLicenseParameters(Sample("ENCRYPTED_SAMPLE_PARAMETERS"));
             string[] lines = keys.Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             for (int serialNo = 0; serialNo < 2; serialNo++)
