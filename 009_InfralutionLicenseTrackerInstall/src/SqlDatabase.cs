@@ -248,13 +248,23 @@ namespace Infralution.LicenseTracker.Installer
         /// <param name="column">the column</param>
         private void DropDefaultConstraint(string table, string column)
         {
-            Execute(string.Format(@"DECLARE @ConstraintName nvarchar(200)
+            Command command = new CommandClass();
+            command.CommandType = CommandTypeEnum.adCmdText;
+            command.ActiveConnection = Connection;
+            command.CommandText = string.Format(@"DECLARE @ConstraintName nvarchar(200)
                 SELECT @ConstraintName = d.name FROM sys.tables t
                     JOIN sys.default_constraints d ON d.parent_object_id = t.object_id
                     JOIN sys.columns c ON c.object_id = t.object_id AND c.column_id = d.parent_column_id
-                    WHERE t.name = '{0}' AND c.name = '{1}'
+                    WHERE t.name = ? AND c.name = ?
                 IF @ConstraintName IS NOT NULL EXEC('ALTER TABLE [{0}] DROP CONSTRAINT ' + @ConstraintName)", 
-                table, column));
+                table);
+            command.Parameters.Append(command.CreateParameter("table", DataTypeEnum.adVarWChar, 
+                ParameterDirectionEnum.adParamInput, 128, table));
+            command.Parameters.Append(command.CreateParameter("column", DataTypeEnum.adVarWChar, 
+                ParameterDirectionEnum.adParamInput, 128, column));
+            object recordsAffected;
+            object parameters = System.Reflection.Missing.Value;
+            command.Execute(out recordsAffected, ref parameters, 0);
         }
 
         /// <summary>

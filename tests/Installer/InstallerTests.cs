@@ -405,9 +405,15 @@ namespace Infralution.Tests.Installer
             SchemaReader database = new SchemaReader();
             database.DatabasePath = Path.Combine(_folder, "Other.mdb");
             File.WriteAllBytes(database.DatabasePath, new byte[0]);
-            Execute(database.DatabasePath,
-                "CREATE TABLE [System] ([Schema] NVARCHAR(50), SchemaKind NVARCHAR(50))",
-                "INSERT INTO [System] ([Schema], SchemaKind) VALUES ('" + schema + "', '" + schemaKind + "')");
+            Execute(database.DatabasePath, "CREATE TABLE [System] ([Schema] NVARCHAR(50), SchemaKind NVARCHAR(50))");
+            Connection connection = Open(database.DatabasePath);
+            Command insert = new CommandClass();
+            insert.ActiveConnection = connection;
+            insert.CommandText = "INSERT INTO [System] ([Schema], SchemaKind) VALUES (?, ?)";
+            object recordsAffected;
+            object values = new object[] { schema, schemaKind };
+            insert.Execute(out recordsAffected, ref values, 0);
+            connection.Close();
             ApplicationException e = Assert.Throws<ApplicationException>(() => database.ReadSchemaVersion());
             Assert.Equal(message, e.Message);
         }

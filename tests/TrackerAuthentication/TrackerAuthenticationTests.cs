@@ -89,12 +89,12 @@ namespace Infralution.Tests.TrackerAuthentication
             Authenticate("FIRST");
             _product.ImportAuthenticationData(null, false);
             Assert.Equal("FIRST;", Computers());
-            Assert.Equal(1, Count("LicenseKey", "NewAuthenticationCount = 1"));
+            Assert.Equal(1, Count("LicenseKey", "NewAuthenticationCount = ?", 1));
             // a second import takes the changes since the first, and they replace what it brought
             Assert.Throws<AuthenticationsExceededException>(() => Authenticate("SECOND"));
             _product.ImportAuthenticationData(null, false);
             Assert.Equal("FIRST;", Computers());
-            Assert.Equal(1, Count("LicenseKey", "FailedAuthenticationCount = 1"));
+            Assert.Equal(1, Count("LicenseKey", "FailedAuthenticationCount = ?", 1));
         }
 
         [Fact]

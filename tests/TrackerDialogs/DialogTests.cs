@@ -52,7 +52,7 @@ namespace Infralution.Tests.TrackerDialogs
                 Find<Button>(dialog, "_okButton").PerformClick();
             });
             new DistributorDialog().ShowDialog(distributor);
-            Assert.Equal(1, Count("Distributor", "Name = 'Reseller'"));
+            Assert.Equal(1, Count("Distributor", "Name = ?", "Reseller"));
             Assert.IsType<CsvSalesImporter>(new DistributorRecordset().Cast<Distributor>().Single(d => d.Name == "Reseller").SaleImporter);
         }
 

@@ -50,11 +50,11 @@ namespace Infralution.Tests.TrackerDialogs
         }
 
         /// <summary>
-        /// Return the number of rows of a table that meet a condition
+        /// Return the number of rows of a table that meet a condition, with a ? for each value
         /// </summary>
-        protected static int Count(string table, string condition = "1 = 1")
+        protected static int Count(string table, string condition = "1 = 1", params object[] values)
         {
-            return Convert.ToInt32(LicenseDatabase.VirtualConnection.ExecuteScalar("SELECT COUNT(*) FROM " + table + " WHERE " + condition));
+            return Convert.ToInt32(LicenseDatabase.VirtualConnection.ExecuteScalar("SELECT COUNT(*) FROM " + table + " WHERE " + condition, values));
         }
 
         /// <summary>
