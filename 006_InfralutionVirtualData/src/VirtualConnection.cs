@@ -30,14 +30,6 @@ namespace Infralution.VirtualData
         }
 
         /// <summary>
-        /// The underlying database connection
-        /// </summary>
-        public DbConnection Connection
-        {
-            get { return _connection; }
-        }
-
-        /// <summary>
         /// The number of writes made through this connection. Records use it to tell whether their
         /// row may have been deleted since they last checked.
         /// </summary>

@@ -22,8 +22,8 @@ namespace Infralution.LicenseTracker
         private System.ComponentModel.IContainer components = null;
 
         /// <summary>
-        /// Stays null until the view is first shown while a database is open, so Distributors and
-        /// Items return null before then.
+        /// Stays null until the view is first shown while a database is open, so Items returns
+        /// null before then.
         /// </summary>
         private DistributorRecordset _distributors = null;
         #endregion
@@ -34,14 +34,6 @@ namespace Infralution.LicenseTracker
         public DistributorView()
         {
             InitializeComponent();
-        }
-
-        /// <summary>
-        /// Gets a reference to the underlying distributors recordset
-        /// </summary>
-        public DistributorRecordset Distributors
-        {
-            get { return _distributors; }
         }
 
         /// <summary>

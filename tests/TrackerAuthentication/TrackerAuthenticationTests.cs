@@ -192,7 +192,10 @@ namespace Infralution.Tests.TrackerAuthentication
                 LicensingData.LicenseKey key = product.CreateLicenseKey(1, data);
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "FIRST"));
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "SECOND"));
-                Assert.Equal("data", _server.Database.GetProductByName(product.Name).GetLicenseKey(key.SerialNo).AuthenticationData);
+                using (LicensingData.Database server = new LicensingData.Database("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(_folder, "Authentication.mdb"), false, false))
+                {
+                    Assert.Equal("data", server.GetProductByName(product.Name).GetLicenseKey(key.SerialNo).AuthenticationData);
+                }
             }
         }
     }

@@ -3,7 +3,6 @@
 // position.
 //
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace ADODB
@@ -50,7 +49,7 @@ namespace ADODB
         /// <summary>Create a parameter</summary>
         public Parameter CreateParameter(string Name, DataTypeEnum Type, ParameterDirectionEnum Direction, int Size, object Value)
         {
-            return new ParameterClass { Name = Name, Type = Type, Direction = Direction, Size = Size, Value = Value };
+            return new ParameterClass { Name = Name, Size = Size, Value = Value };
         }
 
         /// <summary>Run the command with the values of its parameters (or those given as an array)</summary>
@@ -68,14 +67,12 @@ namespace ADODB
     /// <summary>
     /// The parameters of a command
     /// </summary>
-    public interface Parameters : IEnumerable
+    public interface Parameters
     {
         /// <summary>Add a parameter</summary>
         void Append(object Object);
         /// <summary>A parameter by name or position</summary>
         Parameter this[object Index] { get; }
-        /// <summary>The number of parameters</summary>
-        int Count { get; }
     }
 
     internal class ParametersClass : Parameters
@@ -100,16 +97,6 @@ namespace ADODB
                 return List[index];
             }
         }
-
-        public int Count
-        {
-            get { return List.Count; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return List.GetEnumerator();
-        }
     }
 
     /// <summary>
@@ -119,10 +106,6 @@ namespace ADODB
     {
         /// <summary>The name</summary>
         string Name { get; set; }
-        /// <summary>The type</summary>
-        DataTypeEnum Type { get; set; }
-        /// <summary>The direction</summary>
-        ParameterDirectionEnum Direction { get; set; }
         /// <summary>The size</summary>
         int Size { get; set; }
         /// <summary>The value</summary>
@@ -132,8 +115,6 @@ namespace ADODB
     internal class ParameterClass : Parameter
     {
         public string Name { get; set; }
-        public DataTypeEnum Type { get; set; }
-        public ParameterDirectionEnum Direction { get; set; }
         public int Size { get; set; }
         public object Value { get; set; }
     }

@@ -20,27 +20,13 @@ namespace ADODB
     /// <summary>Cursor types (every recordset here is a keyset)</summary>
     public enum CursorTypeEnum
     {
-        /// <summary>Unspecified</summary>
-        adOpenUnspecified = -1,
-        /// <summary>Forward only</summary>
-        adOpenForwardOnly = 0,
         /// <summary>Keyset</summary>
         adOpenKeyset = 1,
-        /// <summary>Dynamic</summary>
-        adOpenDynamic = 2,
-        /// <summary>Static</summary>
-        adOpenStatic = 3,
     }
 
     /// <summary>Lock types (every recordset of one table here is updatable)</summary>
     public enum LockTypeEnum
     {
-        /// <summary>Unspecified</summary>
-        adLockUnspecified = -1,
-        /// <summary>Read only</summary>
-        adLockReadOnly = 1,
-        /// <summary>Pessimistic</summary>
-        adLockPessimistic = 2,
         /// <summary>Optimistic</summary>
         adLockOptimistic = 3,
     }
@@ -48,8 +34,6 @@ namespace ADODB
     /// <summary>Command types</summary>
     public enum CommandTypeEnum
     {
-        /// <summary>Unspecified</summary>
-        adCmdUnspecified = -1,
         /// <summary>SQL text</summary>
         adCmdText = 1,
     }
@@ -64,8 +48,6 @@ namespace ADODB
     /// <summary>Field and parameter types</summary>
     public enum DataTypeEnum
     {
-        /// <summary>No value</summary>
-        adEmpty = 0,
         /// <summary>16-bit integer</summary>
         adSmallInt = 2,
         /// <summary>32-bit integer</summary>

@@ -57,14 +57,6 @@ namespace AuthenticationServer
         }
 
         /// <summary>
-        /// The server's database
-        /// </summary>
-        public Database Database
-        {
-            get { return _database; }
-        }
-
-        /// <summary>
         /// Serve SOAP requests on the given port of this machine
         /// </summary>
         public void Start(int port)

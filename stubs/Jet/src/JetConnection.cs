@@ -44,13 +44,6 @@ namespace Jet
         }
 
         /// <summary>
-        /// Create a closed connection
-        /// </summary>
-        public JetConnection()
-        {
-        }
-
-        /// <summary>
         /// Create a closed connection with the given connection string
         /// </summary>
         public JetConnection(string connectionString)
