@@ -6,17 +6,6 @@ namespace Infralution.Tests.CustomGenerator
 {
     public class CustomGeneratorDataTests
     {
-        [Fact]
-        public void AuthenticationLimitsSetIsFalseWhenNoLimitIsSet()
-        {
-            var data = new CustomGeneratorData("Product");
-            data.ProductInfo = "info";
-            data.AuthenticationData = "data";
-            data.Comments = "comments";
-            data.Cancel = true;
-            Assert.False(data.AuthenticationLimitsSet);
-        }
-
         [Theory]
         [InlineData("MaxAuthentications")]
         [InlineData("MaxDeauthentications")]

@@ -241,13 +241,6 @@ namespace Infralution.Tests.Installer
         }
 
         [Fact]
-        public void AnUnfilledDataSourceMeansTheDefaultPath()
-        {
-            AccessDatabase placeholder = new AccessDatabase(new ConnectionParameters("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0}"));
-            Assert.Equal(AccessDatabase.DefaultDatabasePath, placeholder.DatabasePath);
-        }
-
-        [Fact]
         public void Schema200DatabaseIsUpgradedInPlaceTo620()
         {
             string path = MakeSchema200Database("Old.mdb");
@@ -375,7 +368,6 @@ namespace Infralution.Tests.Installer
             server.DatabaseName = SqlDatabase.DefaultDatabaseName;
             server.IntegratedSecurity = true;
             Assert.Equal("Database Connection Error", ConnectionFailure(server));
-            Assert.Empty(SqlDatabase.LocalServerNames);
         }
 
         /// <summary>

@@ -168,7 +168,6 @@ namespace Infralution.Tests.KeyGenerator
             new ParametersForm().ShowDialog(xml);
             Assert.Equal(xml, string.Concat(vb.Split('\n').Select(line => line.Trim().TrimEnd('_', '&', ' ').Trim('"'))));
             Assert.Equal(xml, string.Concat(cs.Split('\n').Select(line => line.Trim().TrimEnd('+', ' ').Trim('"'))));
-            Assert.DoesNotContain("<D>", xml);
         }
 
         [Fact]

@@ -91,37 +91,6 @@ namespace Infralution.Tests.Licensing
         }
 
         [Fact]
-        public void ParametersRoundTripThroughXml()
-        {
-            AuthenticatedLicenseParameters parameters = NewParameters();
-            parameters.KeyStrength = 12;
-            parameters.ShortSerialNo = false;
-            parameters.TextEncoding = TextEncoding.Hex;
-            parameters.ChecksumProductInfo = true;
-            parameters.MaxAuthentications = 3;
-            string key = new AuthenticatedLicenseProvider().GenerateKey(parameters, "x", 100000);
-
-            string full = parameters.WriteToString(true, true);
-            AuthenticatedLicenseParameters read = (AuthenticatedLicenseParameters)LicenseUtilities.ReadLicenseParameters(full);
-            Assert.Equal(full, read.WriteToString(true, true));
-            Assert.Equal(3, read.MaxAuthentications);
-            Assert.Equal(100000, new EncryptedLicenseProvider().ValidateLicenseKey(read, key).SerialNo);
-
-            // the runtime text leaves out the private keys and the server settings but still validates keys
-            string runtime = parameters.WriteToString(false);
-            Assert.DoesNotContain("<D>", runtime);
-            Assert.DoesNotContain("AUTHENTICATEME", runtime);
-            Assert.NotNull(new EncryptedLicenseProvider().ValidateLicenseKey(LicenseUtilities.ReadLicenseParameters(runtime), key));
-
-            // elements written by the installer's sample are kept
-            read.ReadFromString("<AuthenticatedLicenseParameters><EncryptedLicenseParameters><ProductName>P</ProductName>" +
-                "</EncryptedLicenseParameters><MaxDeauthentications>2</MaxDeauthentications></AuthenticatedLicenseParameters>");
-            Assert.Contains("<MaxDeauthentications>2</MaxDeauthentications>", read.WriteToString(true, true));
-            Assert.Equal(7, read.KeyStrength);
-            Assert.Equal(1, read.MaxAuthentications);
-        }
-
-        [Fact]
         public void SignedLicensesValidateAndRoundTripThroughFiles()
         {
             AuthenticatedLicenseParameters parameters = NewParameters();

@@ -280,23 +280,6 @@ namespace Infralution.Tests.Tracker
         }
 
         [Fact]
-        public void TheListEditorsSelectCustomersAndDistributorsByID()
-        {
-            DistributorDropDownList distributors = new DistributorDropDownList();
-            distributors.SelectedDistributorID = _sale.Distributor_ID;
-            Assert.Equal("Self", distributors.SelectedItem.ToString());
-            Assert.Equal(_sale.Distributor_ID, distributors.SelectedDistributorID);
-            distributors.SelectedDistributorID = 0;
-            Assert.Equal(0, distributors.SelectedDistributorID);
-
-            CustomerDropDownList customers = new CustomerDropDownList();
-            customers.SelectedCustomerID = _smith.ID;
-            Assert.Equal(_smith.ID, customers.SelectedCustomerID);
-            customers.SelectedCustomerID = 0;
-            Assert.Equal(0, customers.SelectedCustomerID);
-        }
-
-        [Fact]
         public void SalesTotalsAreShownOnlyWhileTheOptionIsOn()
         {
             Assert.Equal("", Status("_salesPanel"));

@@ -6,7 +6,6 @@ using System.Xml;
 using Infralution.Licensing;
 using Infralution.Licensing.CustomGenerator;
 using Infralution.LicenseTracker;
-using Infralution.Tests.AuthenticationServer;
 using Infralution.Tests.TrackerDialogs;
 using Xunit;
 using LicensingData = Infralution.Licensing.Data;
@@ -34,7 +33,7 @@ namespace Infralution.Tests.TrackerAuthentication
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            _parameters = AuthenticationServerTests.NewParameters(port);
+            _parameters = NewParameters(port);
             _product = NewProduct(_parameters);
             _key = NewKey(_product, 7);
             // Authentication > Configure: the settings file gets the parameters of each authenticated product
@@ -50,6 +49,20 @@ namespace Infralution.Tests.TrackerAuthentication
             _server.Dispose();
             Directory.Delete(_folder, true);
             base.Dispose();
+        }
+
+        /// <summary>
+        /// Parameters of a product served on the given port, with new keys
+        /// </summary>
+        private static AuthenticatedLicenseParameters NewParameters(int port)
+        {
+            AuthenticatedLicenseParameters parameters = new AuthenticatedLicenseParameters();
+            parameters.ProductName = "Authenticated Product";
+            parameters.ProductPassword = "TEST";
+            parameters.AuthenticationPassword = "AUTHENTICATEME";
+            parameters.AuthenticationServerURL = string.Format("http://localhost:{0}/AuthenticationService.asmx", port);
+            parameters.MaxAuthentications = 1;
+            return parameters;
         }
 
         private static Product NewProduct(AuthenticatedLicenseParameters parameters)
@@ -159,7 +172,7 @@ namespace Infralution.Tests.TrackerAuthentication
         [Fact]
         public void TheServerServesEachProductTheTrackerConfigures()
         {
-            AuthenticatedLicenseParameters parameters = AuthenticationServerTests.NewParameters(0);
+            AuthenticatedLicenseParameters parameters = NewParameters(0);
             parameters.ProductName = "Second Product";
             parameters.AuthenticationServerURL = _parameters.AuthenticationServerURL;
             Product product = NewProduct(parameters);

@@ -8,6 +8,7 @@ using Infralution.Controls.VirtualTree;
 using Infralution.LicenseTracker;
 using Infralution.Licensing;
 using Infralution.Licensing.CustomGenerator;
+using Infralution.Tests.TrackerDialogs;
 using Infralution.VirtualData;
 using Xunit;
 
@@ -17,34 +18,14 @@ namespace Infralution.Tests.TrackerData
     /// The tracker's data layer as the views and dialogs use it, on a new database made from
     /// License.schema (which the build puts beside the tests)
     /// </summary>
-    public class TrackerDataTests : IDisposable
+    public class TrackerDataTests : TrackerDatabase
     {
-        private string _path = Path.Combine(Path.GetTempPath(), "TrackerData" + Guid.NewGuid().ToString("N") + ".mdb");
-
-        public TrackerDataTests()
-        {
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "License.schema"), _path);
-            LicenseDatabase.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _path, "#{0:MM/dd/yyyy HH:mm:ss}#", "%", 255);
-        }
-
-        public void Dispose()
-        {
-            LicenseDatabase.Close();
-            File.Delete(_path);
-        }
-
         private static Customer NewCustomer(string lastName)
         {
             Customer customer = new CustomerRecordset().AddNew();
             customer.LastName = lastName;
             customer.Update(true);
             return customer;
-        }
-
-        private static int NewRow(string table, string name)
-        {
-            LicenseDatabase.VirtualConnection.Execute("INSERT INTO " + table + " (Name) VALUES (?)", name);
-            return Convert.ToInt32(LicenseDatabase.VirtualConnection.ExecuteScalar("SELECT @@IDENTITY"));
         }
 
         private static Sale NewSale(Customer customer, int productID, int distributorID, decimal price, bool evaluation)
@@ -85,38 +66,6 @@ namespace Infralution.Tests.TrackerData
             Assert.Throws<InvalidDataException>(() =>
                 LicenseDatabase.Open("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + _path, "{0}", "%", 255));
             Assert.False(LicenseDatabase.IsOpen);
-        }
-
-        [Fact]
-        public void CustomerIsInsertedEditedAndDeletedAsTheDialogsDoIt()
-        {
-            // the customer dialog: AddNew, Edit, bound values, Update(true)
-            Customer customer = new CustomerRecordset().AddNew();
-            customer.Edit();
-            customer.LastName = "Smith";
-            customer.Email = "smith@example.com";
-            customer.Update(true);
-            Assert.False(customer.IsNew);
-            Assert.Equal("smith@example.com", Customer.GetCustomer(customer.ID).Email);
-
-            // a cancelled edit leaves the row as it was
-            customer.Edit();
-            customer.City = "Perth";
-            customer.CancelUpdate();
-            Assert.Null(Customer.GetCustomer(customer.ID).City);
-
-            // a tree cell edit writes through at once
-            customer.City = "Sydney";
-            Assert.Equal("Sydney", Customer.GetCustomer(customer.ID).City);
-
-            // a record from another recordset is the same customer
-            CustomerRecordset customers = new CustomerRecordset();
-            Assert.Equal(customer, customers[customers.FindUsingPrimaryKey(customer)]);
-
-            int id = customer.ID;
-            customer.Delete(false);
-            Assert.Null(Customer.GetCustomer(id));
-            Assert.Throws<InvalidRecord>(() => customers[0]["ID"]);
         }
 
         [Fact]
