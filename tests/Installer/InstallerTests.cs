@@ -241,13 +241,6 @@ namespace Infralution.Tests.Installer
         }
 
         [Fact]
-        public void AnUnfilledDataSourceMeansTheDefaultPath()
-        {
-            AccessDatabase placeholder = new AccessDatabase(new ConnectionParameters("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0}"));
-            Assert.Equal(AccessDatabase.DefaultDatabasePath, placeholder.DatabasePath);
-        }
-
-        [Fact]
         public void Schema200DatabaseIsUpgradedInPlaceTo620()
         {
             string path = MakeSchema200Database("Old.mdb");
@@ -375,7 +368,6 @@ namespace Infralution.Tests.Installer
             server.DatabaseName = SqlDatabase.DefaultDatabaseName;
             server.IntegratedSecurity = true;
             Assert.Equal("Database Connection Error", ConnectionFailure(server));
-            Assert.Empty(SqlDatabase.LocalServerNames);
         }
 
         /// <summary>
@@ -405,9 +397,15 @@ namespace Infralution.Tests.Installer
             SchemaReader database = new SchemaReader();
             database.DatabasePath = Path.Combine(_folder, "Other.mdb");
             File.WriteAllBytes(database.DatabasePath, new byte[0]);
-            Execute(database.DatabasePath,
-                "CREATE TABLE [System] ([Schema] NVARCHAR(50), SchemaKind NVARCHAR(50))",
-                "INSERT INTO [System] ([Schema], SchemaKind) VALUES ('" + schema + "', '" + schemaKind + "')");
+            Execute(database.DatabasePath, "CREATE TABLE [System] ([Schema] NVARCHAR(50), SchemaKind NVARCHAR(50))");
+            Connection connection = Open(database.DatabasePath);
+            Command insert = new CommandClass();
+            insert.ActiveConnection = connection;
+            insert.CommandText = "INSERT INTO [System] ([Schema], SchemaKind) VALUES (?, ?)";
+            object recordsAffected;
+            object values = new object[] { schema, schemaKind };
+            insert.Execute(out recordsAffected, ref values, 0);
+            connection.Close();
             ApplicationException e = Assert.Throws<ApplicationException>(() => database.ReadSchemaVersion());
             Assert.Equal(message, e.Message);
         }

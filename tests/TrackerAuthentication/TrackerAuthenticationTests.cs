@@ -6,7 +6,6 @@ using System.Xml;
 using Infralution.Licensing;
 using Infralution.Licensing.CustomGenerator;
 using Infralution.LicenseTracker;
-using Infralution.Tests.AuthenticationServer;
 using Infralution.Tests.TrackerDialogs;
 using Xunit;
 using LicensingData = Infralution.Licensing.Data;
@@ -34,7 +33,7 @@ namespace Infralution.Tests.TrackerAuthentication
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            _parameters = AuthenticationServerTests.NewParameters(port);
+            _parameters = NewParameters(port);
             _product = NewProduct(_parameters);
             _key = NewKey(_product, 7);
             // Authentication > Configure: the settings file gets the parameters of each authenticated product
@@ -50,6 +49,20 @@ namespace Infralution.Tests.TrackerAuthentication
             _server.Dispose();
             Directory.Delete(_folder, true);
             base.Dispose();
+        }
+
+        /// <summary>
+        /// Parameters of a product served on the given port, with new keys
+        /// </summary>
+        private static AuthenticatedLicenseParameters NewParameters(int port)
+        {
+            AuthenticatedLicenseParameters parameters = new AuthenticatedLicenseParameters();
+            parameters.ProductName = "Authenticated Product";
+            parameters.ProductPassword = "TEST";
+            parameters.AuthenticationPassword = "AUTHENTICATEME";
+            parameters.AuthenticationServerURL = string.Format("http://localhost:{0}/AuthenticationService.asmx", port);
+            parameters.MaxAuthentications = 1;
+            return parameters;
         }
 
         private static Product NewProduct(AuthenticatedLicenseParameters parameters)
@@ -89,12 +102,12 @@ namespace Infralution.Tests.TrackerAuthentication
             Authenticate("FIRST");
             _product.ImportAuthenticationData(null, false);
             Assert.Equal("FIRST;", Computers());
-            Assert.Equal(1, Count("LicenseKey", "NewAuthenticationCount = 1"));
+            Assert.Equal(1, Count("LicenseKey", "NewAuthenticationCount = ?", 1));
             // a second import takes the changes since the first, and they replace what it brought
             Assert.Throws<AuthenticationsExceededException>(() => Authenticate("SECOND"));
             _product.ImportAuthenticationData(null, false);
             Assert.Equal("FIRST;", Computers());
-            Assert.Equal(1, Count("LicenseKey", "FailedAuthenticationCount = 1"));
+            Assert.Equal(1, Count("LicenseKey", "FailedAuthenticationCount = ?", 1));
         }
 
         [Fact]
@@ -159,7 +172,7 @@ namespace Infralution.Tests.TrackerAuthentication
         [Fact]
         public void TheServerServesEachProductTheTrackerConfigures()
         {
-            AuthenticatedLicenseParameters parameters = AuthenticationServerTests.NewParameters(0);
+            AuthenticatedLicenseParameters parameters = NewParameters(0);
             parameters.ProductName = "Second Product";
             parameters.AuthenticationServerURL = _parameters.AuthenticationServerURL;
             Product product = NewProduct(parameters);
@@ -192,7 +205,10 @@ namespace Infralution.Tests.TrackerAuthentication
                 LicensingData.LicenseKey key = product.CreateLicenseKey(1, data);
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "FIRST"));
                 Assert.NotNull(_provider.AuthenticateKeyOnComputer(key.Key, "SECOND"));
-                Assert.Equal("data", _server.Database.GetProductByName(product.Name).GetLicenseKey(key.SerialNo).AuthenticationData);
+                using (LicensingData.Database server = new LicensingData.Database("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + Path.Combine(_folder, "Authentication.mdb"), false, false))
+                {
+                    Assert.Equal("data", server.GetProductByName(product.Name).GetLicenseKey(key.SerialNo).AuthenticationData);
+                }
             }
         }
     }
