@@ -1,11 +1,11 @@
 //
 // STAND-IN: the authentication server.  The products with authenticated licenses call a web
 // service (AuthenticationService.asmx) that is not in the repository.  This small program serves,
-// over SOAP/HTTP on this machine (127.0.0.1), the operations that the licensing library's
-// AuthenticationService sends, and does their work with part 004 (a Database of kind
-// Authentication on the Jet stand-in).  The port, the database file and the settings file that the
-// License Key Generator and the License Tracker write (ConfigureServerSettings) come from
-// AuthenticationServer.exe.config.
+// over SOAP/HTTP on this machine (127.0.0.1), the operations that the AuthenticationService of the
+// licensing library and that of the UWP library (005) send, and does their work with part 004 (a
+// Database of kind Authentication on the Jet stand-in).  The port, the database file and the
+// settings file that the License Key Generator and the License Tracker write
+// (ConfigureServerSettings) come from AuthenticationServer.exe.config.
 //
 using System;
 using System.Configuration;

@@ -28,6 +28,16 @@ namespace AuthenticationServer
         /// </summary>
         public const string ServiceNamespace = "http://licensing-service.example/webservices";
 
+        /// <summary>
+        /// The operations, not signed, whose result is text encrypted with the request's key
+        /// </summary>
+        private static readonly string[] EncryptedResultOperations = { "Authenticate", "Reauthenticate", "GetProductInfo", "GetAuthenticationData" };
+
+        /// <summary>
+        /// The operations, not signed, whose result is plain text (a bool or an int)
+        /// </summary>
+        private static readonly string[] PlainResultOperations = { "Deauthenticate", "IsAuthenticated", "RemainingAuthentications" };
+
         private Database _database;
         private string _settingsFile;
         private DateTime _settingsTime;
@@ -110,10 +120,13 @@ namespace AuthenticationServer
                     writer.WriteElementString("Name", name);
                     writer.WriteElementString("LicenseType", LicenseType.AuthenticatedLicense.ToString());
                     parameters.WriteTo(writer);
-                    XmlNode max = parameters.SelectSingleNode("MaxAuthentications");
-                    if (max != null)
+                    foreach (string setting in new string[] { "MaxAuthentications", "MaxDeauthentications", "DetectClonedComputers" })
                     {
-                        writer.WriteElementString("KeyMaxAuthentications", max.InnerText);
+                        XmlNode value = parameters.SelectSingleNode(setting);
+                        if (value != null)
+                        {
+                            writer.WriteElementString("Key" + setting, value.InnerText);
+                        }
                     }
                     writer.WriteEndElement();
                 }
@@ -180,7 +193,7 @@ namespace AuthenticationServer
         /// </summary>
         /// <returns>The license signed for the computer (XML), or the name of the
         /// AuthenticationResult that refuses it</returns>
-        private string Authenticate(Product product, string key, string computer, string ipAddress)
+        private string Authenticate(Product product, string key, string computer, string ipAddress, string applicationData)
         {
             LicenseKey licenseKey = GetLicenseKey(product, key);
             if (licenseKey == null) return "InvalidKey";
@@ -215,6 +228,7 @@ namespace AuthenticationServer
                 authentication.FirstDate = now;
             }
             authentication.Status = AuthenticationStatus.Active;
+            authentication.ApplicationData = applicationData;
             authentication.IPAddress = ipAddress;
             authentication.LastDate = now;
             authentication.AuthenticationCount++;
@@ -233,8 +247,105 @@ namespace AuthenticationServer
             licenseKey.LastAuthenticationDate = now;
             licenseKey.ChangedDate = now;
             licenseKey.Update();
-            return new AuthenticatedLicenseProvider().SignLicense(product.AuthenticatedLicenseParameters, key, computer,
-                licenseKey.ExpiryDate).ToElement().ToString();
+            XElement license = new AuthenticatedLicenseProvider().SignLicense(product.AuthenticatedLicenseParameters, key, computer,
+                licenseKey.ExpiryDate).ToElement();
+            // the values that the UWP library also reads from the license (not signed)
+            license.Add(new XElement("FirstAuthenticationDate", authentication.FirstDate.ToString("u", CultureInfo.InvariantCulture)),
+                new XElement("LastAuthenticationDate", authentication.LastDate.ToString("u", CultureInfo.InvariantCulture)),
+                new XElement("AuthenticationCount", authentication.AuthenticationCount),
+                OptionalElement("AuthenticationData", licenseKey.AuthenticationData), OptionalElement("ApplicationData", applicationData),
+                OptionalElement("NumFloatingLicenses", licenseKey.NumFloatingLicenses),
+                OptionalElement("BlockTerminalServices", licenseKey.BlockTerminalServices));
+            return license.ToString();
+        }
+
+        /// <summary>
+        /// Return an element holding the value, or null (which XElement.Add leaves out) for none
+        /// </summary>
+        private static XElement OptionalElement(string name, object value)
+        {
+            return (value == null) ? null : new XElement(name, value);
+        }
+
+        /// <summary>
+        /// Authenticate a license key again on a computer: while its authentication is active (unless
+        /// the key detects cloned computers and the computer's authentication count is not the one
+        /// its license holds), or anew within the key's limits when reactivation is allowed
+        /// </summary>
+        /// <returns>The license signed for the computer (XML), or the name of the
+        /// AuthenticationResult that refuses it</returns>
+        private string Reauthenticate(Product product, string key, string computer, string ipAddress, XElement args)
+        {
+            LicenseKey licenseKey = GetLicenseKey(product, key);
+            if (licenseKey == null) return "InvalidKey";
+            if (!(bool)args.Element("allowReactivation") && !licenseKey.CheckAuthenticated(computer, false))
+            {
+                return "AuthenticationRevoked";
+            }
+            Authentication authentication = licenseKey.GetAuthentication(computer);
+            int? expectedCount = (int?)args.Element("expectedAuthenticationCount");
+            if (authentication != null && authentication.Status == AuthenticationStatus.Active && expectedCount != null &&
+                expectedCount != authentication.AuthenticationCount &&
+                (licenseKey.DetectClonedComputers ?? product.GetKeyDetectClonedComputers() ?? false))
+            {
+                return "ClonedComputerDetected";
+            }
+            return Authenticate(product, key, computer, ipAddress, (string)args.Element("applicationData"));
+        }
+
+        /// <summary>
+        /// Deauthenticate a license key on a computer, which frees its authentication, unless the key's
+        /// deauthentications within the product's MaxDeauthenticationsDays have reached its MaxDeauthentications
+        /// </summary>
+        /// <returns>False if the deauthentication is refused</returns>
+        private bool Deauthenticate(Product product, LicenseKey licenseKey, string computer)
+        {
+            Authentication authentication = licenseKey.GetAuthentication(computer);
+            if (authentication == null || authentication.Status != AuthenticationStatus.Active) return true;
+            DateTime now = DateTime.UtcNow;
+            int? days = (int?)XElement.Parse(product.AuthenticatedLicenseParameters.WriteToString(false, true)).Element("MaxDeauthenticationsDays");
+            int deauthentications = (days == null) ? licenseKey.DeactivatedAuthenticationCount()
+                : licenseKey.DeactivatedAuthenticationCount(now.AddDays(-days.Value));
+            if (licenseKey.MaxDeauthentications != null && deauthentications >= licenseKey.MaxDeauthentications.Value) return false;
+            // 004 counts the authentications that are not Deactivated as active, and the Deactivated
+            // ones (by their last date) as the key's deauthentications
+            authentication.Status = AuthenticationStatus.Deactivated;
+            authentication.LastDate = now;
+            authentication.Update();
+            licenseKey.ChangedDate = now;
+            licenseKey.Update();
+            return true;
+        }
+
+        /// <summary>
+        /// Run an operation that the licensed applications call (not signed), with the license key
+        /// sent as licenseKey or authenticationKey
+        /// </summary>
+        /// <returns>The text of the result, or null for none</returns>
+        private string CallUnsigned(Product product, string operation, XElement args, string ipAddress)
+        {
+            string key = (string)(args.Element("licenseKey") ?? args.Element("authenticationKey"));
+            string computer = (string)args.Element("computer");
+            if (operation == "Authenticate") return Authenticate(product, key, computer, ipAddress, (string)args.Element("applicationData"));
+            if (operation == "Reauthenticate") return Reauthenticate(product, key, computer, ipAddress, args);
+            LicenseKey licenseKey = GetLicenseKey(product, key);
+            switch (operation)
+            {
+                case "GetProductInfo":
+                    return (licenseKey == null) ? null : licenseKey.ProductInfo;
+                case "GetAuthenticationData":
+                    return (licenseKey == null) ? null : licenseKey.AuthenticationData;
+                case "IsAuthenticated":
+                    return XmlConvert.ToString(licenseKey != null && licenseKey.CheckAuthenticated(computer, true));
+                case "Deauthenticate":
+                    return XmlConvert.ToString(licenseKey != null && Deauthenticate(product, licenseKey, computer));
+                default:
+                    // RemainingAuthentications: none for a key that is not the product's, and -1 (004's
+                    // former value of MaxAuthentications for no limit) when the key has no maximum
+                    if (licenseKey == null) return "0";
+                    if (licenseKey.MaxAuthentications == null) return "-1";
+                    return Math.Max(0, licenseKey.MaxAuthentications.Value - licenseKey.ActiveAuthenticationCount()).ToString(CultureInfo.InvariantCulture);
+            }
         }
 
         /// <summary>
@@ -349,9 +460,9 @@ namespace AuthenticationServer
         }
 
         /// <summary>
-        /// Answer a SOAP call of the licensing library's AuthenticationService: decrypt its
-        /// arguments with the product's server key, check the signature and password of the
-        /// operations that change the server, and run the operation
+        /// Answer a SOAP call of the AuthenticationService of the licensing library or of the UWP
+        /// library: decrypt its arguments with the product's server key, check the signature and
+        /// password of the operations that change the server, and run the operation
         /// </summary>
         private string Call(string operation, Dictionary<string, string> arguments)
         {
@@ -370,10 +481,11 @@ namespace AuthenticationServer
                     byte[] encryptedArgs = Convert.FromBase64String(arguments["encryptedArgs"]);
                     byte[] argBytes = des.CreateDecryptor().TransformFinalBlock(encryptedArgs, 0, encryptedArgs.Length);
                     XElement args = XElement.Parse(Encoding.UTF8.GetString(argBytes));
-                    if (operation == "Authenticate")
+                    bool encryptedResult = Array.IndexOf(EncryptedResultOperations, operation) >= 0;
+                    if (encryptedResult || Array.IndexOf(PlainResultOperations, operation) >= 0)
                     {
-                        string result = Authenticate(product, (string)args.Element("authenticationKey"), (string)args.Element("computer"),
-                            arguments[SoapListener.RemoteAddress]);
+                        string result = CallUnsigned(product, operation, args, arguments[SoapListener.RemoteAddress]);
+                        if (!encryptedResult || result == null) return result;
                         byte[] resultBytes = Encoding.UTF8.GetBytes(result);
                         return Convert.ToBase64String(des.CreateEncryptor().TransformFinalBlock(resultBytes, 0, resultBytes.Length));
                     }
