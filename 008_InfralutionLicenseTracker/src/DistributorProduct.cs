@@ -18,11 +18,29 @@ namespace Infralution.LicenseTracker
         }
 
         /// <summary>
+        /// The ID of the product
+        /// </summary>
+        public int Product_ID
+        {
+            get { return Convert.ToInt32(this["Product_ID"]); }
+            set { this["Product_ID"] = value; }
+        }
+
+        /// <summary>
         /// The distributor's own reference (product code) for the product
         /// </summary>
         public string Reference
         {
             get { return this["Reference"] as string; }
+            set { this["Reference"] = value; }
+        }
+
+        /// <summary>
+        /// Return the name of the product and the distributor's reference for it
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("{0} ({1})", ProductName, Reference);
         }
     }
 }

@@ -21,6 +21,14 @@ namespace Infralution.LicenseTracker
         }
 
         /// <summary>
+        /// Create a new product of the distributor, inserted by its Update
+        /// </summary>
+        public DistributorProduct AddNew()
+        {
+            return (DistributorProduct)NewRecord();
+        }
+
+        /// <summary>
         /// Create a distributor product record
         /// </summary>
         protected override VirtualRecord CreateRecord()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Infralution.Controls;
 using Infralution.LicenseTracker;
 using Microsoft.Xml;
 using Xunit;
@@ -54,6 +55,42 @@ namespace Infralution.Tests.TrackerDialogs
             new DistributorDialog().ShowDialog(distributor);
             Assert.Equal(1, Count("Distributor", "Name = 'Reseller'"));
             Assert.IsType<CsvSalesImporter>(new DistributorRecordset().Cast<Distributor>().Single(d => d.Name == "Reseller").SaleImporter);
+        }
+
+        [Fact]
+        public void DistributorProductsAreSavedWithTheDistributor()
+        {
+            // a new distributor is saved along with the product picked and its reference
+            Distributor distributor = new DistributorRecordset().AddNew();
+            WhenShown<DistributorDialog>(dialog =>
+            {
+                Find<TextBox>(dialog, "_nameText").Text = "Reseller";
+                Find<TextBox>(dialog, "_referenceText").Text = "R-W";
+                Find<Button>(dialog, "_addProductButton").PerformClick();
+                Find<Button>(dialog, "_okButton").PerformClick();
+            });
+            new DistributorDialog().ShowDialog(distributor);
+            Assert.Equal("Widget (R-W)", new DistributorProductRecordset(distributor)[0].ToString());
+
+            // a change is dropped with Cancel, a removal kept with OK
+            WhenShown<DistributorDialog>(dialog =>
+            {
+                Find<VirtualListBox>(dialog, "_productListBox").SelectedIndex = 0;
+                Find<TextBox>(dialog, "_referenceText").Text = "R-2";
+                Find<Button>(dialog, "_changeProductButton").PerformClick();
+                Assert.Equal("Widget (R-2)", Find<VirtualListBox>(dialog, "_productListBox").Items[0].ToString());
+                Find<Button>(dialog, "_cancelButton").PerformClick();
+            });
+            new DistributorDialog().ShowDialog(distributor);
+            Assert.Equal(1, Count("DistributorProduct", "Reference = 'R-W'"));
+            WhenShown<DistributorDialog>(dialog =>
+            {
+                Find<VirtualListBox>(dialog, "_productListBox").SelectedIndex = 0;
+                Find<Button>(dialog, "_removeProductButton").PerformClick();
+                Find<Button>(dialog, "_okButton").PerformClick();
+            });
+            new DistributorDialog().ShowDialog(distributor);
+            Assert.Equal(0, Count("DistributorProduct", "Distributor_ID = " + distributor.ID));
         }
 
         [Fact]
