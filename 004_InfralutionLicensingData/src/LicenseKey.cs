@@ -284,6 +284,7 @@ namespace Infralution.Licensing.Data
             if (FirstAuthenticationDate != null) { writer.WriteElementString("FirstAuthenticationDate", FirstAuthenticationDate.Value.ToString("u")); }
             if (ExpiryDate != null) { writer.WriteElementString("ExpiryDate", ExpiryDate.Value.ToString("u")); }
             if (ExpiryDays != null) { writer.WriteElementString("ExpiryDays", ExpiryDays.Value.ToString()); }
+            if (ChangedDate != null) { writer.WriteElementString("ChangedDate", ChangedDate.Value.ToString("u")); }
             if (Comments != null) { writer.WriteElementString("Comments", Comments); }
             writer.WriteEndElement();
         }

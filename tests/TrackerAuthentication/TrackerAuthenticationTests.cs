@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using System.Xml;
 using Infralution.Licensing;
 using Infralution.Licensing.CustomGenerator;
@@ -95,6 +96,21 @@ namespace Infralution.Tests.TrackerAuthentication
             _product.ImportAuthenticationData(null, false);
             Assert.Equal("FIRST;", Computers());
             Assert.Equal(1, Count("LicenseKey", "FailedAuthenticationCount = 1"));
+        }
+
+        [Fact]
+        public void ASecondImportAsksOnlyForTheKeysChangedSinceTheFirst()
+        {
+            Authenticate("FIRST");
+            // the server's dates reach the tracker to the second: the other key changes a second later
+            Thread.Sleep(1100);
+            Assert.NotNull(_provider.AuthenticateKeyOnComputer(NewKey(_product, 8).Key, "OTHER"));
+            _product.ImportAuthenticationData(null, false);
+            Assert.Equal("FIRST;", Computers());
+            // the first key has not changed on the server since, so its authentication removed here stays removed
+            Authentication.Delete(_key);
+            _product.ImportAuthenticationData(null, false);
+            Assert.Equal("", Computers());
         }
 
         [Fact]
