@@ -6,7 +6,7 @@ using Infralution.LicenseTracker.Properties;
 namespace Infralution.LicenseTracker
 {
     /// <summary>
-    /// Shows the name and version of the License Tracker
+    /// Shows the name of the License Tracker and the version of the suite
     /// </summary>
     public class AboutDialog : BaseForm
     {
@@ -21,7 +21,8 @@ namespace Infralution.LicenseTracker
             _label = new Label();
             _label.Location = new Point(12, 12);
             _label.Size = new Size(336, 90);
-            _label.Text = Resources.AboutText;
+            // the version of the suite, which its Infralution library takes from SharedAssemblyInfo.cs
+            _label.Text = string.Format(Resources.AboutText, typeof(BaseForm).Assembly.GetName().Version.ToString(3));
             _okButton = new Button();
             _okButton.DialogResult = DialogResult.OK;
             _okButton.Location = new Point(273, 110);
