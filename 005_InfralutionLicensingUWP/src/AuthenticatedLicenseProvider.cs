@@ -453,6 +453,8 @@ namespace Infralution.Licensing.UWP
                 // later then returns at once.
                 _stopReauthenticationEvent = new EventWaitHandle(initialState: false, mode: EventResetMode.ManualReset);
             }
+            // a stop of an earlier task left the event set: reset, so that this task runs until it is stopped
+            _stopReauthenticationEvent.Reset();
 
             _reauthenticationTask = Task.Run(() => { BackgroundReauthenticationTask(reauthenticationInterval, retryInterval); });
         }
@@ -516,6 +518,8 @@ namespace Infralution.Licensing.UWP
                 // provider starts.
                 _stopAuthenticationCheckEvent = new EventWaitHandle(initialState: false, mode: EventResetMode.ManualReset);
             }
+            // a stop of earlier checks left the event set: reset, so that this check retries until it is stopped
+            _stopAuthenticationCheckEvent.Reset();
 
             // The task is not tracked, so each call starts another independent check loop. All of
             // them are stopped together by StopBackgroundAuthenticationCheck.
@@ -1580,12 +1584,11 @@ namespace Infralution.Licensing.UWP
                 {
                     nextInterval = AtomicBackgroundReauthenticate(reauthenticationInterval);
                     // limit the time to wait before the next reauthentication attempt
-                    if (nextInterval.Ticks > int.MaxValue)
+                    if (nextInterval.TotalMilliseconds > int.MaxValue)
                     {
-                        // This caps the value at int.MaxValue ticks, which is 2,147,483,647 ticks
-                        // or about 214.7 seconds. WaitOne(TimeSpan) rejects timeouts whose
-                        // milliseconds exceed int.MaxValue.
-                        nextInterval = new TimeSpan(int.MaxValue);
+                        // This caps the value at int.MaxValue milliseconds (about 24.8 days):
+                        // WaitOne(TimeSpan) rejects timeouts whose milliseconds exceed int.MaxValue.
+                        nextInterval = TimeSpan.FromMilliseconds(int.MaxValue);
                     }
                 }
                 catch (AuthenticatedLicenseException e)

@@ -315,6 +315,8 @@ namespace Infralution.Licensing.UWP
                     try
                     {
                         r = (AuthenticationResult)Enum.Parse(typeof(AuthenticationResult), result);
+                        // Enum.Parse also takes a number, which may name no result: that is unknown too
+                        if (!Enum.IsDefined(typeof(AuthenticationResult), r)) throw new FormatException(result);
                     }
                     catch
                     {

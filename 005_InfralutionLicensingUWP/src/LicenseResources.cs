@@ -22,7 +22,8 @@ namespace Infralution.Licensing.UWP
             if (appAssemblyName.Equals(resourceAssemblyName))
                 resourceLoader = ResourceLoader.GetForCurrentView("LicenseResources");
             else
-                resourceLoader = ResourceLoader.GetForViewIndependentUse(resourceAssemblyName + "/LicenseResources");
+                // the assembly name follows ", " in the qualified name: trimmed, so that the map is found
+                resourceLoader = ResourceLoader.GetForViewIndependentUse(resourceAssemblyName.Trim() + "/LicenseResources");
         }
 
         public static string AuthenticatingTxt { get { return resourceLoader.GetString("AuthenticatingTxt"); } }

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml.Linq;
 
 namespace Infralution.Licensing
@@ -15,7 +17,7 @@ namespace Infralution.Licensing
     /// </remarks>
     public class AuthenticatedLicense : License
     {
-        private string _licenseKey;
+        internal string _licenseKey;
 
         /// <summary>
         /// Create an unsigned license
@@ -30,7 +32,7 @@ namespace Infralution.Licensing
         /// <summary>
         /// The name of the licensed product
         /// </summary>
-        public string ProductName { get; private set; }
+        public string ProductName { get; internal set; }
 
         /// <summary>
         /// The license key that was authenticated
@@ -43,7 +45,7 @@ namespace Infralution.Licensing
         /// <summary>
         /// The ID of the computer the license is authenticated on
         /// </summary>
-        public string ComputerID { get; private set; }
+        public string ComputerID { get; internal set; }
 
         /// <summary>
         /// The date the license expires (null if it never expires)
@@ -79,6 +81,25 @@ namespace Infralution.Licensing
             {
                 string expiry = ExpiryDate.HasValue ? ExpiryDate.Value.ToString("u", CultureInfo.InvariantCulture) : "";
                 return string.Join("\n", ProductName, LicenseKey, ComputerID, expiry);
+            }
+        }
+
+        /// <summary>
+        /// Check the signature with the server key of the parameters
+        /// </summary>
+        internal bool VerifySignature(AuthenticatedLicenseParameters parameters)
+        {
+            try
+            {
+                using (RSACryptoServiceProvider rsa = EncryptedLicenseParameters.CreateProvider(parameters.ServerRSAKeyXml))
+                {
+                    return rsa.VerifyData(Encoding.UTF8.GetBytes(SignedText), new SHA1CryptoServiceProvider(),
+                        Convert.FromBase64String(Signature));
+                }
+            }
+            catch (FormatException)
+            {
+                return false;
             }
         }
 

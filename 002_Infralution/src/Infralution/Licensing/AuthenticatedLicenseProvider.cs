@@ -134,18 +134,7 @@ namespace Infralution.Licensing
             if (license == null || !license.Signed || license.ProductName != parameters.ProductName) return false;
             if (!string.Equals(license.ComputerID, LicenseUtilities.ComputerID, StringComparison.OrdinalIgnoreCase)) return false;
             if (license.ExpiryDate.HasValue && license.ExpiryDate.Value < DateTime.UtcNow) return false;
-            try
-            {
-                using (RSACryptoServiceProvider rsa = EncryptedLicenseParameters.CreateProvider(parameters.ServerRSAKeyXml))
-                {
-                    return rsa.VerifyData(Encoding.UTF8.GetBytes(license.SignedText), new SHA1CryptoServiceProvider(),
-                        Convert.FromBase64String(license.Signature));
-                }
-            }
-            catch (FormatException)
-            {
-                return false;
-            }
+            return license.VerifySignature(parameters);
         }
     }
 }

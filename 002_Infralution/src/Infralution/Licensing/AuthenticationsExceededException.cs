@@ -6,7 +6,7 @@ namespace Infralution.Licensing
     /// Thrown when the authentication server refuses a key because it has been authenticated on
     /// the maximum number of computers
     /// </summary>
-    public class AuthenticationsExceededException : Exception
+    public class AuthenticationsExceededException : AuthenticatedLicenseException
     {
         /// <summary>
         /// Create the exception

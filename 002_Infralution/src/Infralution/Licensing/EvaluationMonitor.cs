@@ -6,8 +6,9 @@ namespace Infralution.Licensing
     /// Keeps track of the evaluation of a product: the date of first use and the number of uses
     /// </summary>
     /// <remarks>
-    /// A derived class keeps the data somewhere (see <see cref="RegistryEvaluationMonitor"/>); if it is
-    /// deleted the evaluation starts again.
+    /// A derived class keeps the data somewhere (see <see cref="RegistryEvaluationMonitor"/>): it reads
+    /// them, counts the use with <see cref="UpdateMonitor"/> and writes them back; if they are deleted the
+    /// evaluation starts again.
     /// </remarks>
     public abstract class EvaluationMonitor : IDisposable
     {
@@ -40,37 +41,27 @@ namespace Infralution.Licensing
         public int UsageCount { get; private set; }
 
         /// <summary>
-        /// Count this use of the product
+        /// Count this use of the product given the data kept of the earlier ones
         /// </summary>
-        protected void CountUsage()
+        /// <param name="firstUseDate">The date of first use (local time, or UTC if its kind is not local)</param>
+        /// <param name="lastUseDate">The date of the last use (of the same kind)</param>
+        /// <param name="usageCount">The number of uses so far (0 if the product has not been used)</param>
+        /// <returns>True if the use was counted, so the data must be written again</returns>
+        protected bool UpdateMonitor(DateTime firstUseDate, DateTime lastUseDate, int usageCount)
         {
-            DateTime now = DateTime.Now;
-            DateTime firstUse, lastUse;
-            int count;
-            if (!ReadData(out firstUse, out lastUse, out count))
-            {
-                firstUse = now;
-                lastUse = now;
-                count = 0;
-            }
-            if (count == 0 || !_countUsageOncePerDay || lastUse.Date != now.Date)
-            {
-                count++;
-                WriteData(firstUse, now, count);
-            }
-            FirstUseDate = firstUse;
-            UsageCount = count;
+            DateTime today = (lastUseDate.Kind == DateTimeKind.Local) ? DateTime.Today : DateTime.UtcNow.Date;
+            bool counted = usageCount == 0 || !_countUsageOncePerDay || lastUseDate.Date != today;
+            FirstUseDate = firstUseDate;
+            UsageCount = counted ? usageCount + 1 : usageCount;
+            return counted;
         }
 
         /// <summary>
-        /// Read the evaluation data - returns false if there is none
+        /// Delete the evaluation data of a product (a derived class that can do so overrides this)
         /// </summary>
-        protected abstract bool ReadData(out DateTime firstUse, out DateTime lastUse, out int usageCount);
-
-        /// <summary>
-        /// Write the evaluation data
-        /// </summary>
-        protected abstract void WriteData(DateTime firstUse, DateTime lastUse, int usageCount);
+        protected virtual void DeleteData(string productId)
+        {
+        }
 
         /// <summary>
         /// Release the resources of the monitor

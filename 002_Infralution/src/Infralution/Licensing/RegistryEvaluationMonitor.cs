@@ -22,13 +22,25 @@ namespace Infralution.Licensing
         public RegistryEvaluationMonitor(string productId)
             : base(productId, true)
         {
-            CountUsage();
+            DateTime now = DateTime.Now;
+            DateTime firstUse, lastUse;
+            int count;
+            if (!ReadData(out firstUse, out lastUse, out count))
+            {
+                firstUse = now;
+                lastUse = now;
+                count = 0;
+            }
+            if (UpdateMonitor(firstUse, lastUse, count))
+            {
+                WriteData(FirstUseDate, now, UsageCount);
+            }
         }
 
         /// <summary>
         /// Read the evaluation data from the registry
         /// </summary>
-        protected override bool ReadData(out DateTime firstUse, out DateTime lastUse, out int usageCount)
+        private bool ReadData(out DateTime firstUse, out DateTime lastUse, out int usageCount)
         {
             firstUse = lastUse = DateTime.MinValue;
             usageCount = 0;
@@ -45,7 +57,7 @@ namespace Infralution.Licensing
         /// <summary>
         /// Write the evaluation data to the registry
         /// </summary>
-        protected override void WriteData(DateTime firstUse, DateTime lastUse, int usageCount)
+        private void WriteData(DateTime firstUse, DateTime lastUse, int usageCount)
         {
             using (RegistryKey key = Registry.CurrentUser.CreateSubKey(BaseKey + ProductId))
             {
