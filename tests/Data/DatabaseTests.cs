@@ -161,6 +161,20 @@ namespace Infralution.Tests.Data
         }
 
         [Fact]
+        public void TextComparesWithoutRegardToCaseAsInJet()
+        {
+            using (Database database = Install(SchemaKind.IPN))
+            {
+                Configure(database, Distributor + Products);
+                new Customer(database) { LastName = "Müller", Email = "Mueller@Example.org" }.Insert();
+                Assert.Equal(10, database.GetProductByName("wIDGET").ID);
+                Assert.Equal("Müller", database.GetCustomerByEmail("mueller@example.ORG").LastName);
+                Execute(database, "UPDATE Customer SET Email = 'x' WHERE LastName = 'MÜLLER' AND LastName LIKE 'mÜ%'");
+                Assert.Null(database.GetCustomerByEmail("mueller@example.org"));
+            }
+        }
+
+        [Fact]
         public void ASaleIsRecordedWithItsCustomerAndLicenseKeysAndExported()
         {
             using (Database database = Install(SchemaKind.IPN))

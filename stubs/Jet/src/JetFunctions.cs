@@ -1,9 +1,11 @@
 //
 // STAND-IN: part of the Jet/Access engine stand-in on SQLite (see JetConnection.cs).  The Jet
-// functions that the suite's SQL calls, registered as SQLite functions.
+// functions that the suite's SQL calls, and Jet's comparison of text without regard to case (a
+// NOCASE collation and LIKE), registered as SQLite functions.
 //
 using System;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace Jet
@@ -28,6 +30,8 @@ namespace Jet
             SqliteFunction.RegisterFunction(typeof(DCountFunction));
             SqliteFunction.RegisterFunction(typeof(DMinFunction));
             SqliteFunction.RegisterFunction(typeof(DMaxFunction));
+            SqliteFunction.RegisterFunction(typeof(NoCaseCollation));
+            SqliteFunction.RegisterFunction(typeof(LikeFunction));
         }
 
         /// <summary>
@@ -125,6 +129,38 @@ namespace Jet
         public override object Invoke(object[] args)
         {
             return JetFunctions.Domain("Max", args);
+        }
+    }
+
+    /// <summary>
+    /// The NOCASE collation of the text columns (JetSql.ColumnDefinition), which Jet compares and
+    /// sorts without regard to case: SQLite's own folds ASCII letters only, this one all letters
+    /// (lower case and ordinal, so ASCII text keeps SQLite's order and its indexes stay valid)
+    /// </summary>
+    [SqliteFunction(Name = "NOCASE", FuncType = FunctionType.Collation)]
+    internal class NoCaseCollation : SqliteFunction
+    {
+        public override int Compare(string x, string y)
+        {
+            return string.CompareOrdinal(x.ToLowerInvariant(), y.ToLowerInvariant());
+        }
+    }
+
+    /// <summary>
+    /// x LIKE pattern with the wild cards % and _, without regard to case for all letters as in Jet
+    /// (SQLite's own LIKE folds ASCII letters only)
+    /// </summary>
+    [SqliteFunction(Name = "like", Arguments = 2, FuncType = FunctionType.Scalar)]
+    internal class LikeFunction : SqliteFunction
+    {
+        public override object Invoke(object[] args)
+        {
+            if (args[0] is DBNull || args[1] is DBNull)
+            {
+                return DBNull.Value;
+            }
+            string pattern = "^" + Regex.Escape(Convert.ToString(args[0], CultureInfo.InvariantCulture)).Replace("%", ".*").Replace("_", ".") + "$";
+            return Regex.IsMatch(Convert.ToString(args[1], CultureInfo.InvariantCulture), pattern, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant | RegexOptions.Singleline) ? 1 : 0;
         }
     }
 }

@@ -109,13 +109,16 @@ namespace Jet
 
         private static readonly Regex _identity = new Regex(@"\b(?:INT|INTEGER|LONG)?\s*\b(?:IDENTITY|COUNTER)\b(?:\s*\(\s*\d+\s*,\s*\d+\s*\))?", RegexOptions.IgnoreCase);
         private static readonly Regex _primaryKey = new Regex(@"\bPRIMARY\s+KEY\b", RegexOptions.IgnoreCase);
+        private static readonly Regex _text = new Regex(@"^\s*(?:\[[^\]]+\]|""[^""]+""|\w+)\s+(?:N?VARCHAR|N?CHAR|N?TEXT|MEMO|LONGTEXT|CHARACTER)\b(?!.*\bCOLLATE\b)", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
         /// <summary>
         /// Translate one column definition: Jet's identity columns become SQLite's
-        /// INTEGER PRIMARY KEY AUTOINCREMENT (a SQLite identity must be the primary key)
+        /// INTEGER PRIMARY KEY AUTOINCREMENT (a SQLite identity must be the primary key), and text
+        /// columns compare without regard to case as in Jet (COLLATE NOCASE, see NoCaseCollation)
         /// </summary>
         public static string ColumnDefinition(string definition)
         {
+            if (_text.IsMatch(definition)) return definition + " COLLATE NOCASE";
             if (!_identity.IsMatch(definition)) return definition;
             definition = _identity.Replace(definition, " INTEGER");
             if (_primaryKey.IsMatch(definition))
