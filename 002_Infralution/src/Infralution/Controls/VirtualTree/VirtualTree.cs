@@ -1456,9 +1456,10 @@ namespace Infralution.Controls.VirtualTree
         }
 
         /// <summary>
-        /// Draw the content of a cell: indentation and expand button, check box or text
+        /// Draw the content of a cell: indentation and expand button, check box or text (printed
+        /// text as VirtualTreePrintDocument.DrawText draws it)
         /// </summary>
-        internal void DrawCellContent(Graphics graphics, Rectangle bounds, Row row, Column column, Font font, Color foreColor)
+        internal void DrawCellContent(Graphics graphics, Rectangle bounds, Row row, Column column, Font font, Color foreColor, bool print)
         {
             Rectangle textBounds = bounds;
             if (column == MainColumn)
@@ -1497,6 +1498,11 @@ namespace Infralution.Controls.VirtualTree
             if (style.HorzAlignment == StringAlignment.Center) flags |= TextFormatFlags.HorizontalCenter;
             if (style.HorzAlignment == StringAlignment.Far) flags |= TextFormatFlags.Right;
             textBounds.Inflate(-2, 0);
+            if (print)
+            {
+                VirtualTreePrintDocument.DrawText(graphics, GetCellText(data), font, textBounds, style.HorzAlignment);
+                return;
+            }
             TextRenderer.DrawText(graphics, GetCellText(data), font, textBounds, foreColor, flags);
         }
 
@@ -1569,7 +1575,7 @@ namespace Infralution.Controls.VirtualTree
             Color foreColor = selected ? _grid.DefaultCellStyle.SelectionForeColor : _grid.DefaultCellStyle.ForeColor;
             try
             {
-                DrawCellContent(graphics, bounds, row, column, _grid.Font, foreColor.IsEmpty ? ForeColor : foreColor);
+                DrawCellContent(graphics, bounds, row, column, _grid.Font, foreColor.IsEmpty ? ForeColor : foreColor, false);
             }
             catch (Exception)
             {

@@ -75,6 +75,15 @@ namespace Infralution.Controls.VirtualTree
             Font font = _tree.Font;
             int rowHeight = _tree.RowHeight;
             List<Column> columns = _columnPages[_columnPage];
+            if (!PrintController.IsPreview && Type.GetType("Mono.Runtime") != null)
+            {
+                // Mono's printer graphics place and size text in points whatever the page unit: in
+                // points scaled to hundredths of an inch (the unit of the page's bounds), text and
+                // lines agree (the graphics serves every page)
+                graphics.PageUnit = GraphicsUnit.Point;
+                graphics.ResetTransform();
+                graphics.ScaleTransform(0.72f, 0.72f);
+            }
             if (_tree.PrintBackgroundImage && _tree.BackgroundImage != null)
             {
                 graphics.SetClip(area);
@@ -91,8 +100,7 @@ namespace Infralution.Controls.VirtualTree
                     graphics.FillRectangle(Brushes.LightGray, cell);
                     graphics.DrawRectangle(Pens.Gray, cell);
                     cell.Inflate(-2, 0);
-                    TextRenderer.DrawText(graphics, column.GridColumn.HeaderText, headerFont, cell, Color.Black,
-                        TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
+                    DrawText(graphics, column.GridColumn.HeaderText, headerFont, cell, StringAlignment.Near);
                     x += column.Width;
                 }
             }
@@ -113,9 +121,7 @@ namespace Infralution.Controls.VirtualTree
                         }
                     }
                     graphics.DrawRectangle(Pens.LightGray, cell);
-                    graphics.SetClip(cell);
-                    _tree.DrawCellContent(graphics, cell, _rows[index], column, font, Color.Black);
-                    graphics.ResetClip();
+                    _tree.DrawCellContent(graphics, cell, _rows[index], column, font, Color.Black, true);
                     x += column.Width;
                 }
                 y += rowHeight;
@@ -130,6 +136,22 @@ namespace Infralution.Controls.VirtualTree
                 _columnPage++;
             }
             e.HasMorePages = _columnPage < _columnPages.Count;
+        }
+
+        /// <summary>
+        /// Draw printed text in black, centred vertically in its bounds and trimmed with an ellipsis,
+        /// without a clip: Mono's printer drops text that is clipped (as TextRenderer's is, by its
+        /// bounds, or by SetClip)
+        /// </summary>
+        internal static void DrawText(Graphics graphics, string text, Font font, Rectangle bounds, StringAlignment alignment)
+        {
+            using (StringFormat format = new StringFormat(StringFormatFlags.NoClip))
+            {
+                format.Alignment = alignment;
+                format.LineAlignment = StringAlignment.Center;
+                format.Trimming = StringTrimming.EllipsisCharacter;
+                graphics.DrawString(text, font, Brushes.Black, bounds, format);
+            }
         }
     }
 }
