@@ -35,10 +35,8 @@ namespace Infralution.LicenseTracker
         public void ImportAuthenticationData(ProgressForm progress, bool importAll)
         {
             DateTime fromDate = new DateTime(1900, 1, 1);
-            // the latest change is read as the column itself (newest first), not as MAX(ChangedDate),
-            // which the Jet stand-in returns as a number rather than as the date Jet returns
             object lastChange = LicenseDatabase.VirtualConnection.ExecuteScalar(
-                "SELECT ChangedDate FROM LicenseKey WHERE Product_ID = ? ORDER BY ChangedDate DESC", ID);
+                "SELECT MAX(ChangedDate) FROM LicenseKey WHERE Product_ID = ?", ID);
             if (!importAll && lastChange != null && lastChange != DBNull.Value)
             {
                 fromDate = Convert.ToDateTime(lastChange);

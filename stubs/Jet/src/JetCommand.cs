@@ -109,9 +109,9 @@ namespace Jet
             SqliteCommand cmd = PrepareSqlite();
             if (cmd == null)
             {
-                return new JetDataReader(null);
+                return new JetDataReader(null, null);
             }
-            return new JetDataReader(Run(() => cmd.ExecuteReader(behavior)));
+            return new JetDataReader(Run(() => cmd.ExecuteReader(behavior)), cmd);
         }
 
         /// <summary>

@@ -2,7 +2,8 @@
 // STAND-IN: part of the Jet/Access engine stand-in on SQLite (see JetConnection.cs).  Reads rows
 // and gives each value the CLR type Jet gives it, by the declared type of its column: Int32 for
 // integers (Jet has no 64-bit integers, so also COUNT and @@IDENTITY), Boolean for BIT, Decimal for
-// MONEY, DateTime for DATETIME (kept as OLE Automation numbers), Int16, Byte, Double and String.
+// MONEY, DateTime for DATETIME (kept as OLE Automation numbers), Int16, Byte, Double and String;
+// MIN and MAX of a column give the type of that column.
 // Columns of the same name from several tables are named "Table.Column", as Jet names them.
 //
 using System;
@@ -10,6 +11,7 @@ using System.Collections;
 using System.Data;
 using System.Data.Common;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace Jet
@@ -19,16 +21,20 @@ namespace Jet
     /// </summary>
     public class JetDataReader : DbDataReader
     {
+        private static readonly Regex _minMax = new Regex(@"^(?:MIN|MAX)\(\s*\[?(\w+)\]?\s*\)$", RegexOptions.IgnoreCase);
+
         private readonly SqliteDataReader _reader;
+        private readonly SqliteCommand _command;
         private string[] _names;
         private Type[] _types;
 
         /// <summary>
-        /// Create a reader over a SQLite reader (null for a statement without rows)
+        /// Create a reader over a SQLite reader (null for a statement without rows) of a command
         /// </summary>
-        public JetDataReader(SqliteDataReader reader)
+        public JetDataReader(SqliteDataReader reader, SqliteCommand command)
         {
             _reader = reader;
+            _command = command;
         }
 
         /// <summary>
@@ -53,6 +59,22 @@ namespace Jet
             }
         }
 
+        /// <summary>
+        /// The CLR type of a column named MIN(column) or MAX(column): that of the column, which SQLite
+        /// does not declare for the result (null for another expression)
+        /// </summary>
+        private Type TypeOfMinMax(string name)
+        {
+            Match match = _minMax.Match(name);
+            if (!match.Success) return null;
+            using (SqliteCommand cmd = new SqliteCommand("SELECT p.type FROM sqlite_master m, pragma_table_info(m.name) p " +
+                "WHERE m.type = 'table' AND p.name = ? COLLATE NOCASE", _command.Connection, _command.Transaction))
+            {
+                cmd.Parameters.Add(new SqliteParameter { Value = match.Groups[1].Value });
+                return TypeOf(cmd.ExecuteScalar() as string);
+            }
+        }
+
         private void Describe()
         {
             if (_names != null) return;
@@ -63,7 +85,7 @@ namespace Jet
             for (int i = 0; i < count; i++)
             {
                 _names[i] = _reader.GetName(i);
-                _types[i] = TypeOf(_reader.GetDataTypeName(i));
+                _types[i] = TypeOf(_reader.GetDataTypeName(i)) ?? TypeOfMinMax(_names[i]);
                 duplicates |= Array.FindIndex(_names, 0, i, n => string.Equals(n, _names[i], StringComparison.OrdinalIgnoreCase)) >= 0;
             }
             if (duplicates)
