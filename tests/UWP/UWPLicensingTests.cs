@@ -219,6 +219,7 @@ namespace Infralution.Licensing.UWP.Tests
             _provider.ValidateLicense(license);
             Assert.Equal("Not authenticated", _provider.GetLicenseStatusText(license));
             Assert.Equal("Valid", _provider.GetLicenseStatusText(await _provider.AuthenticateKeyAsync(_server.Key(14))));
+            Assert.All(typeof(LicenseResources).GetProperties(), p => Assert.NotEmpty((string)p.GetValue(null)));
         }
 
         [Fact]

@@ -1,10 +1,11 @@
 //
 // STAND-IN: the XAML user interface of UWP (Windows.UI.Xaml controls, ContentDialog, MessageDialog,
 // the file pickers) cannot be had here.  These classes render nothing (headless): a ContentDialog
-// raises Loaded when shown and its ShowAsync ends when it is hidden, a MessageDialog answers with its
-// first command (as a user pressing Enter), a picker picks no file (as a user cancelling), and with no
-// UI thread to dispatch on a DispatcherTimer never ticks.  Tests press a button through its
-// automation peer.  Only the members that the UWP licensing library's dialogs call are here.
+// raises Loaded when shown and its ShowAsync ends when it is hidden, a MessageDialog writes its title
+// and content to the standard error stream and answers with its first command (as a user pressing
+// Enter), a picker picks no file (as a user cancelling), and with no UI thread to dispatch on a
+// DispatcherTimer never ticks.  Tests press a button through its automation peer.  Only the members
+// that the UWP licensing library's dialogs call are here.
 //
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -330,11 +331,16 @@ namespace Windows.UI.Popups
     /// </summary>
     public sealed class MessageDialog
     {
+        private string _content;
+        private string _title;
+
         /// <summary>
         /// Create a message box
         /// </summary>
         public MessageDialog(string content, string title)
         {
+            _content = content;
+            _title = title;
         }
 
         /// <summary>
@@ -347,6 +353,8 @@ namespace Windows.UI.Popups
         /// </summary>
         public Task<IUICommand> ShowAsync()
         {
+            global::System.Console.Error.WriteLine(_title);
+            global::System.Console.Error.WriteLine(_content);
             return Task.FromResult(Commands.Count > 0 ? Commands[0] : new UICommand("Close"));
         }
     }
