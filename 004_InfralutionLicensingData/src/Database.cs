@@ -60,7 +60,8 @@ namespace Infralution.Licensing.Data
             {
                 _connection = new OleDbConnection(connectionString);
             }
-            // The connection stays open for the life of this object and is closed only by Dispose.
+            // The connection stays open for the life of this object and is closed only by Dispose,
+            // which is also called when the schema check refuses the database.
             _connection.Open();
 
             if (checkSchema)
@@ -68,6 +69,7 @@ namespace Infralution.Licensing.Data
                 ReadSchema();
                 if (_schemaKind == SchemaKind.Unknown)
                 {
+                    Dispose();
                     throw new InvalidDataException("The database is not an ILS database");
                 }
                 if (_schemaKind == SchemaKind.LicenseTracker)
@@ -78,6 +80,7 @@ namespace Infralution.Licensing.Data
                     {
                         string message = String.Format("Invalid License Tracker database version.  Expected ({0}) got ({1})", 
                                                     LICENSE_TRACKER_SCHEMA_VERSION, _schemaVersion);
+                        Dispose();
                         throw new InvalidDataException(message);
                     }
                 }
@@ -89,6 +92,7 @@ namespace Infralution.Licensing.Data
                     {
                         string message = String.Format("Invalid server database version.  Expected ({0}) got ({1})", 
                                                     SERVER_SCHEMA_VERSION, _schemaVersion);
+                        Dispose();
                         throw new InvalidDataException(message);
                     }
                 }
@@ -696,17 +700,18 @@ namespace Infralution.Licensing.Data
             param.Direction = ParameterDirection.Input;
             // The SQL Server branch is chosen by the command type, so an OleDb command on Access
             // never gets the two day shift.
+            double shift = 0d;
             if (cmd is SqlCommand)
             {   
                 // SQL Server datetime range starts at 1/1/1753.  date.ToOADate() returns a numeric in a range consistent 
                 // with Microsoft Access - that is date - 2 
                 // When generating revocation lists (for example) the code will use DateTime.MinValue, so we need to 
                 // shift the dates to make sure results are returned
-                value = value.AddDays(-2d);
+                shift = 2d;
             }
             // Dates are always sent as an OLE Automation number rather than a DateTime, so both
             // providers receive the same numeric form.
-            param.Value = value.ToOADate();
+            param.Value = value.ToOADate() - shift;
             cmd.Parameters.Add(param);
             return param;
         }
@@ -1286,14 +1291,13 @@ namespace Infralution.Licensing.Data
                         // update the first authentication date for existing rows
                         if (IsSqlServer)
                         {
-                            cmd.CommandText = "UPDATE LicenseKey SET FirstAuthenticationDate = (SELECT Max(FirstDate) FROM Authentication WHERE Authentication.LicenseKey_ID=LicenseKey.ID)";
+                            cmd.CommandText = "UPDATE LicenseKey SET FirstAuthenticationDate = (SELECT Min(FirstDate) FROM Authentication WHERE Authentication.LicenseKey_ID=LicenseKey.ID)";
                         }
                         else
                         {
                             // Access has no correlated subquery update, so the domain function
-                            // DMin looks up the earliest FirstDate per key; the SQL Server branch
-                            // uses Max, so the two providers can fill different dates when a key
-                            // has several authentications.
+                            // DMin looks up the earliest FirstDate per key, as Min does on SQL
+                            // Server.
                             cmd.CommandText = "UPDATE LicenseKey SET FirstAuthenticationDate = DMin(\"FirstDate\",\"Authentication\",\"LicenseKey_ID=\" & ID)";
                         }
                         cmd.ExecuteNonQuery();

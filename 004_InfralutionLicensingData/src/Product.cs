@@ -1064,9 +1064,8 @@ namespace Infralution.Licensing.Data
         private int? GetKeyExpiryDays()
         {
             int? expiryDays = null;
-            // Base products never pass ExpiryDays when expiry is set on authentication, so they
-            // return null here.
-            if (SetExpiryDateOnAuthentication && !IsBaseProduct)
+            // The days are passed only when expiry starts at authentication.
+            if (SetExpiryDateOnAuthentication)
             {
                 expiryDays = ExpiryDays;
             }

@@ -657,10 +657,9 @@ namespace Infralution.LicenseTracker
             if (e.Item is Sale)
             {
                 Sale sale = e.Item as Sale;
-                // Sales with a RecordsetIndex of -1, as well as evaluations, use the evaluation
-                // binding, which has no quantity, upgrade or price cells. Everything else uses the
-                // full sale binding.
-                if (sale.RecordsetIndex == -1 || sale.Evaluation) 
+                // Evaluations use the evaluation binding, which has no quantity, upgrade or price
+                // cells. Everything else, a new sale too, uses the full sale binding.
+                if (sale.Evaluation) 
                 {
                     e.RowBinding = rowBindingEvaluation;
                 }

@@ -303,6 +303,7 @@ namespace Infralution.LicenseTracker
             dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 dlg.Document.Print();
+            dlg.Dispose();
         }
 
         /// <summary>
@@ -324,6 +325,8 @@ namespace Infralution.LicenseTracker
                 previewDialog.Document = dlg.Document;
                 previewDialog.ShowDialog(this);
             }
+            previewDialog.Dispose();
+            dlg.Dispose();
         }
 
         /// <summary>
@@ -345,6 +348,7 @@ namespace Infralution.LicenseTracker
             PrintPreviewDialog previewDialog = new PrintPreviewDialog();
             previewDialog.Document = _graphControl.PrintDocument;
             previewDialog.ShowDialog(this);
+            previewDialog.Dispose();
         }
 
         /// <summary>

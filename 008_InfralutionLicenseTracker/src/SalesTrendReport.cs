@@ -191,6 +191,7 @@ namespace Infralution.LicenseTracker
             dlg.Document.PrintController = new System.Drawing.Printing.StandardPrintController();
             if (dlg.ShowDialog(this) == DialogResult.OK)
                 dlg.Document.Print();
+            dlg.Dispose();
         }
 
         private void _printPreviewMenu_Click(object sender, EventArgs e)
@@ -205,7 +206,9 @@ namespace Infralution.LicenseTracker
                 PrintPreviewDialog previewDialog = new PrintPreviewDialog();
                 previewDialog.Document = dlg.Document;
                 previewDialog.ShowDialog(this);
+                previewDialog.Dispose();
             }
+            dlg.Dispose();
         }
 
         private void _printButton_Click(object sender, EventArgs e)
@@ -222,6 +225,7 @@ namespace Infralution.LicenseTracker
             PrintPreviewDialog previewDialog = new PrintPreviewDialog();
             previewDialog.Document = _graphControl.PrintDocument;
             previewDialog.ShowDialog(this);
+            previewDialog.Dispose();
         }
 
         private void _closeMenu_Click(object sender, EventArgs e)

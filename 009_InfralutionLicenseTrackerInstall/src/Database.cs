@@ -278,6 +278,7 @@ namespace Infralution.LicenseTracker.Installer
                 // All failures, including an invalid schema, are reported to the user together
                 // with the connection string, and CheckConnection returns false instead of
                 // throwing.
+                CloseConnection();
                 string connectionString = GetConnectionString();
                 MessageBoxEx.ShowError(Properties.Resources.ConnectionErrorTitle, errorMsg, connectionString, e.Message);
             }
@@ -1115,6 +1116,7 @@ namespace Infralution.LicenseTracker.Installer
             // against the parent.
             products.Fields["ImportAsParentProduct"].Value = true;
             products.Update(Type.Missing, Type.Missing);
+            products.Close();
         }
         /// <summary>
         /// Creates a sample product for IPN

@@ -551,8 +551,9 @@ namespace Infralution.LicenseTracker.Installer
             }
             if (_showUpgradePage)
             {
-                // Re-enabled by _upgradeYesButton_CheckedChanged.
-                _wizard.NextEnabled = false;
+                // Follows _upgradeYesButton_CheckedChanged, which does not fire when Yes is still
+                // checked from an earlier visit.
+                _wizard.NextEnabled = _upgradeYesButton.Checked;
             }
             else
             {

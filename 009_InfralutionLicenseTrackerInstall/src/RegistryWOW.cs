@@ -120,8 +120,9 @@ namespace Infralution.LicenseTracker.Installer
                 // size is given in bytes and the StringBuilder holds 1024 characters.
                 uint size = 1024;
                 StringBuilder value = new StringBuilder(1024);
-                RegQueryValueEx(hKey, valueName, 0, ref type, value, ref size);
-                return value.ToString();
+                // A missing value or one too long for the buffer gives a non-zero status and null.
+                int status = RegQueryValueEx(hKey, valueName, 0, ref type, value, ref size);
+                return (status == 0) ? value.ToString() : null;
             }
             finally
             {

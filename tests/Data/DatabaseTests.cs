@@ -220,7 +220,8 @@ namespace Infralution.Tests.Data
             using (Database database = Install(kind))
             {
                 Configure(database, Distributor + "<Product><ID>20</ID><Name>Widget</Name><LicenseType>" +
-                    (authenticated ? "AuthenticatedLicense" : "EncryptedLicense") + "</LicenseType>" + text + "</Product>");
+                    (authenticated ? "AuthenticatedLicense" : "EncryptedLicense") + "</LicenseType>" + text +
+                    "<ExpiryDays>30</ExpiryDays><SetExpiryDateOnAuthentication>true</SetExpiryDateOnAuthentication></Product>");
                 Product product = database.GetProduct(20);
                 product.SetLastSerialNo(ushort.MaxValue - 1);
                 LicenseKey[] keys = product.CreateLicenseKeys(1, "Pro", null, 3);
@@ -230,6 +231,8 @@ namespace Infralution.Tests.Data
                     EncryptedLicense license = new EncryptedLicenseProvider().ValidateLicenseKey(parameters, database.GetLicenseKey(20, key.SerialNo).Key);
                     Assert.Equal(key.SerialNo, license.SerialNo);
                     Assert.Equal("Pro", license.ProductInfo);
+                    // the expiry starts at authentication, so the key keeps the days
+                    Assert.Equal(30, database.GetLicenseKey(20, key.SerialNo).ExpiryDays);
                 }
             }
         }

@@ -153,6 +153,8 @@ namespace Infralution.Tests.TrackerData
                 Infralution.Controls.VirtualTree.VirtualTree tree = view.Tree;
                 Column product = tree.Columns.Cast<Column>().First(column => column.DataField == "ProductName");
                 Column customer = tree.Columns.Cast<Column>().First(column => column.DataField == "CustomerName");
+                // a sale that is not in the view's list yet has the cells of a sale too
+                Assert.Same(tree.GetBindingForItem(view.Sales[0]), tree.GetBindingForItem(smith));
 
                 // the query sorts by the product name; a second click turns the order round
                 ClickHeader(product);

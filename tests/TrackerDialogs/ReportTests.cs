@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Infralution.LicenseTracker;
 using Xunit;
 using ZedGraph;
@@ -33,7 +34,9 @@ namespace Infralution.Tests.TrackerDialogs
         [Fact]
         public void BreakdownByCountryHasASliceForEachCountryWithItsRevenue()
         {
-            ImportSales(Sales);
+            ImportSales(Sales + "T3,2024-05-02 09:00:00,W1,1,10.00,Kim,kim@example.com,\n");
+            // a customer whose country was never entered
+            LicenseDatabase.VirtualConnection.Execute("UPDATE Customer SET Country = NULL WHERE LastName = ?", "Kim");
             SaleRecordset sales = new SaleRecordset(true);
             SalesBreakdownReport byProduct = new SalesBreakdownReport();
             byProduct.ShowReport(null, sales, BreakdownType.Product);
@@ -44,16 +47,20 @@ namespace Infralution.Tests.TrackerDialogs
                 Dictionary<string, double> slices = Slices(byCountry);
                 Assert.Equal(200.0, slices["Australia"]);
                 Assert.Equal(99.5, slices["France"]);
-                Assert.Equal(2, slices.Count);
+                Assert.Equal(10.0, slices[""]);
+                Assert.Equal(3, slices.Count);
                 // each window keeps its own breakdown when the sales change
                 sales.Refresh();
-                Assert.Equal(299.5, Slices(byProduct)["Widget"]);
+                Assert.Equal(309.5, Slices(byProduct)["Widget"]);
             }
             finally
             {
                 byProduct.Close();
                 byCountry.Close();
             }
+            // closed windows no longer follow the sales filter
+            Delegate filterChanged = (Delegate)typeof(SaleFilterDialog).GetField("FilterChanged", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            Assert.True(filterChanged == null || !filterChanged.GetInvocationList().Any(handler => handler.Target == byCountry));
         }
 
         /// <summary>
