@@ -185,7 +185,7 @@ namespace Infralution.Licensing.Data
         {
             // Computer is cut to 255 characters and IPAddress to 30 before saving, so longer
             // values are stored shortened.
-            object[] fields = { 
+            return new object[] { 
                 "LicenseKey_ID", LicenseKey_ID,
                 "Computer", Database.Truncate(Computer, 255),
                 "Status", (short) Status,
@@ -196,7 +196,6 @@ namespace Infralution.Licensing.Data
                 "AuthenticationCount", AuthenticationCount,
                 "RevokedCount", RevokedCount
             };
-            return fields;
         }
     }
 }

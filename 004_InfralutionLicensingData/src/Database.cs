@@ -471,8 +471,7 @@ namespace Infralution.Licensing.Data
                                   "WHERE Sale_ID=@pSaleID";
                 AddInputParameter(cmd, "pSaleID", saleID);
 
-                DbDataReader reader = cmd.ExecuteReader();
-                return reader;
+                return cmd.ExecuteReader();
             }
         }
         /// <summary>

@@ -485,7 +485,7 @@ namespace Infralution.Licensing.Data
             int maxLength = _database.IsSqlServer ? 450 : 255;
             // Alternating column-name and value pairs; ID is left out because it identifies the
             // row rather than being written to it.
-            object[] fields = { 
+            return new object[] { 
                 "Product_ID", Product_ID,
                 "Distributor_ID", Distributor_ID,
                 "DateIssued", DateIssued, 
@@ -508,7 +508,6 @@ namespace Infralution.Licensing.Data
                 "ChangedDate", ChangedDate,
                 "Comments", Comments
             };
-            return fields;
         }
 
         /// <summary>
