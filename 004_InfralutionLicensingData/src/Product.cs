@@ -360,17 +360,17 @@ namespace Infralution.Licensing.Data
                         LicenseType = (LicenseType)Enum.Parse(typeof(LicenseType), xmlReader.ReadElementString()); 
                         break;
                     case "AuthenticatedLicenseParameters":
-                        AuthenticatedLicenseParameters p = new AuthenticatedLicenseParameters();
-                        p.Read(xmlReader);
+                        AuthenticatedLicenseParameters authenticatedParameters = new AuthenticatedLicenseParameters();
+                        authenticatedParameters.Read(xmlReader);
                         // XML parameters are kept as text in the same form the database column
                         // stores, so both constructors can share the lazy parse in
                         // LicenseParameters.
-                        _parametersText = p.WriteToString(true, true);
+                        _parametersText = authenticatedParameters.WriteToString(true, true);
                         break;
                     case "EncryptedLicenseParameters":
-                        EncryptedLicenseParameters enc = new EncryptedLicenseParameters();
-                        enc.Read(xmlReader);
-                        _parametersText = enc.WriteToString(true);
+                        EncryptedLicenseParameters encryptedParameters = new EncryptedLicenseParameters();
+                        encryptedParameters.Read(xmlReader);
+                        _parametersText = encryptedParameters.WriteToString(true);
                         break;
                     case "Parent_ID":
                         Parent_ID = xmlReader.ReadElementContentAsInt();
