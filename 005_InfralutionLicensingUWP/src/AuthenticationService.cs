@@ -128,8 +128,8 @@ namespace Infralution.Licensing.UWP
             var encryptedKeys = LicenseUtilities.EncryptKeys(parameters.ServerRSAProvider, keyBuffer, ivBuffer);
             var encryptedValues = LicenseUtilities.EncryptValues(cryptoKey, ivBuffer, values);
             var response = await _client.GetProductInfoAsync(parameters.ProductName, encryptedKeys, encryptedValues);
-            byte[] xData = response.Body.GetProductInfoResult;
-            return xData == null ? null : LicenseUtilities.DecryptText(cryptoKey, ivBuffer, xData);
+            byte[] resultData = response.Body.GetProductInfoResult;
+            return resultData == null ? null : LicenseUtilities.DecryptText(cryptoKey, ivBuffer, resultData);
         }
 
         /// <summary>
@@ -159,8 +159,8 @@ namespace Infralution.Licensing.UWP
             var encryptedKeys = LicenseUtilities.EncryptKeys(parameters.ServerRSAProvider, keyBuffer, ivBuffer);
             var encryptedValues = LicenseUtilities.EncryptValues(cryptoKey, ivBuffer, values);
             var response = await _client.GetAuthenticationDataAsync(parameters.ProductName, encryptedKeys, encryptedValues);
-            byte[] xData = response.Body.GetAuthenticationDataResult;
-            return xData == null ? null : LicenseUtilities.DecryptText(cryptoKey, ivBuffer, xData);
+            byte[] resultData = response.Body.GetAuthenticationDataResult;
+            return resultData == null ? null : LicenseUtilities.DecryptText(cryptoKey, ivBuffer, resultData);
         }
 
         /// <summary>
