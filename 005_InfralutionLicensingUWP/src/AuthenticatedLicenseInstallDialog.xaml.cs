@@ -426,15 +426,15 @@ namespace Infralution.Licensing.UWP
                     // through and uninstalls locally without deauthenticating.
                     exceptionDialog.Commands.Add(new UICommand(LicenseResources.CancelTxt, null, null));
 
-                    IUICommand result1 = await exceptionDialog.ShowAsync();
+                    IUICommand result = await exceptionDialog.ShowAsync();
                     // Cancel leaves the license installed and only refreshes the display.
-                    if (result1.Id == null)
+                    if (result.Id == null)
                     {
                         StopStatusOperation();
                         UpdateLicenseInfo();
                         return;
                     }
-                    if (true.Equals(result1.Id))
+                    if (true.Equals(result.Id))
                     {
                         StopStatusOperation();
                         // Retrying calls this method again. Each failure asks again, so the
