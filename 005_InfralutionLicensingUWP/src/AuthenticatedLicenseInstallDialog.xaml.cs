@@ -230,8 +230,7 @@ namespace Infralution.Licensing.UWP
             SetUIEnable(false);
             Window.Current.CoreWindow.PointerCursor = new Windows.UI.Core.CoreCursor(Windows.UI.Core.CoreCursorType.Wait, 1);
             _statusTimer = new DispatcherTimer();
-            // One second, matching _timerInterval (1000 ms), which is not referenced here.
-            _statusTimer.Interval = new TimeSpan(0, 0, 1);
+            _statusTimer.Interval = TimeSpan.FromMilliseconds(_timerInterval);
             _statusTimer.Tick += _statusTimer_Tick;
             _statusTimer.Start();
         }
