@@ -100,10 +100,10 @@ namespace Infralution.Licensing.UWP
             _licenseProvider = licenseProvider;
             InstalledLicense = installedLicense;
 
-            // The cast calls the base ContentDialog.ShowAsync rather than this overload. _license
+            // This calls the base ContentDialog.ShowAsync rather than this overload. _license
             // may be replaced by the handlers while the dialog is open, and that value is
             // returned.
-            await ((ContentDialog)this).ShowAsync();
+            await this.ShowAsync();
 
             return _license;
         }

@@ -1375,7 +1375,7 @@ namespace Infralution.Licensing.UWP
             string data = null;
             // The attribute must equal bool.TrueString exactly, which is "True". Any other value,
             // or no attribute, reads the element as plain text.
-            if (reader.GetAttribute("xml") == bool.TrueString.ToString())
+            if (reader.GetAttribute("xml") == bool.TrueString)
             {
                 // undo docapsulating in the Xml above
                 data = reader.ReadInnerXml().Trim();
