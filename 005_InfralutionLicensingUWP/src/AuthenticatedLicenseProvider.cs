@@ -1325,7 +1325,6 @@ namespace Infralution.Licensing.UWP
         /// </summary>
         protected virtual string GetLicenseFilePath()
         {
-            StorageFolder licensingFolder = ApplicationData.Current.LocalFolder;
             // A null or empty license file name falls back to License.lic. The file always lives
             // in the app's local folder.
             string licenseFile = (string.IsNullOrEmpty(_licenseFile)) ? "License.lic" : _licenseFile;

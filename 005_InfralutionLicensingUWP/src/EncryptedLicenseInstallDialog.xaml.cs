@@ -108,7 +108,7 @@ namespace Infralution.Licensing.UWP
             _licenseProvider = licenseProvider;
             InstalledLicense = installedLicense;
 
-            ContentDialogResult result = await this.ShowAsync();
+            await this.ShowAsync();
             // Returns the passed-in license on cancel, the newly installed license after a valid
             // key, and null after an uninstall.
             return _license;
