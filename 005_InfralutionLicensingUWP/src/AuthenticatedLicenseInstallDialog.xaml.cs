@@ -297,8 +297,8 @@ namespace Infralution.Licensing.UWP
 
         /// <summary>
         /// Authenticates a key online and installs the resulting license. On a non-license
-        /// exception the user may save an unauthenticated license file instead. The check at 276
-        /// runs before the null check, so IsValid must accept null.
+        /// exception the user may save an unauthenticated license file instead. The IsValid check
+        /// of the new license runs before the null check, so IsValid must accept null.
         /// </summary>
         private async Task InstallLicenseAsync(string authenticationKey)
         {
