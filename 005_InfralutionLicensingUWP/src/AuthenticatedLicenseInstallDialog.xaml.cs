@@ -100,10 +100,10 @@ namespace Infralution.Licensing.UWP
             _licenseProvider = licenseProvider;
             InstalledLicense = installedLicense;
 
-            // The cast calls the base ContentDialog.ShowAsync rather than this overload. _license
+            // This calls the base ContentDialog.ShowAsync rather than this overload. _license
             // may be replaced by the handlers while the dialog is open, and that value is
             // returned.
-            await ((ContentDialog)this).ShowAsync();
+            await this.ShowAsync();
 
             return _license;
         }
@@ -230,8 +230,7 @@ namespace Infralution.Licensing.UWP
             SetUIEnable(false);
             Window.Current.CoreWindow.PointerCursor = new Windows.UI.Core.CoreCursor(Windows.UI.Core.CoreCursorType.Wait, 1);
             _statusTimer = new DispatcherTimer();
-            // One second, matching _timerInterval (1000 ms), which is not referenced here.
-            _statusTimer.Interval = new TimeSpan(0, 0, 1);
+            _statusTimer.Interval = TimeSpan.FromMilliseconds(_timerInterval);
             _statusTimer.Tick += _statusTimer_Tick;
             _statusTimer.Start();
         }
@@ -298,8 +297,8 @@ namespace Infralution.Licensing.UWP
 
         /// <summary>
         /// Authenticates a key online and installs the resulting license. On a non-license
-        /// exception the user may save an unauthenticated license file instead. The check at 276
-        /// runs before the null check, so IsValid must accept null.
+        /// exception the user may save an unauthenticated license file instead. The IsValid check
+        /// of the new license runs before the null check, so IsValid must accept null.
         /// </summary>
         private async Task InstallLicenseAsync(string authenticationKey)
         {
@@ -426,15 +425,15 @@ namespace Infralution.Licensing.UWP
                     // through and uninstalls locally without deauthenticating.
                     exceptionDialog.Commands.Add(new UICommand(LicenseResources.CancelTxt, null, null));
 
-                    IUICommand result1 = await exceptionDialog.ShowAsync();
+                    IUICommand result = await exceptionDialog.ShowAsync();
                     // Cancel leaves the license installed and only refreshes the display.
-                    if (result1.Id == null)
+                    if (result.Id == null)
                     {
                         StopStatusOperation();
                         UpdateLicenseInfo();
                         return;
                     }
-                    if (true.Equals(result1.Id))
+                    if (true.Equals(result.Id))
                     {
                         StopStatusOperation();
                         // Retrying calls this method again. Each failure asks again, so the

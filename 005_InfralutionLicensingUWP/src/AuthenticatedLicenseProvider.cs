@@ -1325,7 +1325,6 @@ namespace Infralution.Licensing.UWP
         /// </summary>
         protected virtual string GetLicenseFilePath()
         {
-            StorageFolder licensingFolder = ApplicationData.Current.LocalFolder;
             // A null or empty license file name falls back to License.lic. The file always lives
             // in the app's local folder.
             string licenseFile = (string.IsNullOrEmpty(_licenseFile)) ? "License.lic" : _licenseFile;
@@ -1375,7 +1374,7 @@ namespace Infralution.Licensing.UWP
             string data = null;
             // The attribute must equal bool.TrueString exactly, which is "True". Any other value,
             // or no attribute, reads the element as plain text.
-            if (reader.GetAttribute("xml") == bool.TrueString.ToString())
+            if (reader.GetAttribute("xml") == bool.TrueString)
             {
                 // undo docapsulating in the Xml above
                 data = reader.ReadInnerXml().Trim();
