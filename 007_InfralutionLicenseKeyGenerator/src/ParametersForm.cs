@@ -80,10 +80,10 @@ namespace Infralution.LicenseKeyGenerator
                 return;
 
             // Only the three format radio buttons are wired to this handler.
-            RadioButton mnu = sender as RadioButton;
+            RadioButton button = sender as RadioButton;
             // CheckedChanged fires for both the button being cleared and the one being set, so
             // only the newly checked button triggers a single reformat.
-            if (mnu.Checked)
+            if (button.Checked)
                 UpdateFormatting();
         }
 
