@@ -47,9 +47,9 @@ namespace Infralution.LicenseKeyGenerator
         private void UpdateMaxSerialNo()
         {
             int maxSerial = _parameters.ShortSerialNo ? ushort.MaxValue : int.MaxValue;
-            // Keeps the last serial (serial + num - 1) within the limit; e.g. with short serials,
+            // Keeps the last serial (serial + count - 1) within the limit; e.g. with short serials,
             // 65535 - 2 gives a maximum start of 65533, so the keys use 65533 and 65534. This also
-            // keeps serial + num in the loop from overflowing int.
+            // keeps serial + count in the loop from overflowing int.
             _serialNoUpDown.Maximum = maxSerial - _numUpDown.Value;
         }
 
@@ -71,13 +71,13 @@ namespace Infralution.LicenseKeyGenerator
             try
             {
                 int serial = (int)_serialNoUpDown.Value;
-                int num = (int)_numUpDown.Value;
+                int count = (int)_numUpDown.Value;
                 string productInfo = _productInfo.Text;
                 StringBuilder sb = new StringBuilder();
                 EncryptedLicenseProvider encryptedProvider = new EncryptedLicenseProvider();
                 AuthenticatedLicenseProvider authenticatedProvider = new AuthenticatedLicenseProvider();
                 // Each key gets its own consecutive serial, and each is written on its own line.
-                for (int i = serial; i < serial + num; i++)
+                for (int i = serial; i < serial + count; i++)
                 {
                     string key = null;
                     // Authenticated parameters are a kind of encrypted parameters, so they are
