@@ -29,7 +29,7 @@ namespace Infralution.LicenseKeyGenerator
         private System.Windows.Forms.Label _productPasswordLabel;
         private System.Windows.Forms.CheckBox _checksumCheckBox;
         private System.Windows.Forms.NumericUpDown _keyStrengthUpDown;
-        private System.Windows.Forms.Label _keyLengthLabel;
+        private System.Windows.Forms.Label _keyStrengthLabel;
         private System.Windows.Forms.GroupBox _authenticationGroup;
         private System.Windows.Forms.TextBox _authenticationPasswordText;
         private System.Windows.Forms.Label _authenticationPasswordLabel;
@@ -175,7 +175,7 @@ namespace Infralution.LicenseKeyGenerator
             this._licenseGroup = new System.Windows.Forms.GroupBox();
             this._encodingLabel = new System.Windows.Forms.Label();
             this._productPasswordLabel = new System.Windows.Forms.Label();
-            this._keyLengthLabel = new System.Windows.Forms.Label();
+            this._keyStrengthLabel = new System.Windows.Forms.Label();
             this._authenticationGroup = new System.Windows.Forms.GroupBox();
             this._maxAuthenticationsLabel = new System.Windows.Forms.Label();
             this._authenticationPasswordLabel = new System.Windows.Forms.Label();
@@ -398,7 +398,7 @@ namespace Infralution.LicenseKeyGenerator
             this._licenseGroup.Controls.Add(this._productPasswordLabel);
             this._licenseGroup.Controls.Add(this._checksumCheckBox);
             this._licenseGroup.Controls.Add(this._keyStrengthUpDown);
-            this._licenseGroup.Controls.Add(this._keyLengthLabel);
+            this._licenseGroup.Controls.Add(this._keyStrengthLabel);
             resources.ApplyResources(this._licenseGroup, "_licenseGroup");
             this._licenseGroup.Name = "_licenseGroup";
             this._licenseGroup.TabStop = false;
@@ -413,10 +413,10 @@ namespace Infralution.LicenseKeyGenerator
             resources.ApplyResources(this._productPasswordLabel, "_productPasswordLabel");
             this._productPasswordLabel.Name = "_productPasswordLabel";
             // 
-            // _keyLengthLabel
+            // _keyStrengthLabel
             // 
-            resources.ApplyResources(this._keyLengthLabel, "_keyLengthLabel");
-            this._keyLengthLabel.Name = "_keyLengthLabel";
+            resources.ApplyResources(this._keyStrengthLabel, "_keyStrengthLabel");
+            this._keyStrengthLabel.Name = "_keyStrengthLabel";
             // 
             // _authenticationGroup
             // 
