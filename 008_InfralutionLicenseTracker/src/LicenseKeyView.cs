@@ -358,8 +358,8 @@ namespace Infralution.LicenseTracker
                 // The distributor cell stores Distributor_ID but shows DistributorName, so after
                 // an edit the recordset is refreshed to re-read the displayed text. The row item
                 // must be a VirtualRecord here.
-                VirtualRecord volume = e.Row.Item as VirtualRecord;
-                volume.VirtualRecordset.Refresh();
+                VirtualRecord record = e.Row.Item as VirtualRecord;
+                record.VirtualRecordset.Refresh();
             }    
         }
 
