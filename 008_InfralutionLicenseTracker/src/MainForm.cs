@@ -2934,10 +2934,10 @@ namespace Infralution.LicenseTracker
 					object qty = record["SumOfQuantity"];
 					// The sums can come back null, for example when no sale matches the filter, so
 					// null is shown as zero.
-					object revNull = rev == null ? 0.0M : rev;
-					object qtyNull = qty == null ? 0 : qty;
-					_revenuePanel.Text = string.Format(revenueFormat, revNull);
-					_salesPanel.Text =  string.Format(salesFormat, qtyNull);
+					object revenue = rev == null ? 0.0M : rev;
+					object quantity = qty == null ? 0 : qty;
+					_revenuePanel.Text = string.Format(revenueFormat, revenue);
+					_salesPanel.Text =  string.Format(salesFormat, quantity);
 				}
 			}
 			else
