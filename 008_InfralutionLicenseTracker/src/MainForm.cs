@@ -1527,11 +1527,9 @@ namespace Infralution.LicenseTracker
 		{
 			// can NOT delete DistributorProduct (key generation records), these are deleted only along
 			// with the distributor
-			bool distProduct = item is DistributorProduct;
-
 			// every other object we return true so will throw a referential integrity
 			// exception if they can't be deleted
-			return !distProduct;
+			return !(item is DistributorProduct);
 		}
 
 		/// <summary>
@@ -2818,7 +2816,6 @@ namespace Infralution.LicenseTracker
 			// determine email addresses of all selected items
 			IList addresses = GetSelectedEmailAddresses();
 			StringBuilder builder = new StringBuilder(addresses.Count * 20);
-			int count = addresses.Count;
 			foreach (string address in addresses)
 			{
 				if (builder.Length > 0)
