@@ -2454,7 +2454,7 @@ namespace Infralution.LicenseTracker
 			{
 				return;
 			}
-			ForwardMailSelectDialog dlg = new ForwardMailSelectDialog(true /* includeCustomers */);
+			ForwardMailSelectDialog dlg = new ForwardMailSelectDialog(true /* connect */);
 			dlg.ShowDialog();
 			if (dlg.DialogResult != DialogResult.OK)
 			{
