@@ -770,7 +770,7 @@ namespace Infralution.LicenseTracker
 			resources.ApplyResources(this._copyMenu, "_copyMenu");
 			this._copyMenu.Image = Resources.Clipboard;
 			this._copyMenu.Name = "_copyMenu";
-			this._copyMenu.Click += new EventHandler(_copyKeysMenu_Click);
+			this._copyMenu.Click += new EventHandler(_copyMenu_Click);
 			// 
 			// _copyAddressesMenu
 			// 
@@ -1089,7 +1089,7 @@ namespace Infralution.LicenseTracker
 			this._copyContextMenu.Image = Resources.Clipboard;
 			this._copyContextMenu.Name = "_copyContextMenu";
 			resources.ApplyResources(this._copyContextMenu, "_copyContextMenu");
-			this._copyContextMenu.Click += new System.EventHandler(_copyKeysMenu_Click);
+			this._copyContextMenu.Click += new System.EventHandler(_copyMenu_Click);
 			// 
 			// _toolStrip
 			// 
@@ -3265,7 +3265,7 @@ namespace Infralution.LicenseTracker
 		/// <summary>
 		/// Handle event
 		/// </summary>
-		private void _copyKeysMenu_Click(object sender, EventArgs e)
+		private void _copyMenu_Click(object sender, EventArgs e)
 		{
 			if (_preview)
 				return;
