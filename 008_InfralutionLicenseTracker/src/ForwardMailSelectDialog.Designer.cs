@@ -42,7 +42,7 @@ namespace Infralution.LicenseTracker
             this.rowBindingMailItem = new Infralution.Controls.VirtualTree.ObjectRowBinding();
             this._cancelButton = new System.Windows.Forms.Button();
             this._okButton = new System.Windows.Forms.Button();
-            this.label1 = new System.Windows.Forms.Label();
+            this._promptLabel = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this._virtualTree)).BeginInit();
             this.SuspendLayout();
             // 
@@ -118,17 +118,17 @@ namespace Infralution.LicenseTracker
             this._okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this._okButton.Name = "_okButton";
             // 
-            // label1
+            // _promptLabel
             // 
-            resources.ApplyResources(this.label1, "label1");
-            this.label1.Name = "label1";
+            resources.ApplyResources(this._promptLabel, "_promptLabel");
+            this._promptLabel.Name = "_promptLabel";
             // 
             // ForwardMailSelectDialog
             // 
             this.AcceptButton = this._okButton;
             resources.ApplyResources(this, "$this");
             this.CancelButton = this._cancelButton;
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this._promptLabel);
             this.Controls.Add(this._cancelButton);
             this.Controls.Add(this._okButton);
             this.Controls.Add(this._virtualTree);
@@ -151,7 +151,7 @@ namespace Infralution.LicenseTracker
         private Infralution.Controls.VirtualTree.ObjectRowBinding rowBindingRootFolder;
         private System.Windows.Forms.Button _cancelButton;
         private System.Windows.Forms.Button _okButton;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label _promptLabel;
         private Infralution.Controls.VirtualTree.ObjectRowBinding rowBindingMailItem;
     }
 }
