@@ -45,7 +45,7 @@ namespace Infralution.LicenseTracker
         private Infralution.Controls.VirtualTree.ObjectRowBinding rowBindingAuthentication;
         private Infralution.Controls.VirtualTree.Column colMaxAuthentications;
         private Infralution.Controls.VirtualTree.CellEditor _distributorEditor;
-        private DistributorDropDownList distributorDropDownList1;
+        private DistributorDropDownList _distributorDropDownList;
 
         /// <summary>
         /// Stays null until the view is first shown while a database is open, so LicenseKeys and
@@ -110,7 +110,7 @@ namespace Infralution.LicenseTracker
             this.colProduct = new Infralution.Controls.VirtualTree.Column();
             this.colDistributor = new Infralution.Controls.VirtualTree.Column();
             this._distributorEditor = new Infralution.Controls.VirtualTree.CellEditor();
-            this.distributorDropDownList1 = new Infralution.LicenseTracker.DistributorDropDownList();
+            this._distributorDropDownList = new Infralution.LicenseTracker.DistributorDropDownList();
             this.colCustomer = new Infralution.Controls.VirtualTree.Column();
             this.colDateIssued = new Infralution.Controls.VirtualTree.Column();
             this.colComments = new Infralution.Controls.VirtualTree.Column();
@@ -153,14 +153,14 @@ namespace Infralution.LicenseTracker
             // 
             // _distributorEditor
             // 
-            this._distributorEditor.Control = this.distributorDropDownList1;
+            this._distributorEditor.Control = this._distributorDropDownList;
             this._distributorEditor.ValuePropertyName = "SelectedDistributorID";
             // 
-            // distributorDropDownList1
+            // _distributorDropDownList
             // 
-            resources.ApplyResources(this.distributorDropDownList1, "distributorDropDownList1");
-            this.distributorDropDownList1.Name = "distributorDropDownList1";
-            this.distributorDropDownList1.SelectedDistributorID = 0;
+            resources.ApplyResources(this._distributorDropDownList, "_distributorDropDownList");
+            this._distributorDropDownList.Name = "_distributorDropDownList";
+            this._distributorDropDownList.SelectedDistributorID = 0;
             // 
             // colCustomer
             // 
