@@ -30,14 +30,14 @@ namespace Infralution.LicenseTracker
         private MenuStrip _mainMenu;
         private ToolStripMenuItem _fileMenu;
         private ToolStripMenuItem _printMenu;
-        private ToolStripSeparator toolStripSeparator3;
+        private ToolStripSeparator _fileSeparator;
         private ToolStripMenuItem _closeMenu;
         private ToolStripMenuItem _optionsMenu;
         private ToolStripMenuItem _upgradesMenu;
         private ToolStripMenuItem _printPreviewMenu;
         private ToolStripMenuItem _salesMenu;
         private ToolStripSeparator _upgradesSeparator;
-        private ToolStripSeparator toolStripSeparator4;
+        private ToolStripSeparator _filterSalesSeparator;
         private ToolStripMenuItem _filterSalesMenu;
         private ToolStripButton _printPreviewButton;
         private ToolStripMenuItem _revenueMenu;
@@ -401,14 +401,14 @@ namespace Infralution.LicenseTracker
             this._fileMenu = new System.Windows.Forms.ToolStripMenuItem();
             this._printMenu = new System.Windows.Forms.ToolStripMenuItem();
             this._printPreviewMenu = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
+            this._fileSeparator = new System.Windows.Forms.ToolStripSeparator();
             this._closeMenu = new System.Windows.Forms.ToolStripMenuItem();
             this._optionsMenu = new System.Windows.Forms.ToolStripMenuItem();
             this._revenueMenu = new System.Windows.Forms.ToolStripMenuItem();
             this._salesMenu = new System.Windows.Forms.ToolStripMenuItem();
             this._upgradesSeparator = new System.Windows.Forms.ToolStripSeparator();
             this._upgradesMenu = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
+            this._filterSalesSeparator = new System.Windows.Forms.ToolStripSeparator();
             this._filterSalesMenu = new System.Windows.Forms.ToolStripMenuItem();
             _toolStrip.SuspendLayout();
             _mainMenu.SuspendLayout();
@@ -472,7 +472,7 @@ namespace Infralution.LicenseTracker
             this._fileMenu.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this._printMenu,
             this._printPreviewMenu,
-            this.toolStripSeparator3,
+            this._fileSeparator,
             this._closeMenu});
             this._fileMenu.Name = "_fileMenu";
             resources.ApplyResources(this._fileMenu, "_fileMenu");
@@ -491,10 +491,10 @@ namespace Infralution.LicenseTracker
             resources.ApplyResources(this._printPreviewMenu, "_printPreviewMenu");
             this._printPreviewMenu.Click += new System.EventHandler(this._printPreviewMenu_Click);
             // 
-            // toolStripSeparator3
+            // _fileSeparator
             // 
-            this.toolStripSeparator3.Name = "toolStripSeparator3";
-            resources.ApplyResources(this.toolStripSeparator3, "toolStripSeparator3");
+            this._fileSeparator.Name = "_fileSeparator";
+            resources.ApplyResources(this._fileSeparator, "_fileSeparator");
             // 
             // _closeMenu
             // 
@@ -509,7 +509,7 @@ namespace Infralution.LicenseTracker
             this._salesMenu,
             this._upgradesSeparator,
             this._upgradesMenu,
-            this.toolStripSeparator4,
+            this._filterSalesSeparator,
             this._filterSalesMenu});
             this._optionsMenu.Name = "_optionsMenu";
             resources.ApplyResources(this._optionsMenu, "_optionsMenu");
@@ -540,10 +540,10 @@ namespace Infralution.LicenseTracker
             resources.ApplyResources(this._upgradesMenu, "_upgradesMenu");
             this._upgradesMenu.Click += new System.EventHandler(this._upgradesMenu_Click);
             // 
-            // toolStripSeparator4
+            // _filterSalesSeparator
             // 
-            this.toolStripSeparator4.Name = "toolStripSeparator4";
-            resources.ApplyResources(this.toolStripSeparator4, "toolStripSeparator4");
+            this._filterSalesSeparator.Name = "_filterSalesSeparator";
+            resources.ApplyResources(this._filterSalesSeparator, "_filterSalesSeparator");
             // 
             // _filterSalesMenu
             // 
