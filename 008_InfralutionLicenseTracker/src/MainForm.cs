@@ -56,13 +56,13 @@ namespace Infralution.LicenseTracker
 		private ToolStripMenuItem _newMenu;
 		private ToolStripMenuItem _deleteMenu;
 		private ToolStripMenuItem _openMenu;
-		private ToolStripSeparator toolStripSeparator1;
+		private ToolStripSeparator _openSeparator;
 		private ToolStripMenuItem _refreshMenu;
 		private ToolStripMenuItem _importMenu;
-		private ToolStripSeparator toolStripSeparator2;
+		private ToolStripSeparator _importSeparator;
 		private ToolStripMenuItem _printMenu;
 		private ToolStripMenuItem _printPreviewMenu;
-		private ToolStripSeparator toolStripSeparator3;
+		private ToolStripSeparator _printSeparator;
 		private ToolStripMenuItem _exitMenu;
 		private ToolStripMenuItem _editMenu;
 		private ToolStripMenuItem _outlookMenu;
@@ -75,7 +75,7 @@ namespace Infralution.LicenseTracker
 		private ToolStripMenuItem _newCustomerMenu;
 		private ToolStripMenuItem _newSaleMenu;
 		private ToolStripMenuItem _newEvaluationMenu;
-		private ToolStripSeparator toolStripSeparator4;
+		private ToolStripSeparator _newEvaluationSeparator;
 		private ToolStripMenuItem _newKeysMenu;
 		private ToolStripMenuItem _newProductMenu;
 		private ToolStripMenuItem _newDistributorMenu;
@@ -89,7 +89,7 @@ namespace Infralution.LicenseTracker
 		private ToolStripMenuItem _filterSalesMenu;
 		private ToolStripMenuItem _filterKeysMenu;
 		private ToolStripMenuItem _referenceMenu;
-		private ToolStripSeparator toolStripSeparator5;
+		private ToolStripSeparator _referenceSeparator;
 		private ToolStripMenuItem _aboutMenu;
 		private ContextMenuStrip _contextMenu;
 		private ToolStripMenuItem _openContextMenu;
@@ -335,23 +335,23 @@ namespace Infralution.LicenseTracker
 			this._newCustomerMenu = new ToolStripMenuItem();
 			this._newSaleMenu = new ToolStripMenuItem();
 			this._newEvaluationMenu = new ToolStripMenuItem();
-			this.toolStripSeparator4 = new ToolStripSeparator();
+			this._newEvaluationSeparator = new ToolStripSeparator();
 			this._newKeysMenu = new ToolStripMenuItem();
 			this._newProductMenu = new ToolStripMenuItem();
 			this._newProductVariantMenu = new ToolStripMenuItem();
 			this._newDistributorMenu = new ToolStripMenuItem();
 			this._deleteMenu = new ToolStripMenuItem();
 			this._openMenu = new ToolStripMenuItem();
-			this.toolStripSeparator1 = new ToolStripSeparator();
+			this._openSeparator = new ToolStripSeparator();
 			this._refreshMenu = new ToolStripMenuItem();
 			this._importMenu = new ToolStripMenuItem();
 			this._importSalesMenu = new ToolStripMenuItem();
 			this._importEvaluationsMenu = new ToolStripMenuItem();
 			this._importKeysMenu = new ToolStripMenuItem();
-			this.toolStripSeparator2 = new ToolStripSeparator();
+			this._importSeparator = new ToolStripSeparator();
 			this._printMenu = new ToolStripMenuItem();
 			this._printPreviewMenu = new ToolStripMenuItem();
-			this.toolStripSeparator3 = new ToolStripSeparator();
+			this._printSeparator = new ToolStripSeparator();
 			this._exitMenu = new ToolStripMenuItem();
 			this._editMenu = new ToolStripMenuItem();
 			this._copyMenu = new ToolStripMenuItem();
@@ -393,7 +393,7 @@ namespace Infralution.LicenseTracker
 			this._installLicenseMenu = new ToolStripMenuItem();
 			this._helpMenu = new ToolStripMenuItem();
 			this._referenceMenu = new ToolStripMenuItem();
-			this.toolStripSeparator5 = new ToolStripSeparator();
+			this._referenceSeparator = new ToolStripSeparator();
 			this._aboutMenu = new ToolStripMenuItem();
 			this._contextMenu = new ContextMenuStrip(this.components);
 			this._openContextMenu = new ToolStripMenuItem();
@@ -586,13 +586,13 @@ namespace Infralution.LicenseTracker
             this._newMenu,
             this._deleteMenu,
             this._openMenu,
-            this.toolStripSeparator1,
+            this._openSeparator,
             this._refreshMenu,
             this._importMenu,
-            this.toolStripSeparator2,
+            this._importSeparator,
             this._printMenu,
             this._printPreviewMenu,
-            this.toolStripSeparator3,
+            this._printSeparator,
             this._exitMenu});
 			this._fileMenu.Name = "_fileMenu";
 			resources.ApplyResources(this._fileMenu, "_fileMenu");
@@ -603,7 +603,7 @@ namespace Infralution.LicenseTracker
             this._newCustomerMenu,
             this._newSaleMenu,
             this._newEvaluationMenu,
-            this.toolStripSeparator4,
+            this._newEvaluationSeparator,
             this._newKeysMenu,
             this._newProductMenu,
             this._newProductVariantMenu,
@@ -632,10 +632,10 @@ namespace Infralution.LicenseTracker
 			resources.ApplyResources(this._newEvaluationMenu, "_newEvaluationMenu");
 			this._newEvaluationMenu.Click += new EventHandler(_newEvaluationMenu_Click);
 			// 
-			// toolStripSeparator4
+			// _newEvaluationSeparator
 			// 
-			this.toolStripSeparator4.Name = "toolStripSeparator4";
-			resources.ApplyResources(this.toolStripSeparator4, "toolStripSeparator4");
+			this._newEvaluationSeparator.Name = "_newEvaluationSeparator";
+			resources.ApplyResources(this._newEvaluationSeparator, "_newEvaluationSeparator");
 			// 
 			// _newKeysMenu
 			// 
@@ -679,10 +679,10 @@ namespace Infralution.LicenseTracker
 			this._openMenu.Name = "_openMenu";
 			this._openMenu.Click += new EventHandler(_openMenu_Click);
 			// 
-			// toolStripSeparator1
+			// _openSeparator
 			// 
-			this.toolStripSeparator1.Name = "toolStripSeparator1";
-			resources.ApplyResources(this.toolStripSeparator1, "toolStripSeparator1");
+			this._openSeparator.Name = "_openSeparator";
+			resources.ApplyResources(this._openSeparator, "_openSeparator");
 			// 
 			// _refreshMenu
 			// 
@@ -721,10 +721,10 @@ namespace Infralution.LicenseTracker
 			resources.ApplyResources(this._importKeysMenu, "_importKeysMenu");
 			this._importKeysMenu.Click += new EventHandler(_importKeysMenu_Click);
 			// 
-			// toolStripSeparator2
+			// _importSeparator
 			// 
-			this.toolStripSeparator2.Name = "toolStripSeparator2";
-			resources.ApplyResources(this.toolStripSeparator2, "toolStripSeparator2");
+			this._importSeparator.Name = "_importSeparator";
+			resources.ApplyResources(this._importSeparator, "_importSeparator");
 			// 
 			// _printMenu
 			// 
@@ -740,10 +740,10 @@ namespace Infralution.LicenseTracker
 			resources.ApplyResources(this._printPreviewMenu, "_printPreviewMenu");
 			this._printPreviewMenu.Click += new EventHandler(_printPreviewMenu_Click);
 			// 
-			// toolStripSeparator3
+			// _printSeparator
 			// 
-			this.toolStripSeparator3.Name = "toolStripSeparator3";
-			resources.ApplyResources(this.toolStripSeparator3, "toolStripSeparator3");
+			this._printSeparator.Name = "_printSeparator";
+			resources.ApplyResources(this._printSeparator, "_printSeparator");
 			// 
 			// _exitMenu
 			// 
@@ -1029,7 +1029,7 @@ namespace Infralution.LicenseTracker
 			// 
 			this._helpMenu.DropDownItems.AddRange(new ToolStripItem[] {
             this._referenceMenu,
-            this.toolStripSeparator5,
+            this._referenceSeparator,
             this._aboutMenu});
 			this._helpMenu.Name = "_helpMenu";
 			resources.ApplyResources(this._helpMenu, "_helpMenu");
@@ -1041,10 +1041,10 @@ namespace Infralution.LicenseTracker
 			resources.ApplyResources(this._referenceMenu, "_referenceMenu");
 			this._referenceMenu.Click += new EventHandler(_referenceMenu_Click);
 			// 
-			// toolStripSeparator5
+			// _referenceSeparator
 			// 
-			this.toolStripSeparator5.Name = "toolStripSeparator5";
-			resources.ApplyResources(this.toolStripSeparator5, "toolStripSeparator5");
+			this._referenceSeparator.Name = "_referenceSeparator";
+			resources.ApplyResources(this._referenceSeparator, "_referenceSeparator");
 			// 
 			// _aboutMenu
 			// 
