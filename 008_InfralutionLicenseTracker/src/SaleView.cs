@@ -351,7 +351,7 @@ namespace Infralution.LicenseTracker
             // _virtualTree
             // 
             resources.ApplyResources(this._virtualTree, "_virtualTree");
-            ((Infralution.Controls.BorderedControl)(this._virtualTree)).BorderStyle = System.Windows.Forms.BorderStyle.None;
+            this._virtualTree.BorderStyle = System.Windows.Forms.BorderStyle.None;
             this._virtualTree.Columns.Add(this.colMain);
             this._virtualTree.Columns.Add(this.colSerialNo);
             this._virtualTree.Columns.Add(this.colProductInfo);
