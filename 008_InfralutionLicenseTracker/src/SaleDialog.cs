@@ -465,10 +465,10 @@ namespace Infralution.LicenseTracker
             Product baseProduct = product.BaseProduct;
             // The base product's license type decides the layout. None hides the whole license
             // panel, and the generate button also needs GenerateKeyOnSale.
-            bool haveProduct = baseProduct.LicenseType != LicenseType.None;
+            bool licensed = baseProduct.LicenseType != LicenseType.None;
             // only show the generate button if the base product generates keys on sale
-            _generateLicenseButton.Visible = haveProduct && baseProduct.GenerateKeyOnSale;
-            this._licensePanel.Visible = haveProduct;
+            _generateLicenseButton.Visible = licensed && baseProduct.GenerateKeyOnSale;
+            this._licensePanel.Visible = licensed;
             UpdateLicenseButtonState();
         }
 
