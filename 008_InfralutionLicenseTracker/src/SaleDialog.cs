@@ -51,7 +51,7 @@ namespace Infralution.LicenseTracker
         private Panel _bottomPanel;
         private Button _generateLicenseButton;
         private Button _licenseCopyButton;
-        private Panel panel1;
+        private Panel _licenseButtonPanel;
         private CheckBox _upgradeCheckBox;
         private ContextMenuStrip _licenseContextMenuStrip;
         private ToolStripMenuItem _copyToClipboardToolStripMenuItem;
@@ -533,7 +533,7 @@ namespace Infralution.LicenseTracker
             this._quantityUpDown = new System.Windows.Forms.NumericUpDown();
             this._quantityLabel = new System.Windows.Forms.Label();
             this._licensePanel = new System.Windows.Forms.Panel();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this._licenseButtonPanel = new System.Windows.Forms.Panel();
             this._licenseCopyButton = new System.Windows.Forms.Button();
             this._removeLicenseButton = new System.Windows.Forms.Button();
             this._generateLicenseButton = new System.Windows.Forms.Button();
@@ -552,7 +552,7 @@ namespace Infralution.LicenseTracker
             this._salePanel = new System.Windows.Forms.Panel();
             ((System.ComponentModel.ISupportInitialize)(this._quantityUpDown)).BeginInit();
             this._licensePanel.SuspendLayout();
-            this.panel1.SuspendLayout();
+            this._licenseButtonPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this._licenseListBox)).BeginInit();
             this._licenseContextMenuStrip.SuspendLayout();
             this._topPanel.SuspendLayout();
@@ -679,20 +679,20 @@ namespace Infralution.LicenseTracker
             // 
             // _licensePanel
             // 
-            this._licensePanel.Controls.Add(this.panel1);
+            this._licensePanel.Controls.Add(this._licenseButtonPanel);
             this._licensePanel.Controls.Add(this._licenseListBox);
             this._licensePanel.Controls.Add(this._keyLabel);
             resources.ApplyResources(this._licensePanel, "_licensePanel");
             this._licensePanel.Name = "_licensePanel";
             // 
-            // panel1
+            // _licenseButtonPanel
             // 
-            resources.ApplyResources(this.panel1, "panel1");
-            this.panel1.Controls.Add(this._licenseCopyButton);
-            this.panel1.Controls.Add(this._removeLicenseButton);
-            this.panel1.Controls.Add(this._generateLicenseButton);
-            this.panel1.Controls.Add(this._addLicenseButton);
-            this.panel1.Name = "panel1";
+            resources.ApplyResources(this._licenseButtonPanel, "_licenseButtonPanel");
+            this._licenseButtonPanel.Controls.Add(this._licenseCopyButton);
+            this._licenseButtonPanel.Controls.Add(this._removeLicenseButton);
+            this._licenseButtonPanel.Controls.Add(this._generateLicenseButton);
+            this._licenseButtonPanel.Controls.Add(this._addLicenseButton);
+            this._licenseButtonPanel.Name = "_licenseButtonPanel";
             // 
             // _licenseCopyButton
             // 
@@ -829,7 +829,7 @@ namespace Infralution.LicenseTracker
             ((System.ComponentModel.ISupportInitialize)(this._quantityUpDown)).EndInit();
             this._licensePanel.ResumeLayout(false);
             this._licensePanel.PerformLayout();
-            this.panel1.ResumeLayout(false);
+            this._licenseButtonPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this._licenseListBox)).EndInit();
             this._licenseContextMenuStrip.ResumeLayout(false);
             this._topPanel.ResumeLayout(false);
