@@ -80,7 +80,7 @@ namespace Infralution.LicenseTracker
             // Order matters here. The recordsets must exist before BindData looks up the sale's
             // IDs in them. UpdateLicenseControls reads the product selection that BindData sets.
             _sale = sale;
-            IntializeDataSources();
+            InitializeDataSources();
             BindData();
             UpdateLicenseControls();
             ShowDialog();
@@ -100,7 +100,7 @@ namespace Infralution.LicenseTracker
         public void ShowNewSaleDialog(Customer customer, bool evaluation)
         {
             // The recordsets are loaded first because the checks below count their rows.
-            IntializeDataSources();
+            InitializeDataSources();
             // we need at least one product and one distributor to make a sale
             if (_products.Count == 0)
             {
@@ -151,7 +151,7 @@ namespace Infralution.LicenseTracker
         /// <summary>
         /// Initialize the datasources on the form
         /// </summary>
-        private void IntializeDataSources()
+        private void InitializeDataSources()
         {
             _customers = new CustomerRecordset();
             this._customerDropDown.DataSource = _customers;
