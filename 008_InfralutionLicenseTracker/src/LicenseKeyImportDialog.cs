@@ -116,11 +116,11 @@ namespace Infralution.LicenseTracker
             licenseKeys.SuspendChangeNotification();
 
             // import the keys
-            foreach (String k in keyText)
+            foreach (String line in keyText)
             {
                 // Trimming happens first, so leading and trailing spaces don't count towards the
                 // length limit.
-                String key = k.Trim();
+                String key = line.Trim();
                 // Blank and whitespace-only lines are skipped without a prompt.
                 if (key.Length == 0) continue; 
 
