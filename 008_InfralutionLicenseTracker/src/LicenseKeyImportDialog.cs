@@ -85,9 +85,8 @@ namespace Infralution.LicenseTracker
         private bool ImportError(String msg, String key)
         {
             // msg is a format string that gets the key as {0}.
-            String m = String.Format(msg, key);
             // Returns true only for No, so Yes means skip this key and carry on.
-            return MessageBox.Show(m, Properties.Resources.ImportKeyErrorTitle, 
+            return MessageBox.Show(String.Format(msg, key), Properties.Resources.ImportKeyErrorTitle, 
                                    MessageBoxButtons.YesNo, MessageBoxIcon.Error) == DialogResult.No;
         }
 
