@@ -90,18 +90,18 @@ namespace Infralution.LicenseTracker
             _countryText.Text = _countryFilter;
          
             ProductRecordset products = ProductRecordset.NonImportProducts();
-            foreach (Product p in products)
+            foreach (Product product in products)
             {
                 // ArrayList.Contains compares with Equals, so freshly loaded products are matched
                 // against the stored selection that way.
-                bool  selected = _selectedProducts.Contains(p);
-                _productsListBox.Items.Add(p, selected);
+                bool  selected = _selectedProducts.Contains(product);
+                _productsListBox.Items.Add(product, selected);
             }
             DistributorRecordset distributors = new DistributorRecordset();
-            foreach(Distributor d in distributors)
+            foreach(Distributor distributor in distributors)
             {
-                bool selected = _selectedDistributors.Contains(d);
-                _distributorsListBox.Items.Add(d, selected);
+                bool selected = _selectedDistributors.Contains(distributor);
+                _distributorsListBox.Items.Add(distributor, selected);
             }
             _evaluationCheckBox.Checked = _includeEvaluationCustomers;
             // Setting the text boxes above raises TextChanged, which enables Apply. It is disabled
@@ -228,17 +228,17 @@ namespace Infralution.LicenseTracker
             // selection.
             if (_productsListBox.CheckedItems.Count < _productsListBox.Items.Count)
             {
-                foreach (Product p in _productsListBox.CheckedItems)
+                foreach (Product product in _productsListBox.CheckedItems)
                 {
-                    _selectedProducts.Add(p);
+                    _selectedProducts.Add(product);
                 }
             }
             _selectedDistributors.Clear();
             if (_distributorsListBox.CheckedItems.Count < _distributorsListBox.Items.Count)
             { 
-                foreach (Distributor d in _distributorsListBox.CheckedItems)
+                foreach (Distributor distributor in _distributorsListBox.CheckedItems)
                 {
-                    _selectedDistributors.Add(d);
+                    _selectedDistributors.Add(distributor);
                 }
             }
 
@@ -255,9 +255,9 @@ namespace Infralution.LicenseTracker
 
         // handle selected products
             string productClause = null;
-            foreach (Product p in _selectedProducts)
+            foreach (Product product in _selectedProducts)
             {
-                string filter = String.Format("Sale.Product_ID = {0}", p.ID);
+                string filter = String.Format("Sale.Product_ID = {0}", product.ID);
                 productClause = AddOrFilterClause(productClause, filter);
             }
             if (productClause != null)
@@ -282,9 +282,9 @@ namespace Infralution.LicenseTracker
 
         // handle selected distributors
             string distributorClause = null;
-            foreach (Distributor d in _selectedDistributors)
+            foreach (Distributor distributor in _selectedDistributors)
             {
-                string filter = String.Format("Sale.Distributor_ID = {0}", d.ID);
+                string filter = String.Format("Sale.Distributor_ID = {0}", distributor.ID);
                 distributorClause = AddOrFilterClause(distributorClause, filter);
             }
             if (distributorClause != null)
