@@ -51,7 +51,7 @@ namespace Infralution.LicenseTracker
         private Panel _bottomPanel;
         private Button _generateLicenseButton;
         private Button _licenseCopyButton;
-        private Panel panel1;
+        private Panel _licenseButtonPanel;
         private CheckBox _upgradeCheckBox;
         private ContextMenuStrip _licenseContextMenuStrip;
         private ToolStripMenuItem _copyToClipboardToolStripMenuItem;
@@ -80,7 +80,7 @@ namespace Infralution.LicenseTracker
             // Order matters here. The recordsets must exist before BindData looks up the sale's
             // IDs in them. UpdateLicenseControls reads the product selection that BindData sets.
             _sale = sale;
-            IntializeDataSources();
+            InitializeDataSources();
             BindData();
             UpdateLicenseControls();
             ShowDialog();
@@ -100,7 +100,7 @@ namespace Infralution.LicenseTracker
         public void ShowNewSaleDialog(Customer customer, bool evaluation)
         {
             // The recordsets are loaded first because the checks below count their rows.
-            IntializeDataSources();
+            InitializeDataSources();
             // we need at least one product and one distributor to make a sale
             if (_products.Count == 0)
             {
@@ -151,7 +151,7 @@ namespace Infralution.LicenseTracker
         /// <summary>
         /// Initialize the datasources on the form
         /// </summary>
-        private void IntializeDataSources()
+        private void InitializeDataSources()
         {
             _customers = new CustomerRecordset();
             this._customerDropDown.DataSource = _customers;
@@ -465,10 +465,10 @@ namespace Infralution.LicenseTracker
             Product baseProduct = product.BaseProduct;
             // The base product's license type decides the layout. None hides the whole license
             // panel, and the generate button also needs GenerateKeyOnSale.
-            bool haveProduct = baseProduct.LicenseType != LicenseType.None;
+            bool licensed = baseProduct.LicenseType != LicenseType.None;
             // only show the generate button if the base product generates keys on sale
-            _generateLicenseButton.Visible = haveProduct && baseProduct.GenerateKeyOnSale;
-            this._licensePanel.Visible = haveProduct;
+            _generateLicenseButton.Visible = licensed && baseProduct.GenerateKeyOnSale;
+            this._licensePanel.Visible = licensed;
             UpdateLicenseButtonState();
         }
 
@@ -533,7 +533,7 @@ namespace Infralution.LicenseTracker
             this._quantityUpDown = new System.Windows.Forms.NumericUpDown();
             this._quantityLabel = new System.Windows.Forms.Label();
             this._licensePanel = new System.Windows.Forms.Panel();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this._licenseButtonPanel = new System.Windows.Forms.Panel();
             this._licenseCopyButton = new System.Windows.Forms.Button();
             this._removeLicenseButton = new System.Windows.Forms.Button();
             this._generateLicenseButton = new System.Windows.Forms.Button();
@@ -552,7 +552,7 @@ namespace Infralution.LicenseTracker
             this._salePanel = new System.Windows.Forms.Panel();
             ((System.ComponentModel.ISupportInitialize)(this._quantityUpDown)).BeginInit();
             this._licensePanel.SuspendLayout();
-            this.panel1.SuspendLayout();
+            this._licenseButtonPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this._licenseListBox)).BeginInit();
             this._licenseContextMenuStrip.SuspendLayout();
             this._topPanel.SuspendLayout();
@@ -679,20 +679,20 @@ namespace Infralution.LicenseTracker
             // 
             // _licensePanel
             // 
-            this._licensePanel.Controls.Add(this.panel1);
+            this._licensePanel.Controls.Add(this._licenseButtonPanel);
             this._licensePanel.Controls.Add(this._licenseListBox);
             this._licensePanel.Controls.Add(this._keyLabel);
             resources.ApplyResources(this._licensePanel, "_licensePanel");
             this._licensePanel.Name = "_licensePanel";
             // 
-            // panel1
+            // _licenseButtonPanel
             // 
-            resources.ApplyResources(this.panel1, "panel1");
-            this.panel1.Controls.Add(this._licenseCopyButton);
-            this.panel1.Controls.Add(this._removeLicenseButton);
-            this.panel1.Controls.Add(this._generateLicenseButton);
-            this.panel1.Controls.Add(this._addLicenseButton);
-            this.panel1.Name = "panel1";
+            resources.ApplyResources(this._licenseButtonPanel, "_licenseButtonPanel");
+            this._licenseButtonPanel.Controls.Add(this._licenseCopyButton);
+            this._licenseButtonPanel.Controls.Add(this._removeLicenseButton);
+            this._licenseButtonPanel.Controls.Add(this._generateLicenseButton);
+            this._licenseButtonPanel.Controls.Add(this._addLicenseButton);
+            this._licenseButtonPanel.Name = "_licenseButtonPanel";
             // 
             // _licenseCopyButton
             // 
@@ -829,7 +829,7 @@ namespace Infralution.LicenseTracker
             ((System.ComponentModel.ISupportInitialize)(this._quantityUpDown)).EndInit();
             this._licensePanel.ResumeLayout(false);
             this._licensePanel.PerformLayout();
-            this.panel1.ResumeLayout(false);
+            this._licenseButtonPanel.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this._licenseListBox)).EndInit();
             this._licenseContextMenuStrip.ResumeLayout(false);
             this._topPanel.ResumeLayout(false);
