@@ -140,10 +140,9 @@ namespace Infralution.LicenseTracker.Installer
             {
                 try
                 {
-                    int maxValueNameLen = 0;
+                    int valueCount = 0;
                     int subKeys = 0;
-                    // The value count comes back through the lpcValues slot, so maxValueNameLen
-                    // ends up holding the number of values in the key, not a name length.
+                    // The number of values in the key comes back through the lpcValues slot.
                     RegQueryInfoKey(
                         hKey, 
                         null, 
@@ -152,14 +151,14 @@ namespace Infralution.LicenseTracker.Installer
                         ref subKeys, 
                         null, 
                         null, 
-                        ref maxValueNameLen, 
+                        ref valueCount, 
                         null, 
                         null, 
                         null, 
                         null);
                     // Indexes run from 0 to the value count minus one, which is the range
                     // RegEnumValue accepts.
-                    for (int i = 0; i < maxValueNameLen;i++)
+                    for (int i = 0; i < valueCount;i++)
                     {
                         // buflen is an in/out argument that RegEnumValue overwrites, so it is
                         // reset to the buffer capacity on every pass.
