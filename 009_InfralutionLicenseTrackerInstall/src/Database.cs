@@ -761,8 +761,8 @@ namespace Infralution.LicenseTracker.Installer
                     param.Value = field.Value;
                 }
                 object recordsAffected = null;
-                object executeOptions = System.Reflection.Missing.Value;
-                insertCmd.Execute(out recordsAffected, ref executeOptions, 0);
+                object parameters = System.Reflection.Missing.Value;
+                insertCmd.Execute(out recordsAffected, ref parameters, 0);
             }
         }
 
