@@ -152,7 +152,7 @@ namespace Infralution.LicenseTracker.Installer
                 string provider = parameters["provider"];
                 // Only these two providers are recognised; any other leaves _existingDatabase
                 // null.
-                if (provider.Equals("SQLOLEDB.1", StringComparison.InvariantCultureIgnoreCase))
+                if (provider.Equals(SqlDatabase.Provider, StringComparison.InvariantCultureIgnoreCase))
                 {
                     SqlDatabase database = new SqlDatabase(parameters);
                     this._dbTypeSqlButton.Checked = true;
@@ -166,7 +166,7 @@ namespace Infralution.LicenseTracker.Installer
                     _sqlPasswordText.Text = database.Password;
                     _existingDatabase = database;
                 }
-                else if (provider.Equals("Microsoft.Jet.OLEDB.4.0", StringComparison.InvariantCultureIgnoreCase))
+                else if (provider.Equals(AccessDatabase.Provider, StringComparison.InvariantCultureIgnoreCase))
                 {
                     AccessDatabase database = new AccessDatabase(parameters);
                     _dbTypeAccessButton.Checked = true;
