@@ -132,6 +132,9 @@ namespace Infralution.Tests.TrackerAuthentication
             Authenticate("FIRST");
             _product.AddLocalAuthentication(_key.Key, _provider.SignLicense(_parameters, _key.Key, "LOCAL"));
             Authentication.Delete(_key, "FIRST");
+            // the export adds to the server a key that it does not hold, with no authentication
+            NewKey(_product, 8);
+            _product.ExportAuthenticationData(null);
             _product.ExportAuthenticationData(null);
             Assert.NotNull(Authenticate("LOCAL"));
             Assert.Throws<AuthenticationsExceededException>(() => Authenticate("FIRST"));

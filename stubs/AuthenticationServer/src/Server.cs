@@ -373,7 +373,7 @@ namespace AuthenticationServer
             {
                 while (reader.Read())
                 {
-                    if ((int)reader["LicenseKey_ID"] == licenseKey.ID)
+                    if (!reader.IsDBNull(reader.GetOrdinal("Computer")) && (int)reader["LicenseKey_ID"] == licenseKey.ID)
                     {
                         computers.Add((string)reader["Computer"]);
                     }
